@@ -1,0 +1,21 @@
+using Selririx.Moefan.Controllers.Common;
+using Selririx.Moefan.Models.Entities;
+using Selririx.Moefan.Utils.Extensions;
+using UnityEngine;
+
+namespace Selririx.Moefan.Controllers.MonsterList.Filter {
+	/// <summary>
+	/// Passes only characters with rarity exactly 4.
+	/// </summary>
+	public class MonsterListRarity4FilterController : MonsterListRarityFilterController {
+
+		public override MonsterListFilterOptionController.Kind GetKind () {
+			return MonsterListFilterOptionController.Kind.Rarity4;
+		}
+
+		public override bool IsPassed (WrappedUserMonster userMonster) {
+			return userMonster.Monster.rarity == 4;
+		}
+
+	}
+}

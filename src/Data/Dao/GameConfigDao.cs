@@ -1,0 +1,14 @@
+using Selririx.Moefan.Models;
+using Selririx.Unity.Utils;
+
+namespace Selririx.Moefan.Data.Dao
+{
+	/// <summary>
+	/// Single stored game config record.
+	/// </summary>
+	public class GameConfigDao : DaoBase<GameConfig>
+	{
+		public GameConfigDao()
+			: base("GameConfig.dat") { }
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+using Selririx.Framework;
+using Selririx.Moefan.Views.MyPage;
+using Selririx.Moefan.Controllers.UI;
+using Selririx.Moefan.Views.UI;
+using Selririx.Moefan.Models;
+using Selririx.Moefan.Views.Routeup;
+using Selririx.Moefan.Services;
+using Selririx.Moefan.Domains.Api;
+using Selririx.Moefan.Utils.Extensions;
+using Selririx.Moefan.Models.Entities.Detail;
+using Selririx.Moefan.Managers;
+using Selririx.Moefan.Views.Common;
+using Selririx.Moefan.Views.Monster;
+using Selririx.Moefan.Models.Entities;
+using Selririx.Moefan.Utils;
+using Selririx.Moefan.Debuggers;
+using Selririx.Moefan.Utils.Diary;
+using Selririx.Moefan.Utils.Diaries;
+
+namespace Selririx.Moefan.Managers
+{
+    /// <summary>
+    /// 【デバッグ用】常に存在するデバッグウィンドウ
+    /// 必要に応じてオブジェクトを追加します
+    /// </summary>
+    public class DebugWindowManager : ApplicationSelririxMonoBehaviour<DebugWindowManager>
+    {
+        /// <summary>
+        /// Created once in Start and parented under this manager, so it lives and dies with the
+        /// manager.
+        /// </summary>
+        private GameObject _debugWindowObject;
+
+        void Start()
+        {
+            var original = ApplicationSelririxMonoBehaviour<ResourceManager>.Instance.Load<GameObject>("Prefabs/UI/DebugWindow");
+            _debugWindowObject = (GameObject)Instantiate(original);
+            // Passing false keeps the prefab's local layout instead of preserving its world
+            // position.
+            _debugWindowObject.transform.SetParent(this.gameObject.transform, false);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Selririx.Moefan.Models.Entities
+{
+    public class MissionListResult
+    {
+        public List<MissionSetLoop> missionSetLoops;
+    }
+}

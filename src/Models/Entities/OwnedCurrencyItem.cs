@@ -1,0 +1,6 @@
+namespace Selririx.Moefan.Models.Entities
+{
+    partial class OwnedCurrencyItem
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace Selririx.Moefan.Models
+{
+	/// <summary>
+	/// Deserialized list of help entries.
+	/// </summary>
+	public class HelpList
+	{
+		public List<Help> helps;
+		
+		public HelpList()
+		{
+		}
+	}
+}
