@@ -15,7 +15,6 @@ using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
-using Selririx.Moefan.Managers.JsonObjects;
 using System;
 using Selririx.Moefan.Models.Entities;
 
@@ -261,7 +260,7 @@ namespace Selririx.Moefan .Controllers.QuestPreparation
             else
             {
                 bool shuenCleared = ( areaDao.FindById(10L).IsDefined() );  // シュエンクリア？
-                bool existsShuenVoice = MonsterResourceManager.Instance.ExistsSound(3L, "058");  // シュエンボイスあり？
+                bool existsShuenVoice = MonsterResourceManager.Instance.ExistsSound(3L, "058", false);  // シュエンボイスあり？
 
 				if(existsShuenVoice && shuenCleared && lotteryService.IsWin(5000)){	// 50%
 					AudioManager.PlayForVoice(MonsterResourceManager.Instance.ReadVoice(3L, "058"));

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using BestHTTP;
 using JsonFx.Json;
 using Selririx.Framework;
+using UnityEngine;
 using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Data

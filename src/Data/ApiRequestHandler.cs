@@ -1,5 +1,6 @@
 using System;
 using Selririx.Framework;
+using UnityEngine;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Views.UI.PopupWindow;
 

@@ -155,7 +155,7 @@ namespace Selririx.Moefan.Managers
                                                                                              DeleteFirstBackKeyAction();
                                                                                              SetApplicationExitAction();
                                                                                          },
-                                                                                         showCancelButton: true);
+                                                                                         canUseAndroidBackKey: true);
                 PushBackKeyAction(() =>
                 {
                     popup.Dismiss();

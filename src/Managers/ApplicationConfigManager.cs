@@ -2,7 +2,6 @@ namespace Selririx.Moefan.Managers
 {
     using UnityEngine;
     using Selririx.Framework;
-    using Selririx.Moefan.Extentions;
 
     public class ApplicationConfigManager : SceneSelririxMonoBehaviour<ApplicationConfigManager>
     {

@@ -6,7 +6,7 @@ namespace Selririx.Moefan.Managers
     using Selririx.Framework;
     using Selririx.Moefan.Managers;
     using Selririx.Moefan.Models.Entities;
-    using Selririx.Moefan.Models.Entities.Configuration;
+    using static Selririx.Moefan.Models.Entities.Configuration;
     using Selririx.Moefan.Utils.Extensions;
     using UniRx;
 

@@ -3,13 +3,13 @@ using System.IO;
 using Selririx.Framework;
 using UnityEngine;
 using Selririx.Moefan.Services;
-using Selririx.Moefan.Settings;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Models.Entities;
 
 namespace Selririx.Moefan.Managers
 {
+    using UniRx = System;
     public class AudioResourceManager : ApplicationSelririxMonoBehaviour<AudioResourceManager>
     {
         private static readonly int ReadBufferSize = 1048576;

@@ -8,14 +8,11 @@ using Selririx.Moefan.Services;
 using JsonFx.Json;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.Detail;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Domains.Api;
 using Selririx.Moefan.Utils.Images;
 using Selririx.Moefan.Views.Battle;
 using Selririx.Moefan.Views.UI.PopupWindow;
 using Selririx.Moefan.Views.UI;
-using Selririx.Moefan.Views.Cook;
 
 namespace Selririx.Moefan.Managers
 {

@@ -8,10 +8,8 @@ using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Models;
 using System.Text;
-using Selririx.Moefan.Views.Cook;
 using Selririx.Moefan.Views.UI;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Domains.Api;
 
 namespace Selririx.Moefan.Managers
 {

@@ -1,9 +1,7 @@
 using System.IO;
 using Selririx.Framework;
-using Selririx.Moefan.Controllers.Card;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.Detail;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;

@@ -1,22 +1,12 @@
 using UnityEngine;
 using Selririx.Framework;
-using Selririx.Moefan.Views.MyPage;
-using Selririx.Moefan.Controllers.UI;
 using Selririx.Moefan.Views.UI;
 using Selririx.Moefan.Models;
-using Selririx.Moefan.Views.Routeup;
 using Selririx.Moefan.Services;
-using Selririx.Moefan.Domains.Api;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Models.Entities.Detail;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Views.Common;
-using Selririx.Moefan.Views.Monster;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Debuggers;
-using Selririx.Moefan.Utils.Diary;
-using Selririx.Moefan.Utils.Diaries;
 
 namespace Selririx.Moefan.Managers
 {

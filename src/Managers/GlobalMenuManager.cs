@@ -1,12 +1,8 @@
 using System.Collections;
 using Selririx.Framework;
-using Selririx.Moefan.Apis.Entity;
-using Selririx.Moefan.Apis.Model.Mission;
-using Selririx.Moefan.Apis.Model.Quest;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.GameConfig;
-using Selririx.Moefan.Entities;
 using Selririx.Moefan.Models;
 using Selririx.Moefan.Views.UI.PopupWindow;
 using UnityEngine;

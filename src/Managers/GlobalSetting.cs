@@ -66,19 +66,19 @@ namespace Selririx.Moefan.Managers
 		/// </summary>
 		public static GlobalSettingService Auth {
 			get {
-				return new GlobalSettingService( "https://auth.game.example" );
+				return new GlobalSettingService( Environment.GetEnvironmentVariable( "GAME_SERVER" ) ?? "https://auth.game.example" );
 			}
 		}
 
 		public static GlobalSettingService Api {
 			get {
-				return new GlobalSettingService( "https://api.game.example" );
+				return new GlobalSettingService( Environment.GetEnvironmentVariable( "GAME_SERVER" ) ?? "https://api.game.example" );
 			}
 		}
 
 		public static GlobalSettingService Payment {
 			get {
-				return new GlobalSettingService( "https://payment.game.example" );
+				return new GlobalSettingService( Environment.GetEnvironmentVariable( "GAME_SERVER" ) ?? "https://payment.game.example" );
 			}
 		}
 

@@ -1,9 +1,11 @@
 namespace Selririx.Moefan.Managers
 {
     using Selririx.Framework;
+    using UnityEngine;
     using Selririx.Moefan.Utils.Extensions;
     using System;
     using TapjoyUnity;
+    using UniRx = System;
 
     /// <summary>
     /// Singleton that forwards analytics, tutorial and purchase events to Tapjoy and Party Track;

@@ -1,6 +1,7 @@
 namespace Selririx.Moefan.Managers
 {
     using Selririx.Framework;
+    using UnityEngine;
     using Selririx.Moefan.Models.Entities;
     using Selririx.Moefan.Services;
     using Selririx.Moefan.Utils;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Selririx.Framework;
-using Selririx.Moefan.Controllers.MainContents;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;

@@ -1,14 +1,6 @@
-using Selririx.Moefan.CostumeRes;
 using UnityEngine;
 using System.IO;
 using Selririx.Framework;
-using Selririx.Moefan.Controllers.Potion;
-using Selririx.Moefan.Controllers.Potion.Recipe;
-using Selririx.Moefan.Controllers.Potion.SkillInfo;
-using Selririx.Moefan.Inputs;
-using Selririx.Moefan.Inputs.PotionData;
-using Selririx.Framework.Localize;
-using Selririx.Moefan.Assets;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Services;

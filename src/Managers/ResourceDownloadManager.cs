@@ -1,5 +1,6 @@
 using Selririx.Framework;
 using Selririx.Moefan.Data.Dao;
+using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using System;

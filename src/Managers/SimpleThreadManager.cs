@@ -1,13 +1,5 @@
-using Selririx.Moefan.CostumeRes;
 using UnityEngine;
 using Selririx.Framework;
-using Selririx.Moefan.Controllers.Potion;
-using Selririx.Moefan.Controllers.Potion.Recipe;
-using Selririx.Moefan.Controllers.Potion.SkillInfo;
-using Selririx.Moefan.Inputs;
-using Selririx.Moefan.Inputs.PotionData;
-using Selririx.Framework.Localize;
-using Selririx.Moefan.Assets;
 using System.Collections;
 using System;
 

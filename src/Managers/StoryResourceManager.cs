@@ -1,14 +1,7 @@
 using UnityEngine;
 
 using Selririx;
-using Selririx.Data;
-using Selririx.Collections;
-using Selririx.Cache;
 using Selririx.Framework;
-using Selririx.Web.Api;
-using Selririx.Utility;
-using Selririx.Debug;
-using Selririx.Moefan.Global;
 using Selririx.Moefan.Utils;
 
 namespace Selririx.Moefan.Managers

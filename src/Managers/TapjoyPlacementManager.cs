@@ -6,8 +6,6 @@ using TapjoyUnity;
 using Selririx.Framework;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Sounds;
-using Selririx.Moefan.Scripts.UI;
 
 namespace Selririx.Moefan.Managers {
 

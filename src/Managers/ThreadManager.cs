@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
+using Selririx.Framework;
 
 namespace Selririx.Moefan.Managers{
 	public class ThreadManager {

@@ -249,7 +249,7 @@ namespace Selririx.Moefan.Services
 		{
 			List<System.IO.FileInfo> list = ApplicationSelririxMonoBehaviour<FileStorageManager>.Instance.ListDirectory(this.GetRelativeDirPath(category));
 			List<string> fileNames = list.Map((System.IO.FileInfo file) => file.Name);
-			return fileNames.Map<string>((string filename) => StructUtil.Wrap(long.Parse(filename)));
+			return fileNames.Map((string filename) => StructUtil.Wrap(long.Parse(filename)));
 		}
 		
 		/// <summary>

@@ -1,9 +1,9 @@
 using System;
+using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Enums;
 using Selririx.Moefan.Utils;
 
 namespace Selririx.Moefan.Services {

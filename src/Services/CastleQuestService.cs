@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;
+using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Managers;
 

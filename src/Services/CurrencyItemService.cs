@@ -1,4 +1,5 @@
 using System;
+using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using System.Collections.Generic;
 using Selririx.Moefan.Models.Entities;

@@ -7,7 +7,6 @@ using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Orientation;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Utils;

@@ -1,10 +1,8 @@
 using Selririx.Framework;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
-using Selririx.Moefan.Data.Scopes;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Presentations.Menu;
 using System;
 
 namespace Selririx.Moefan.Services

@@ -1,15 +1,12 @@
+using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Data.Api;
-using Selririx.Moefan.Data.Scopes;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Presentations.Menu;
-using Selririx.Moefan.Presentations.Mission;
 using Selririx.Moefan.Utils.Extensions;
 using System;
 using System.Collections.Generic;
 using Selririx.Framework;
-using Selririx.Moefan.Events.GlobalMenu;
 using UnityEngine.SceneManagement;
 using UniRx;
 using UnityEngine;

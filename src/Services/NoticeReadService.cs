@@ -1,6 +1,6 @@
+using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Data.Scopes;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using System;

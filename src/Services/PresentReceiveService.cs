@@ -146,7 +146,7 @@ namespace Selririx.Moefan.Services
                         // do not trigger a quest refresh.
                         bool IsAreaKey = false;
                         foreach (var result in data.entry.results) {
-                            if (result.GetStatus() == UserPresentReceiveResult.Result.Status.Success &&
+                            if (result.GetStatus() == UserPresentReceiveResult.Result.Status.Receive &&
                                 result.userPresent.GetItemKind () == Item.Kind.AreaKey) {
                                 IsAreaKey = true;
                                 break;
@@ -165,7 +165,7 @@ namespace Selririx.Moefan.Services
 
                         //フード保存
                         var userFoods = data.entry.results
-                            .Filter(r => r.GetStatus () == UserPresentReceiveResult.Result.Status.Success &&
+                            .Filter(r => r.GetStatus () == UserPresentReceiveResult.Result.Status.Receive &&
                                 r.userPresent.GetItemKind () == Item.Kind.Food)
                             .Map(r => new UserFood (r.userPresent.itemId, r.userPresent.itemCount));
                         userFoodDao.AddItemCount (userFoods);
@@ -183,7 +183,7 @@ namespace Selririx.Moefan.Services
                         // Successが一つでもあるかどうかで判定
                         bool allSkipError = true;
                         foreach (var res2 in r.entry.results) {
-                            if (res2.GetStatus() == UserPresentReceiveResult.Result.Status.Success) {
+                            if (res2.GetStatus() == UserPresentReceiveResult.Result.Status.Receive) {
                                 allSkipError = false;
                                 break;
                             }

@@ -1,5 +1,4 @@
 using System;
-using Selririx.Moefan.Controllers.MenuList;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;

@@ -4,7 +4,6 @@ using UnityEngine;
 using Selririx.Moefan.Controllers.Common.MonsterCell.Detail;
 using UnityEngine.UI;
 using Selririx.Moefan.Services;
-using Selririx.Moefan.Models.Responses;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Controllers.MonsterList.Sort;
 using Selririx.Moefan.Controllers.MonsterList;

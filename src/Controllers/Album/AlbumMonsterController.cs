@@ -1,6 +1,5 @@
 using System.Linq;
 using Selririx.Framework;
-using Selririx.Framework.Extensions;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.Common.MonsterCell.Detail;
 using Selririx.Moefan.Data.Dao;

@@ -1,6 +1,5 @@
 using Selririx.Framework;
 using Selririx.Moefan.Managers;
-using Selririx.Framework.Extensions;
 using UnityEngine;
 
 namespace Selririx.Moefan.Controllers.Background

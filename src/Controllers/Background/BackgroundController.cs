@@ -1,5 +1,4 @@
 using Selririx.Framework;
-using Selririx.Framework.Extensions;
 using Selririx.Moefan.Managers;
 using System;
 using System.Collections;

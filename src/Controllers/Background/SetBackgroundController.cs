@@ -7,8 +7,7 @@
 using UnityEngine;
 using Selririx.Framework;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Managers.Extensions;
-using Selririx.Moefan.Utils.Extensions.GameObjectExtensions;
+using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.Background{
 	/// <summary>

@@ -7,11 +7,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Selririx.Moefan.Managers.Extensions;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Utils.Extensions.DictionaryExtensions;
-using Selririx.Moefan.Utils.Extensions.GameObjectExtensions;
+using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views;
 using Selririx.Moefan.Controllers.Background;
 

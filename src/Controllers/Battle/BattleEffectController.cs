@@ -11,6 +11,7 @@ using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Views.Battle;
+using Ability = Selririx.Moefan.Models.Battle.Ability;
 
 namespace Selririx.Moefan.Controllers.Battle
 {

@@ -12,6 +12,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Ability = Selririx.Moefan.Models.Battle.Ability;
 
 namespace Selririx.Moefan.Controllers.Battle
 {

@@ -1,17 +1,8 @@
 using UnityEngine;
 using Selririx.Framework;
-using Selririx.Framework.Message;
-using Selririx.Const;
 using Selririx.Moefan.Views;
-using Selririx.Moefan.Controllers.AssetManagers;
-using Selririx.Moefan.Controllers.Localize;
-using Selririx.Moefan.Controllers.UI;
 using Selririx.Moefan.Controllers.Battle;
-using Selririx.Moefan.Models.Master;
 using Selririx.Moefan.Models.Battle;
-using Selririx.Moefan.Models.View;
-using Selririx.Moefan.Message;
-using Selririx.Moefan.Animation;
 
 namespace Selririx.Moefan.Controllers.Battle
 {

@@ -7,7 +7,6 @@ using Selririx.Framework;
 using Selririx.Moefan.Models;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.V1;
 using Selririx.Moefan.Views.Battle;
 using Selririx.Moefan.Views.Tween;
 using Selririx.Moefan.Managers;

@@ -47,7 +47,7 @@ namespace Selririx.Moefan.Controllers.Battle
                     new Keyframe (0,transform.localScale.x));
             }
             colorChange.time = changeSecond;
-            player.Play(null);
+            player.Play((string)null);
             yield return new WaitForSeconds (changeSecond);
             // Only the object holding the text controller is destroyed; if that is a child, the
             // spawned root is left in place.

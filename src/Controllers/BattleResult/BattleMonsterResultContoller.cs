@@ -10,7 +10,6 @@ using Selririx.Moefan.Services;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Masters;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Controllers.Battle;
 using Selririx.Moefan.Views;

@@ -18,15 +18,14 @@ using UniLinq;
 using UnityEngine;
 using UnityEngine.UI;
 using Selririx.Moefan.Views.Tween.Player.Impl;
-using Selririx.Moefan.Extensions.UnityEngine;
 using Selririx.Moefan.Controllers.CastleQuest;
 using Selririx.Moefan.Views.UI.PopupWindow;
 using Selririx.Moefan.Controllers.Tutorial.BattleResult;
 using Selririx.Moefan.Data.Api;
-using Selririx.Moefan.Data.Dao.Extensions;
 
 namespace Selririx.Moefan.Controllers.BattleResult
 {
+    using Quest = Selririx.Moefan.Models.Entities.Quest;
     /// <summary>
     /// 獲得した経験値の表示画面のコントローラです。
     /// </summary>
@@ -408,14 +407,7 @@ namespace Selririx.Moefan.Controllers.BattleResult
             yield return null;
 
             // クエストコンプリート報酬のミッションを追加で返す
-            var missions = new List<QuestMission>(questFinishResult.gotMissions);
-            // Complete-mission rewards are added only when gotCompleteTimes is exactly 1, so they
-            // appear only on the first full completion.
-            if (questFinishResult.gotCompleteTimes == 1)
-            {
-                var missionsForComplete = QuestMission.GenerateQuestMissionByCampleteMission(questFinishResult.gotCompleteMissions);
-                missions.AddRange(missionsForComplete);
-            }
+            var missions = new List<QuestMission>(questFinishResult.JustCompletedMissions);
             
             var completedMissions = missions.FindAll(m => !m.isCompleted);
 
@@ -423,8 +415,8 @@ namespace Selririx.Moefan.Controllers.BattleResult
 
             // Monsters in the skill heart categories are excluded, so they never get the get
             // direction.
-            List<GotUserMonster> firstGetUserMonsters = questFinishResult.firstGetMissionUserMonster != null
-                ? questFinishResult.firstGetMissionUserMonster.Filter(m => m.isFirst && !m.monster.monster.IsCategorySkillHeartOrAllSkillHeart())
+            List<GotUserMonster> firstGetUserMonsters = questFinishResult.missionUserMonsters != null
+                ? questFinishResult.missionUserMonsters.Filter(m => m.isFirst && !m.monster.monster.IsCategorySkillHeartOrAllSkillHeart())
                 : new List<GotUserMonster>();
 
             foreach (Option<QuestMission> option in completedMissionOpts)
@@ -434,7 +426,7 @@ namespace Selririx.Moefan.Controllers.BattleResult
                     QuestMission mission = option.Get();
 
                     GotUserMonster firstGetMonster = null;
-                    if (mission.reward.itemKind == Item.Kind.Monster)
+                    if (mission.reward.ItemKind == Item.Kind.Monster)
                     {
                         firstGetMonster = firstGetUserMonsters.Find(fm => fm.monster.monster.id == mission.reward.itemId);
                     }

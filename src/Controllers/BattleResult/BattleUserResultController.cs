@@ -11,6 +11,7 @@ using Selririx.Moefan.Utils;
 
 namespace Selririx.Moefan.Controllers.BattleResult
 {
+    using Quest = Selririx.Moefan.Models.Entities.Quest;
     /// <summary>
     /// Runs the post-battle count-ups for experience, gold and treasures. Each Render method takes
     /// a callback that runs once its step ends, so the caller can chain the steps one after

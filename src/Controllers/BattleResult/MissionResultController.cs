@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Selririx.Framework;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.CommonMenus;
 using System;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Controllers.Common;

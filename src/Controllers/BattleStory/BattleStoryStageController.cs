@@ -1,10 +1,7 @@
 using Selririx.Framework;
-using Selririx.Moefan.Consoles;
 using Selririx.Moefan.Controllers.Common.Story;
 using Selririx.Moefan.Controllers.Date;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Data.Entities;
-using Selririx.Moefan.Managers.Tutorial;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Services;

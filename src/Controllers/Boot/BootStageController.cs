@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Services;
 using UniRx;
-using Selririx.Moefan.Data.Entities;
 using UnityEngine.UI;
 using Selririx.Moefan.Controllers.Common.TreasureCell;
 

@@ -1,5 +1,5 @@
 using Selririx.Framework;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using UnityEngine;
 using UnityEngine.UI;
 

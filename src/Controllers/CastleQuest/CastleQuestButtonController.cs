@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 namespace Selririx.Moefan.Controllers.CastleQuest
 {
+    using Quest = Selririx.Moefan.Models.Entities.Quest;
     //====================================================================
     // カステルクエスト トップ クエストボタンコントローラ
     //====================================================================

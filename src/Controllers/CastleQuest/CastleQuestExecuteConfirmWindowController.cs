@@ -10,6 +10,7 @@ using UnityEngine.UI;
 
 namespace Selririx.Moefan.Controllers.CastleQuest
 {
+    using Quest = Selririx.Moefan.Models.Entities.Quest;
     //====================================================================
     // カステルクエスト 実行確認オーバーレイ
     //====================================================================

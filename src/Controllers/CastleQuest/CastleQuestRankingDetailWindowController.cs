@@ -1,13 +1,11 @@
 using System;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
-using Selririx.Moefan.Controllers.Common.Wipe;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Interfaces;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;

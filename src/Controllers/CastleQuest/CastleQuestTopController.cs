@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Selririx.Framework;
-using Selririx.Moefan.Commons.Utils;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.Overlay;
 using Selririx.Moefan.Controllers.Date;
@@ -18,6 +17,7 @@ using UnityEngine.UI;
 
 namespace Selririx.Moefan.Controllers.CastleQuest
 {
+    using Quest = Selririx.Moefan.Models.Entities.Quest;
     public class CastleQuestTopController : SelririxMonoBehaviour
     {
         public Text levelText;
@@ -499,7 +499,7 @@ namespace Selririx.Moefan.Controllers.CastleQuest
                 controller.Dismiss();
                 callback?.Invoke();
             }));
-            view.Show(forceShowCloseButtons: true);
+            view.Show();
         }
         #endregion 魔力回復
 

@@ -2,7 +2,6 @@ using System;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
-using Selririx.Moefan.Databases.Masters;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Views.UI.PopupWindow;

@@ -8,8 +8,6 @@ using Selririx.Moefan.Controllers.Common.Story;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.Request;
-using Selririx.Moefan.Models.Entities.Response;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using JsonFx.Json;

@@ -2,8 +2,6 @@ using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.Request;
-using Selririx.Moefan.Models.Entities.Response;
 using Selririx.Moefan.Services;
 using UnityEngine;
 using UnityEngine.UI;

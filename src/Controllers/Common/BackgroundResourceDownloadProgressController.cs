@@ -1,10 +1,8 @@
 using UnityEngine.UI;
 
 using Selririx.Framework;
-using Selririx.Moefan.Data.Entities;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Utils.Extensions.StringExtensions;
 
 namespace Selririx.Moefan.Controllers.Common
 {

@@ -1,10 +1,7 @@
 using System;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.Request;
-using Selririx.Moefan.Models.Entities.Response;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Views.Factory;
 using Selririx.Framework;
 using UnityEngine;
 using Selririx.Moefan.Views.Tween.Player.Impl;

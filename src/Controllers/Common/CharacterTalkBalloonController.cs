@@ -6,9 +6,8 @@ using Selririx.Framework;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Utils.Extensions.StringExtensions;
+using Selririx.Moefan.Utils.Extensions;
 
-using Selririx.Moefan.Data.Entities;
 using Selririx.Moefan.Views.UI;
 
 namespace Selririx.Moefan.Controllers.Common

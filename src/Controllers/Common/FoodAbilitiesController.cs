@@ -27,7 +27,7 @@ namespace Selririx.Moefan.Controllers.Common
         {
             // Only user-category monsters outside album mode that have slot data get slots.
             // Otherwise this object's active state is left unchanged.
-            if ((CategoryType)wrappedUserMonster.Monster.GetCategory() == CategoryType.Userable && !isAlbumMode && wrappedUserMonster.UserMonster.foodAbilityIds != null)
+            if (wrappedUserMonster.Monster.GetCategory() == Monster.Category.Normal && !isAlbumMode && wrappedUserMonster.UserMonster.foodAbilityIds != null)
             {
                 gameObject.SetActive(true);
                 var foodAbilityDao = new FoodAbilityDao();

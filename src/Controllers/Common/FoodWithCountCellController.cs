@@ -1,6 +1,4 @@
-using Selririx.Moefan.Constant.Dining;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Utils.ExceptionUtil;
 using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;

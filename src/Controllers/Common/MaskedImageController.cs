@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Selririx.Moefan.Utils.Json;
 using Selririx.Framework;
 
 namespace Selririx.Moefan.Controllers.Common

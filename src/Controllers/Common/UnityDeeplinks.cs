@@ -5,13 +5,9 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 
 using Selririx.Framework;
-using Selririx.Framework.Utilities;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Data.Dao.Master;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Data.Dao.WebApi;
-using Selririx.Moefan.Models.Entities.WebApi;
 
 namespace Selririx.Moefan.Controllers.Common
 {

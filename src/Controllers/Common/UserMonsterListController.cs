@@ -12,7 +12,6 @@ using Selririx.Moefan.Services;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Controllers.MonsterList.Filter;
 using Selririx.Moefan.Controllers.MonsterList.Sort;
-using Selririx.Moefan.Managers.GameProcess;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Views.UI.PopupWindow;

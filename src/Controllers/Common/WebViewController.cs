@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Selririx.Framework;
-using Selririx.Framework.Intent;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Models.Apis;
 using Selririx.Moefan.Utils;
+using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
 
 namespace Selririx.Moefan.Controllers.Common {

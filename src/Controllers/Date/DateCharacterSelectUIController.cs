@@ -7,11 +7,8 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Views.Swipe;
 using Selririx.Moefan.Views.Tween.Player.Impl;
-using Selririx.Moefan.Assets.AssetBundles.Facades;
-using Selririx.Moefan.Assets.AssetBundles.Loaders.Models;
 using RSG;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Models.Query.Impl;
 
 
 namespace Selririx.Moefan.Controllers.Date{

@@ -106,7 +106,7 @@ namespace Selririx.Moefan.Controllers.Date
 
         private IEnumerator Start()
         {
-            ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.FadeIn ();
+            ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.FadeIn (1.0F);
 
             AudioManager.Stop();
 
@@ -419,7 +419,7 @@ namespace Selririx.Moefan.Controllers.Date
 
                         popupWindowContent.Initialize(
                             currencyItem.id, 
-                            "「{0}」を獲得しました。".formats(currencyItem.name), 
+                            "「{0}」を獲得しました。".Formats(currencyItem.name), 
                             current_currencyItemCount, 
                             displayableCurrentCount,
                             currencyItem.itemCount

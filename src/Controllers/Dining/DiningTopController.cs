@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Selririx.Framework;
-using Selririx.Framework.UI;
 using Selririx.Moefan.Controllers.Tutorial.SubTutorial.Dining;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;

@@ -9,7 +9,6 @@ using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Presets;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Managers;
@@ -21,6 +20,8 @@ using Selririx.Moefan.Views.Tween.Player.Impl;
 
 namespace Selririx.Moefan.Controllers.Gacha
 {
+	using Gacha = Selririx.Moefan.Models.Entities.Gacha;
+	using GachaResult = Selririx.Moefan.Models.Entities.GachaResult;
 	public class GachaController : SelririxMonoBehaviour
 	{
 		public CharacterTalkBalloonController characterTalkBalloonController;
@@ -412,7 +413,7 @@ namespace Selririx.Moefan.Controllers.Gacha
 							ApplicationSelririxMonoBehaviour<SceneManager>.Instance.Load(SceneNames.GachaDirector);
 						});
 					},
-					onError: delegate(ApiRequest<ApiDataSimple<GachaDrawResult>> r) {
+					onBadReuqest: delegate(ApiRequest<ApiDataSimple<GachaDrawResult>> r) {
 						var res = r.GetApiResponse().Error;
 						// In the tutorial draw, a not-found error sends the player back to the
 						// title scene instead of reloading the gacha scene.
@@ -471,7 +472,7 @@ namespace Selririx.Moefan.Controllers.Gacha
 							ApplicationSelririxMonoBehaviour<SceneManager>.Instance.Load(SceneNames.GachaDirector);
 						});
 					},
-					onError: delegate(ApiRequest<ApiDataSimple<GachaDrawResult>> r) {
+					onBadReuqest: delegate(ApiRequest<ApiDataSimple<GachaDrawResult>> r) {
 						var res = r.GetApiResponse().Error;
 						// A not-found error means the gacha list changed on the server, so the
 						// player is told it was updated and the gacha scene is reloaded; returning
@@ -544,7 +545,7 @@ namespace Selririx.Moefan.Controllers.Gacha
 
 		void RenderBannerInformation(Banner banner)
 		{
-			characterTalkBalloonController.SetCharacterEmote ();
+			characterTalkBalloonController.SetCharacterEmote (1, true);
 			if(tutorialGachaController.IsTutorial()) {
 				return;
 			} 
@@ -586,7 +587,7 @@ namespace Selririx.Moefan.Controllers.Gacha
 				}
 			});
 			if(others.Count > 0) {
-				talkBalloonNextArrow.Play(null);
+				talkBalloonNextArrow.Play();
 			}
 		}
 

@@ -18,6 +18,7 @@ using Entities = Selririx.Moefan.Models.Entities;
 
 namespace Selririx.Moefan.Controllers.Gacha
 {
+	using GachaResult = Selririx.Moefan.Models.Entities.GachaResult;
 	public class GachaDisplayGroupPanelsController : SelririxMonoBehaviour
 	{
 		public GameObject gachaDisplayGroupPanelPrefabForSingle;

@@ -9,7 +9,6 @@ using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Models.Enums;
-using Selririx.Moefan.Presentations.UI;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Services;
@@ -221,7 +220,8 @@ namespace Selririx.Moefan.Controllers.Gacha
 
             Cells = new List<UserMonsterCellController>();
 
-			Configuration.MonsterPlus[] mps = configurationDao.LoadOrException(null).masterData.monsterPluses.ToArray();
+			Configuration.MonsterPlus[] mps = configurationDao.LoadOrException(null).monsterPluses.ToArray();
+			var owned = new AlbumMonsterDao().SelectAll().Filter(a => a.isOwned).Map(a => a.monster.id);
 
 			Monster[] sortedMonsters = monsters.ToArray();
 			// Descending sort. Owned monsters rank as 2^33 plus existenceCount, which puts them
@@ -232,32 +232,24 @@ namespace Selririx.Moefan.Controllers.Gacha
 				
 				// Parameter lookups and the plus count run on every comparison, so the sort does
 				// that work about n log n times.
-				MonsterParameter leftParameter = monsterParameterDao.FindCurrentParameterByMonsterId(left.id).GetOrException(null);
-				MonsterParameter rightParameter = monsterParameterDao.FindCurrentParameterByMonsterId(right.id).GetOrException(null);
 				
 				
-				long leftAllRank = leftParameter.attack;
-				long rightAllRank = rightParameter.attack;
+				long leftAllRank = left.maxAttackPower;
+				long rightAllRank = right.maxAttackPower;
 				
 				
-				if(left.isOwnedByPlayer) {
+				if(owned.Contains(left.id)) {
 					// The long cast keeps the shift from overflowing int.
-					leftAllRank = ((long)1 << 33) + left.existenceCount;
+					leftAllRank = ((long)1 << 33) + left.displayOrder;
 				}
 				
-				if(right.isOwnedByPlayer) {
-					rightAllRank = ((long)1 << 33) + right.existenceCount;
+				if(owned.Contains(right.id)) {
+					rightAllRank = ((long)1 << 33) + right.displayOrder;
 				}
 				
 				if(leftAllRank < rightAllRank) {
 					return 1;
 				}else if(leftAllRank > rightAllRank) {
-					return -1;
-				}
-				
-				if(left.experienceValue > right.experienceValue) {
-					return 1;
-				}else if(left.experienceValue < right.experienceValue) {
 					return -1;
 				}
 				
@@ -270,20 +262,8 @@ namespace Selririx.Moefan.Controllers.Gacha
 					return -1;
 				}
 				
-				if(left.evolution < right.evolution) {
-					return 1;
-				}else if(left.evolution > right.evolution) {
-					return -1;
-				}
-				
-				if(left.level < right.level) {
-					return 1;
-				}else if(left.level > right.level) {
-					return -1;
-				}
-				
 				//GachaDaoまで遡った通し番号
-				return left.existenceCount - right.existenceCount;
+				return left.displayOrder.CompareTo(right.displayOrder);
 			});
 
             for(int i = 0; i < sortedMonsters.Length; i++){
@@ -296,13 +276,7 @@ namespace Selririx.Moefan.Controllers.Gacha
 				cellObj.SetActive(false);
 
                 UserMonsterCellController cell = cellObj.GetComponent<UserMonsterCellController>();
-				cell.SetCustomIndicatorColor(GetCustomIndicatorColor());
-                cell.CustomInitialize(monster);
-				cell.UpdateGrayFrameWithoutCondition();
-
-				if(MonsterListFilter.excludeUuidSet.Contains(monster.uuid)) {
-					cell.SetDisableItemStyle();
-				}
+                cell.SetMonster(monster, monsterParameterDao, UserMonsterCellController.LevelSetting.Min);
 				
                 Cells.Add(cell);
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using Selririx.Framework;
-using Selririx.Moefan.Constants;
-using Selririx.Moefan.Extensions.Path;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Tween.Player.Impl;

@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using Selririx.Framework;
-using Selririx.Moefan.Constants;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Models.Constants;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using UnityEngine;

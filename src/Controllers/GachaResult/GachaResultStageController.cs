@@ -3,7 +3,6 @@ using Selririx.Moefan.Controllers.Tutorial.Gacha1Result;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Data.Entry;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Services;
@@ -17,6 +16,7 @@ using UnityEngine.UI;
 
 namespace Selririx.Moefan.Controllers.GachaResult
 {
+    using Gacha = Selririx.Moefan.Models.Entities.Gacha;
     /// <summary>
     /// ガチャ結果絵画コントローラー
     /// </summary>

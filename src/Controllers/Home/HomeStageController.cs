@@ -7,7 +7,6 @@ using Selririx.Moefan.Controllers.Tutorial.Home2;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using System;
@@ -372,14 +371,14 @@ namespace Selririx.Moefan.Controllers.Home
         /// <param name="callback"></param>
         private void RenderDonation(LoginBonusReceiveResult result, Action callback)
         {
-            // Only Cook-kind donations count; for example, three donations of 10, 20 and 5 give 3
+            // Only GachaPoint donations count; for example, three donations of 10, 20 and 5 give 3
             // times and 35 points.
             long getTimes = 0;
             long getPoint = 0;
 
             foreach(var cook in result.donations)
             {
-                if(cook.GetKind() != LoginBonusReceiveResult.Donation.Kind.Cook)
+                if(cook.GetKind() != LoginBonusReceiveResult.Donation.Kind.GachaPoint)
                 {
                     continue;
                 }

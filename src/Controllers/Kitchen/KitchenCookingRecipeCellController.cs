@@ -2,12 +2,10 @@ using UnityEngine;
 using Selririx.Framework;
 using UnityEngine.UI;
 using System;
-using Selririx.Engine.Common.Events;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Services;
-using Selririx.Moefan.Data.Constant;
 using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.Kitchen

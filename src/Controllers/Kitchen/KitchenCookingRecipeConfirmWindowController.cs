@@ -6,13 +6,9 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils.Extensions;
 using UnityEngine.UI;
-using Selririx.Moefan.Data.Constant;
-using Selririx.Moefan.API;
-using Selririx.Moefan.Data.API.Response;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Framework;
 using System;
-using Selririx.Moefan.Data.Connection;
 
 namespace Selririx.Moefan.Controllers.Kitchen
 {

@@ -3,7 +3,6 @@ using Selririx.Framework;
 using UnityEngine.UI;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Data.Constant;
 using Selririx.Moefan.Controllers.Common;
 using System;
 using Selririx.Moefan.Utils;

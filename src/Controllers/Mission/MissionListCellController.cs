@@ -5,15 +5,11 @@ using System.Linq;
 using Selririx.Framework;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Selririx.Moefan.Models.Repositories;
 using Selririx.Moefan.Views;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Views.Channel;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Controllers.HomeChannel;
-using Selririx.Moefan.Controllers.BackgroundScroller;
 using Selririx.Moefan.Controllers.PresentBox;
 
 namespace Selririx.Moefan.Controllers.Mission {

@@ -1,14 +1,12 @@
 namespace Selririx.Moefan.Controllers.MonsterList
 {
     using Selririx.Framework;
-    using Selririx.Moefan.Consts;
     using Selririx.Moefan.Controllers.Common;
     using Selririx.Moefan.Controllers.Common.MonsterCell;
     using Selririx.Moefan.Controllers.Common.Overlay;
     using Selririx.Moefan.Controllers.Tutorial.MonsterList1;
     using Selririx.Moefan.Data;
     using Selririx.Moefan.Data.Api;
-    using Selririx.Moefan.Localizations;
     using Selririx.Moefan.Managers;
     using Selririx.Moefan.Models.Entities;
     using Selririx.Moefan.Utils;

@@ -1,12 +1,10 @@
 namespace Selririx.Moefan.Controllers.MonsterList
 {
     using Selririx.Framework;
-    using Selririx.Moefan.Consts;
     using Selririx.Moefan.Controllers.Common;
     using Selririx.Moefan.Controllers.Common.MonsterCell;
     using Selririx.Moefan.Data;
     using Selririx.Moefan.Data.Api;
-    using Selririx.Moefan.Localizations;
     using Selririx.Moefan.Managers;
     using Selririx.Moefan.Models.Entities;
     using Selririx.Moefan.Utils;
@@ -194,7 +192,7 @@ namespace Selririx.Moefan.Controllers.MonsterList
         private bool CanSelectLeaderMonter(WrappedUserMonster wrappedUserMonster)
         {
             // カテゴリが人間だったらチェックを付ける
-            return wrappedUserMonster.Monster.GetCategory() == General.Category.Human
+            return wrappedUserMonster.Monster.GetCategory() == Monster.Category.Normal
                    && !(ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.CurrentUser.isLeaderMonster(wrappedUserMonster.UserMonster.id));//推し娘でもない
         }
 

@@ -23,7 +23,7 @@ namespace Selririx.Moefan.Controllers.MonsterList
             this.gameObject.SetActive(yes);
         }
 
-        protected void PlayButtonSE(bool on)
+        protected void PlayButtonSE(bool on = true)
         {
             // Turning on plays the positive tap sound; turning off plays the negative one.
             if (on)

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Selririx.Framework;
 
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Utils.ReactiveProperty;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Controllers.MonsterList.Filter;
 using Selririx.Moefan.Controllers.MonsterList.Sort;

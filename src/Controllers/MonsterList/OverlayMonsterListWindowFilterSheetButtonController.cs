@@ -6,7 +6,6 @@ using Selririx.Framework;
 
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Utils.ReactiveProperty;
 using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.MonsterList

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using System;
+using UniRx;
 
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.MonsterList.Sort;

@@ -7,12 +7,9 @@ using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.Story;
 using Selririx.Moefan.Controllers.Date;
-using Selririx.Moefan.Controllers.Gacha.Model;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Data.Dao.Model;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.Exceptions;
 
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;

@@ -8,7 +8,7 @@ using Selririx.Moefan.Controllers.Date;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Services.DateTransactionService;
+using static Selririx.Moefan.Services.DateTransactionService;
 using ICSharpCode.SharpZipLib.BZip2;
 
 using Selririx.Moefan.Managers;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Selririx.Moefan.Controllers.Common.Story;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Data.Database;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;
 using JsonFx.Json;

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace Selririx.Moefan.Controllers.Payment
 {
-    public class GooglePlayPaymentController : PlatformPaymentController
+    public class GooglePlayPaymentController : Selririx.Moefan.Managers.PlatformPaymentController
     {
         /// <summary>
         /// Store response codes compared against the code given to purchaseFailedEvent. Values are

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Managers;
+using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;
@@ -359,12 +360,12 @@ namespace Selririx.Moefan.Controllers.PresentBox
 
             foreach (var history in histories)
             {
-                if (history.item.itemKind == Item.Kind.STAMP)
+                if (history.itemKind == "STAMP")
                     continue;
 
                 var cellObject = Instantiate(historyCellPrefab);
                 var cellController = cellObject.GetComponent<PresentHistoryCellController>();
-                cellController.SetIcon(history.item.itemKind, history.item.itemId);
+                cellController.SetIcon(Item.GetKind(history.itemKind), history.itemId);
                 // The name is set twice; the second call replaces a null name with an empty
                 // string.
                 cellController.SetName(history.name);
@@ -375,7 +376,7 @@ namespace Selririx.Moefan.Controllers.PresentBox
 
 
                 // 名前とアイテムにギャップが出ないように成型する
-                String labelText = history.item.itemText ?? "";
+                String labelText = history.itemKind ?? "";
 
                 cellController.SetCount(history.itemCount);
                 String labelDescription1 = history.description ?? "";
@@ -383,7 +384,7 @@ namespace Selririx.Moefan.Controllers.PresentBox
                 // "名前：A\nアイテム：Gem個数3\nメッセージ：\n".
                 String labelDescription = "名前：" + labelName + "\n" + "アイテム：" + labelText + "個数" + history.itemCount + "\n" + "メッセージ：" + labelDescription1 + "\n";
                 cellController.SetDescription(labelDescription);
-                cellController.SetReceived(history.createdTime);
+                cellController.SetReceived(history.receivedTime);
                 historyContent.AppendChild(cellObject);
                 yield return null;
             }

@@ -12,6 +12,7 @@ using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.Quest
 {
+    using Quest = Selririx.Moefan.Models.Entities.Quest;
     public class QuestCellController : SelririxMonoBehaviour
     {
         //Object

@@ -11,6 +11,7 @@ using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.Quest
 {
+    using Quest = Selririx.Moefan.Models.Entities.Quest;
     public class QuestCellListController : SelririxMonoBehaviour
     {
         public LongPressScrollRect longPressScrollRect;

@@ -5,11 +5,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Selririx.Framework;
-using Selririx.Moefan.Common;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.Overlay;
 using Selririx.Moefan.Controllers.Date;
-using Selririx.Moefan.Controllers.OpenRevenueSupply;
 using Selririx.Moefan.Controllers.Tutorial.Quest1;
 using Selririx.Moefan.Controllers.Tutorial.Quest2;
 using Selririx.Moefan.Data.Dao;
@@ -22,6 +20,7 @@ using Selririx.Moefan.Views.UI.PopupWindow;
 
 namespace Selririx.Moefan.Controllers.Quest
 {
+	using Quest = Selririx.Moefan.Models.Entities.Quest;
 	/// <summary>
 	/// Quest selection screen. The header coroutine refreshes the header every second, and the
 	/// area-list coroutine runs only while the area list is shown. The flow steps from category tab

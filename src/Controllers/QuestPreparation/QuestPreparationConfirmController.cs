@@ -6,7 +6,6 @@ using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Data.Dao;
 using UniLinq;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
-using Selririx.Moefan.Controllers.Common.Dungeon;
 using Selririx.Moefan.Managers;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.TeamOrganization;
@@ -17,6 +16,7 @@ using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Utils;
 
 namespace Selririx.Moefan.Controllers.QuestPreparation {
+	using Quest = Selririx.Moefan.Models.Entities.Quest;
 	/// <summary>
 	/// クエスト確認
 	/// </summary>
@@ -281,7 +281,7 @@ namespace Selririx.Moefan.Controllers.QuestPreparation {
 								return new Some<WrappedUserMonster>(new WrappedUserMonster(l, parameter.Get()));
 							}
 
-							return new None<WrappedUserMonster>();
+							return (Option<WrappedUserMonster>)new None<WrappedUserMonster>();
 						})
 						.Filter(l => l.IsDefined())
 						.Map(l => l.Get())

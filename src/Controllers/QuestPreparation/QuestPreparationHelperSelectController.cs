@@ -1,17 +1,14 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using Selririx.Framework;
-using Selririx.Moefan.CommonApi;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
-using Selririx.Moefan.Controllers.Dialog;
-using Selririx.Moefan.Controllers.List;
 using Selririx.Moefan.Controllers.MonsterList.Sort;
-using Selririx.Framework.Extension;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
@@ -19,15 +16,12 @@ using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Utils.EntityUtils;
-using Selririx.Moefan.Utils.Tool;
-using Selririx.Moefan.Views.Pagination;
 using Selririx.Moefan.Views.Tween.Common;
 using Selririx.Moefan.Views.Tween.Player.Impl;
-using Selririx.Moefan.Views.List.Infinite;
 
 namespace Selririx.Moefan.Controllers.QuestPreparation
 {
+	using Quest = Selririx.Moefan.Models.Entities.Quest;
 	/// <summary>
 	/// Quest preparation helper select controller.
 	/// </summary>
@@ -130,7 +124,7 @@ namespace Selririx.Moefan.Controllers.QuestPreparation
 			// later OrderByDescending re-sorts the whole list. The final order is user level
 			// descending, then user id ascending. The second isFriend filter keeps the same rows.
 			var helpers =
-				userQuestHelperDao.FindAll()
+				userQuestHelperDao.SelectAll()
 					.Filter(qh => qh.isFriend)
 					.Map(qh => new Tuple<UserQuestHelper, System.DateTime>(qh, GetUserFriendFormedTimeOrNow(qh.user.id)))
 					.OrderByDescending(t => t.Item1.user.leaderUserMonster.monster.rarity)

@@ -1,5 +1,4 @@
 using Selririx.Framework;
-using Selririx.Moefan.Common;
 using Selririx.Moefan.Controllers.Common.Device;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;

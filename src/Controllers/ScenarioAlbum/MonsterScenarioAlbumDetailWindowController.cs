@@ -58,7 +58,7 @@ namespace Selririx.Moefan.Controllers.ScenarioAlbum
             LoadFirstGetCell();
             // Date scenes are listed only for the FirstMeet category; every monster gets the
             // first-get cell.
-            if (monster.GetCategory() == Monster.Category.FirstMeet) {
+            if (monster.GetCategory() == Monster.Category.Normal) {
                 StartLoadDateScenarioCells();
             }
 

@@ -43,7 +43,7 @@ namespace Selririx.Moefan.Controllers.ScenarioAlbum
 			bool isRunning = true;
 			// Both the success and the failure callbacks end the wait below; only success sets
 			// chapters.
-			scenarioAlbumService.GetChapters(album, (List<ScenarioAlbumChapter> _chapters) =>
+			scenarioAlbumService.LoadChapters(album, (List<ScenarioAlbumChapter> _chapters) =>
 			{
 				chapters = _chapters;
 				isRunning = false;

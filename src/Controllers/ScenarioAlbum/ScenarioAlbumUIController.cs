@@ -18,6 +18,7 @@ using Selririx.Moefan.Controllers.Album;
 
 namespace Selririx.Moefan.Controllers.ScenarioAlbum
 {
+	using ScenarioAlbum = Selririx.Moefan.Models.Entities.ScenarioAlbum;
 	/// <summary>
 	/// Screen controller for the story album: a tab per album plus a trailing monster tab, with one
 	/// content container under valuesContainer.

@@ -9,7 +9,6 @@ using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using Selririx.Moefan.Views.UI.PopupWindow;
-using Selririx.Moefan.Views.UI.PopupWindow.Layout;
 using UnityEngine;
 using UnityEngine.UI;
 

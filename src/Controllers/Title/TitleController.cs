@@ -109,7 +109,7 @@ namespace Selririx.Moefan.Controllers.Title
             isReplacedTitle = false;
 
             // バックグラウンドリソースダウンロード停止（遷移完了待機ダウンロード停止）
-            ApplicationSelririxMonoBehaviour<TutorialBackgroundResourceDownloadManager>.Instance.StopDownload ();
+            ApplicationSelririxMonoBehaviour<TutorialBackgroundResourceDownloadManager>.Instance.StopDownload (null);
 
             ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.FadeIn (1f, Color.white, () => {
 
@@ -378,7 +378,7 @@ namespace Selririx.Moefan.Controllers.Title
                             // 発生したエラーのみ表示
                             if (fail == AccountService.AccountError.NGWord) {
                                 popupWindowAccountCreateController.AddError(AccountService.AccountError.NGWord);
-                            } else if (fail == AccountService.AccountError.Empty) {
+                            } else if (fail == AccountService.AccountError.EmptyNickname) {
                                 popupWindowAccountCreateController.AddError(AccountService.AccountError.EmptyNickname);
                             } else if (fail == AccountService.AccountError.LengthShortage) {
                                 popupWindowAccountCreateController.AddError(AccountService.AccountError.LengthShortage);

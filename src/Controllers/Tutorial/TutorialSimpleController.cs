@@ -76,7 +76,7 @@ namespace Selririx.Moefan.Controllers.Tutorial {
 				if (destroy) {
 					GameObject.Destroy(storyPlayerController.gameObject);	
 				} else {
-					storyPlayerController.SetDisplay(false);
+					storyPlayerController.SetDisplay(false, false);
 					storyPlayerController.FadeOutUI(() => {
 						storyPlayerController.SetUIActive(false);
 					});

@@ -6,7 +6,6 @@ namespace Selririx.Moefan.Data.Api {
     using Selririx.Framework;
     using Selririx.Moefan.Models.Entities;
     using Selririx.Moefan.Utils.Extensions;
-    using Selririx.Framework.API;
 
     /// <summary>
     /// Fetches the scenario for one advertisement id, read as MessagePack. Only HTTP 200 counts as

@@ -5,7 +5,6 @@ namespace Selririx.Moefan.Data.Api {
     using Selririx.Moefan.Managers;
     using Selririx.Framework;
     using Selririx.Moefan.Models.Entities;
-    using Selririx.Framework.API;
 
     /// <summary>
     /// Fetches the resource info to download after the tutorial, read as JSON. Only 200 counts as

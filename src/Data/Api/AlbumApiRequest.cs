@@ -5,7 +5,6 @@ namespace Selririx.Moefan.Data.Api {
     using Selririx.Moefan.Managers;
     using Selririx.Framework;
     using Selririx.Moefan.Models.Entities;
-    using Selririx.Framework.API;
 
     public class AlbumApiRequest :ApiRequestBaseWithAuthentication<MessagePackParser<ApiDataSimple<Album>>,ApiDataSimple<Album>>
     {

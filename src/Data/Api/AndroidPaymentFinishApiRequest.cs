@@ -5,7 +5,6 @@ namespace Selririx.Moefan.Data.Api {
     using Selririx.Moefan.Managers;
     using Selririx.Framework;
     using Selririx.Moefan.Models.Entities;
-    using Selririx.Framework.API;
 
     /// <summary>
     /// Sends the Android purchase signature and data to the payment host and gets back the updated

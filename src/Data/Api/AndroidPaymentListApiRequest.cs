@@ -5,7 +5,6 @@ namespace Selririx.Moefan.Data.Api {
     using Selririx.Moefan.Managers;
     using Selririx.Framework;
     using Selririx.Moefan.Models.Entities;
-    using Selririx.Framework.API;
 
     /// <summary>
     /// Lists the purchasable Android items from the payment host, not the game API host. Only 200

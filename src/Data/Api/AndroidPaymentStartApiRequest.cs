@@ -5,7 +5,6 @@ namespace Selririx.Moefan.Data.Api {
     using Selririx.Moefan.Managers;
     using Selririx.Framework;
     using Selririx.Moefan.Models.Entities;
-    using Selririx.Framework.API;
 
     /// <summary>
     /// Opens an Android purchase transaction for one product id. Only 201 counts as success.

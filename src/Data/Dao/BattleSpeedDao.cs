@@ -3,7 +3,6 @@ using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
 using JsonFx.Json;
-using Selririx.Unity.Utils;
 using Selririx.Moefan.Managers;
 
 namespace Selririx.Moefan.Data.Dao

@@ -4,8 +4,6 @@ using Selririx.Moefan.Models;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Unity;
-using Selririx.Unity.Utils;
 using JsonFx.Json;
 using UnityEngine;
 

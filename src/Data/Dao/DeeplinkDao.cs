@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Unity;
-using Selririx.Unity.Utils;
 
 namespace Selririx.Moefan.Data.Dao
 {

@@ -1,5 +1,4 @@
 using Selririx.Moefan.Models;
-using Selririx.Unity.Utils;
 
 namespace Selririx.Moefan.Data.Dao
 {

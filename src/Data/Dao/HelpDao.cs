@@ -1,7 +1,6 @@
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Unity.Utils;
 
 namespace Selririx.Moefan.Data.Dao
 {

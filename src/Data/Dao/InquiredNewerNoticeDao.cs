@@ -1,6 +1,5 @@
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Unity.Utils;
 using UnityEngine;
 
 

@@ -3,7 +3,6 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Unity.Utils;
 using JsonFx.Json;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
-using Selririx.Unity.Utils;
 using JsonFx.Json;
 
 

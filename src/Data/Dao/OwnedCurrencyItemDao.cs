@@ -22,7 +22,7 @@ namespace Selririx.Moefan.Data.Dao
 			var ownedCurrencyItems = SelectAll();
 			foreach (var result in results)
 			{
-				if (result.GetStatus() == UserPresentReceiveResult.Result.Status.Success
+				if (result.GetStatus() == UserPresentReceiveResult.Result.Status.Receive
 				 && result.userPresent.GetItemKind() == Item.Kind.CurrencyItem)
 				{
 					// Matching by id keeps one entry per item; an id repeated in results adds to

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Selririx.Moefan.Models.Entities;
 using UniLinq;

@@ -2,9 +2,7 @@ namespace Selririx.Moefan.Data.Dao
 {
 	using System.Collections.Generic;
 	using Selririx.Framework;
-	using Selririx.Moefan.Database;
 	using Selririx.Moefan.Models.Entities;
-	using Selririx.Moefan.Models.Enums;
 	using Selririx.Moefan.Utils;
 	using Selririx.Moefan.Utils.Extensions;
 	

@@ -1,7 +1,6 @@
 namespace Selririx.Moefan.Data.Dao
 {
 	using System.Collections.Generic;
-	using Selririx.Moefan.Database;
 	using Selririx.Moefan.Models.Entities;
 	using Selririx.Moefan.Utils;
 	using Selririx.Moefan.Utils.Extensions;

@@ -26,7 +26,7 @@ namespace Selririx.Moefan.Managers.Battle
             extraStatusAcceptableList.Add(e);
         }
 
-        public void AddExtraStatusAcceptables<T>(List<T> e) where T : ExtraStatusAcceptable
+        public void AddExtraStatusAcceptables<T>(List<T> e) where T : class, ExtraStatusAcceptable
         {
             extraStatusAcceptableList.AddRange(e.ToArray());
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Selririx.Moefan.Views.Evolve;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils.Images;
 using Selririx.Moefan.Models.Entities;
@@ -9,12 +8,8 @@ using UnityEngine;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Models;
-using Selririx.Moefan.Models.Entities.Detail;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Views.Domitory;
-using Selririx.Moefan.Controllers.Domitory;
 using Selririx.Moefan.Controllers.Battle;
-using Selririx.Moefan.Controllers.Cook;
 
 
 

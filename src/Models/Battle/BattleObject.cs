@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UniLinq;
+using UnityEngine;
 using Selririx.Moefan.Models.Battle.Status;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;

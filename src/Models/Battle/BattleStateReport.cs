@@ -1,5 +1,6 @@
 using System;
 using Selririx.Moefan.Utils;
+using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Models.Battle {
 /// <summary>

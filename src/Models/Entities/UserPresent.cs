@@ -72,8 +72,8 @@ namespace Selririx.Moefan.Models.Entities
 			get
 			{
 				Item.Kind kind = GetItemKind();
-				// Money and stone have no item ID, so None is returned for them.
-				if (kind == Item.Kind.Money || kind == Item.Kind.Stone)
+				// Gold and stone have no item ID, so None is returned for them.
+				if (kind == Item.Kind.Gold || kind == Item.Kind.Stone)
 				{
 					return new None<long>();
 				}

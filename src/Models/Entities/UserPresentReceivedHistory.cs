@@ -24,17 +24,17 @@ namespace Selririx.Moefan.Models.Entities
 		}
 		
 		/// <summary>
-		/// Unknown and Stone kinds give None, so stone gifts carry no item id. Every other kind
+		/// The Stone kind gives None, so stone gifts carry no item id. Every other kind
 		/// wraps the raw itemId.
 		/// </summary>
 		public global::Selririx.Moefan.Utils.Option<long> ItemId
 		{
 			get
 			{
-				global::Selririx.Moefan.Models.Item.Kind kind = this.GetItemKind();
-				global::Selririx.Moefan.Models.Item.Kind kind2 = kind;
+				global::Selririx.Moefan.Models.Entities.Item.Kind kind = this.GetItemKind();
+				global::Selririx.Moefan.Models.Entities.Item.Kind kind2 = kind;
 				global::Selririx.Moefan.Utils.Option<long> result;
-				if ((global::Selririx.Moefan.Models.Item.Kind.Unknown == kind2) || (global::Selririx.Moefan.Models.Item.Kind.Stone == kind2))
+				if (global::Selririx.Moefan.Models.Entities.Item.Kind.Stone == kind2)
 				{
 					result = new global::Selririx.Moefan.Utils.None<long>();
 				}
@@ -49,9 +49,9 @@ namespace Selririx.Moefan.Models.Entities
 		/// <summary>
 		/// Maps the raw itemKind string through Item.GetKind.
 		/// </summary>
-		public global::Selririx.Moefan.Models.Item.Kind GetItemKind()
+		public global::Selririx.Moefan.Models.Entities.Item.Kind GetItemKind()
 		{
-			return global::Selririx.Moefan.Models.Item.GetKind(this.itemKind);
+			return global::Selririx.Moefan.Models.Entities.Item.GetKind(this.itemKind);
 		}
 	}
 }

@@ -1,6 +1,4 @@
 using System.IO;
-using Selririx.Moefan.Utils.Exceptions;
-using Selririx.Moefan.Utils.Pngs;
 
 namespace Selririx.Moefan.Utils.Images
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Battle;
+using Selririx.Moefan.Managers;
 using Selririx.Moefan.Managers.Battle;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Entities;

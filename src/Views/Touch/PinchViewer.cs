@@ -1,6 +1,7 @@
 using UnityEngine;
 namespace Selririx.Moefan.Views.Touch
 {
+	using Touch = UnityEngine.Touch;
 	/// <summary>
 	/// リザルト画像ピンチアウト機能
 	/// </summary>

@@ -1,15 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Selririx.Framework;
-using Selririx.Moefan.Data.Interface.Dao;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Services;
 using System;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Managers.Interface.Application;
-using Selririx.Moefan.Models.Interface.Entities;
 
 namespace Selririx.Moefan.Controllers.Common.GlobalMenu
 {
@@ -26,8 +23,8 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu
         ConfigurationDao configurationDao;
 
         private BannerDownloadService bannerDownloadService;
-        private IQuestDao questDao;
-        private IAreaDao areaDao;
+        private QuestDao questDao;
+        private AreaDao areaDao;
 
         private Banner banner;
         private System.Action onTap;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Tween.Player.Impl;
-using Selririx.Moefan.Data.Interface.Dao;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using System;
@@ -39,7 +38,7 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu
 
         bool bannerInitialize;
 
-        IConfigurationDao configurationDao;
+        ConfigurationDao configurationDao;
 
         void Awake()
         {

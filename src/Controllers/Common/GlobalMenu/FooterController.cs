@@ -5,7 +5,6 @@ using Selririx.Moefan.Managers;
 using System;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Data.Interface.Dao;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;
 
@@ -36,7 +35,7 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu
         Vector3 showPosition = new Vector3(0.0f, 0.0f, 0.0f);
         Vector3 hidePosition;
         ButtonController[] footerButtons;
-        IConfigurationDao configurationDao;
+        ConfigurationDao configurationDao;
 
         void Awake()
         {

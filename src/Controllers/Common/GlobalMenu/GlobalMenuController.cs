@@ -5,10 +5,8 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using Selririx.Framework;
-using Selririx.Framework.Logger;
 using Selririx.Moefan.Controllers.Common.Overlay;
 using Selririx.Moefan.Controllers.PresentBox;
-using Selririx.Moefan.MasterData.Cache;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Data;
@@ -258,7 +256,7 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu
                     {
                         var action = b.GetAction();
                         var av = b.GetActionValue();
-                        return action == Banner.Action.JumpDialog && av.GetName() == Banner.ActionValue.Name.SerialCode;
+                        return action == Banner.Action.Scene && av.GetName() == Banner.ActionValue.Name.SerialCode;
                     }
                     return false;
                 }));

@@ -4,9 +4,8 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell
     using Selririx.Moefan.Controllers.Common.MonsterCell.Detail;
     using Selririx.Moefan.Data.Dao;
     using Selririx.Moefan.Managers;
-    using Selririx.Moefan.Models.Common;
     using Selririx.Moefan.Models.Entities;
-    using Selririx.Moefan.Models.Entities.Configuration;
+    using static Selririx.Moefan.Models.Entities.Configuration;
     using Selririx.Moefan.Utils;
     using Selririx.Moefan.Utils.Extensions;
     using Selririx.Moefan.Views;

@@ -6,7 +6,6 @@ using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Views.Masters.Models;
 
 namespace Selririx.Moefan.Controllers.Common.MonsterCell
 {

@@ -131,7 +131,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
         private IEnumerator RenderAnimation()
         {
             // The screen stays faded while the panels and image are prepared.
-            ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.FadeOut();
+            ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.FadeOut(0.5f);
             
             backgroundImage.sprite = SelectBackgroundSprite(userMonster.UserMonster.monster.GetElement());
 
@@ -168,7 +168,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
             backgroundImage.enabled = true;
             monsterImage.enabled = true;
             AudioManager.PlayForSE(SEKey.EvolveFinish);
-            ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.FadeIn();
+            ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.FadeIn(0.5f);
         
             monsterTweenPlayer.Play("FadeIn");
 

@@ -86,7 +86,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
 
       // Affection applies only to the Character category; for the rest the whole affection block
       // is hidden.
-      if (userMonster.UserMonster.monster.GetCategory() == MonsterCategory.Character)
+      if (userMonster.UserMonster.monster.GetCategory() == Monster.Category.Normal)
       {
         loveLevelValue.text = GetLoveLevelText(userMonster.UserMonster.currentLoveLevel.level);
         var loveExp = userMonster.GetCurrentRemainExpToNextLoveLevel();

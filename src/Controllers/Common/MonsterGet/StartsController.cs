@@ -6,6 +6,7 @@ using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using UnityEngine.UI;
 using Selririx.Moefan.Managers;
+using Selririx.Framework;
 
 namespace Selririx.Moefan.Controllers.Common.MonsterGet
 {

@@ -50,7 +50,8 @@ namespace Selririx.Moefan.Controllers.Common.Overlay
         cell.transform.SetParent(foodCellContainer.transform, false);
 
         var controller = cell.GetComponent<FoodWithCountCellController>();
-        controller.Initialize(gotFood.ToEquipmentMaker(), 0);
+        controller.Initialize(gotFood.foodId);
+        controller.SetCount(gotFood.itemCount);
 
         yield return new WaitForSeconds(0.05f);
       }

@@ -121,7 +121,7 @@ namespace Selririx.Moefan.Controllers.Common.Overlay
                   PopupWindowStyle.NormalWithMiddleCenter
                   , "確認"
                   , "これ以上拡張できません"
-                  , onPressedOkAction: () =>
+                  , okAction: () =>
                   {
                       return;
                   }
@@ -155,7 +155,7 @@ namespace Selririx.Moefan.Controllers.Common.Overlay
               PopupWindowStyle.NormalWithMiddleCenter
               , "確認"
               , message
-              , onPressedOkAction: () =>
+              , okAction: () =>
               {
                   //石が足りなければ、商品購入画面へ遷移できれば親切
                   if (stone > userStone)
@@ -165,35 +165,34 @@ namespace Selririx.Moefan.Controllers.Common.Overlay
                               PopupWindowStyle.NormalWithMiddleCenter
                               , "確認"
                               , "魔鉱石が足りません。購入しますか？"
-                              , onPressedOkAction: () =>
+                              , okAction: () =>
                               {
                                   //購入画面
 
                                   ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance
                                       .OpenPaymentWindow(
-                                          onBuyAction: () =>
+                                          onSuccess: () =>
                                           {
                                               return;
                                           },
-                                          onBackAction: () =>
+                                          onFailed: () =>
                                           {
                                               // Backing out of the payment window goes to the
                                               // title scene.
                                               ApplicationSelririxMonoBehaviour<SceneManager>.Instance.Load(SceneNames.Title);
                                               return;
                                           },
-                                          afterPaymentAction: null
+                                          onClose: null
                                       );
                               },
-                              onPressedCancelAction: null,
-                              isOkOnly: true
+                              cancelAction: null
                           );
                       return;
                   }
 
                   //拡張処理
                   userMaxMonsterStockExtendService.Extend(
-                      afterAction: (beforeUser, afterUser) =>
+                      onSuccess: (beforeUser, afterUser) =>
                       {
                           // The counts shown come from the user objects the service passes back,
                           // not from the values computed above.
@@ -208,7 +207,7 @@ namespace Selririx.Moefan.Controllers.Common.Overlay
                                   PopupWindowStyle.NormalWithMiddleCenter
                                   , "完了"
                                   , message2
-                                  , onPressedOkAction: () =>
+                                  , okAction: () =>
                                   {
                                       // onExtended is called only after a successful expansion,
                                       // once its completion dialog is dismissed. It is called with
@@ -218,8 +217,7 @@ namespace Selririx.Moefan.Controllers.Common.Overlay
                               );
                       });
               }
-              , onPressedCancelAction: null
-              , isOkOnly: true
+              , cancelAction: null
           );
     }
   }

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System;
 using Selririx.Framework;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Messages;
-using Selririx.Moefan.Models.Entities.Character;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 

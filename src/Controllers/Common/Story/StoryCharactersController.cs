@@ -1,6 +1,6 @@
 using Selririx.Framework;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.Story;
+using static Selririx.Moefan.Models.Entities.Story;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;

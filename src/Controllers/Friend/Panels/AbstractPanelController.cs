@@ -1,7 +1,5 @@
 using Selririx.Framework;
-using Selririx.Moefan.Constants.Scroll;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.KeyValueStorage;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils.Extensions;

@@ -9,9 +9,6 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
     using Selririx.Moefan.Controllers.Common.MonsterCell;
     using Selririx.Moefan.Data;
     using Selririx.Moefan.Data.Api;
-    using Selririx.Moefan.Data.Dao.Local;
-    using Selririx.Moefan.Database;
-    using Selririx.Moefan.Extensions.SaveData;
     using Selririx.Moefan.Managers;
     using Selririx.Moefan.Models.Entities;
     using Selririx.Moefan.Services;
@@ -61,7 +58,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
             {
                 this.friendService.UpdateRecommendFriend(
                     () => { this.MarkDraw(); this.Draw(); },
-                    isIndicatorShow: true
+                    needIndicator: true
                 );
             }
             else
@@ -80,6 +77,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
                 .ThenBy(v => v.id)
                 .ToList();
 
+            this.ResetCells();
             this.RenderCells(recommendFriends);
         }
 
@@ -115,12 +113,11 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
                 var cell = Instantiate(this.cellPrefab, this.cellContent.transform) as GameObject;
 
                 var cellController = cell.GetComponentInSelfOrChildren<RecommendFriendCellController>();
-                cellController.SetRecommendFriend(recommendFriend);
                 // The cell gets a reference back to this panel.
-                cellController.controller = this;
+                cellController.Initialize(recommendFriend, this.SendPetition);
+                cellController.Render();
 
-                var userMonsterCellController = cell.GetComponentInSelfOrChildren<UserMonsterCellController>();
-                userMonsterCellController.SetUserMonster(recommendFriend, true);
+                var userMonsterCellController = cellController.userMonsterCellController;
                 this.userMonsterCellControllers.Add(userMonsterCellController);
 
                 yield return new WaitForEndOfFrame();

@@ -3,7 +3,6 @@ using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Controllers.CastleQuest;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Models.Constants;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using System;
@@ -104,7 +103,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
 
 			// The badge is only instantiated for a rank other than NONE, and an earlier badge is
 			// never destroyed, so re-initializing a cell can leave stacked badges.
-			if (friend.user.GetCastleCompletedRank() != CltRankType.NONE) {
+			if (friend.user.GetCastleCompletedRank() != User.CastleCompletedRank.NotRanked) {
 				var castleCompletedBadge = Instantiate(castleCompletedBadgePrefab);
 				// worldPositionStays=false makes the badge take its layout from the area rather
 				// than keeping its world position.

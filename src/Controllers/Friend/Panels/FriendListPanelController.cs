@@ -6,9 +6,6 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
     using Selririx.Framework;
     using Selririx.Moefan.Controllers;
     using Selririx.Moefan.Controllers.Common.MonsterCell;
-    using Selririx.Moefan.Data.Dao.Local;
-    using Selririx.Moefan.Database;
-    using Selririx.Moefan.Extensions.SaveData;
     using Selririx.Moefan.Managers;
     using Selririx.Moefan.Models.Entities;
     using Selririx.Moefan.Services;
@@ -38,7 +35,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
             {
                 this.friendService.UpdateFriend(
                     () => { this.MarkDraw(); this.Draw(); },
-                    isIndicatorShow: true
+                    needIndicator: true
                 );
             }
             else
@@ -59,6 +56,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
             // up.
             var max = UserDataManager.Instance.CurrentUser.currentLevel.maxFriendCount;
             this.RenderHeader(friends.Count, max);
+            this.ResetCells();
             this.RenderCells(friends);
         }
 
@@ -95,10 +93,10 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
                 var cell = Instantiate(this.cellPrefab, this.cellContent.transform) as GameObject;
 
                 var cellController = cell.GetComponentInSelfOrChildren<FriendCellController>();
-                cellController.SetFriend(friend);
+                cellController.Initialize(friend, this.SendRemove);
+                cellController.Render();
 
-                var userMonsterCellController = cell.GetComponentInSelfOrChildren<UserMonsterCellController>();
-                userMonsterCellController.SetUserMonster(friend.user, true);
+                var userMonsterCellController = cellController.userMonsterCellController;
                 this.userMonsterCellControllers.Add(userMonsterCellController);
 
                 yield return new WaitForEndOfFrame();

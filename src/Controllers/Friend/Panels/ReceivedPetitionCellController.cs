@@ -3,7 +3,6 @@ using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Controllers.CastleQuest;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Models.Constants;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using System;
@@ -126,7 +125,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
 
 			// A badge is created only for a rank other than NONE; earlier badges under the area
 			// are never cleared.
-			if (petition.user.GetCastleCompletedRank() != CltRankType.NONE) {
+			if (petition.user.GetCastleCompletedRank() != User.CastleCompletedRank.NotRanked) {
 				var castleCompletedBadge = Instantiate(castleCompletedBadgePrefab);
 				// worldPositionStays=false lets the badge take its layout from the area.
 				castleCompletedBadge.transform.SetParent(castleCompletedBadgeArea.transform, false);

@@ -60,7 +60,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
 			});
 
             // 巣をクリアしている場合は、ダンジョンクリアバッジを表示する
-            if(recommendFriend.GetCastleCompletedRank() != Data.CastleMaster.CastleRank.NONE)
+            if(recommendFriend.GetCastleCompletedRank() != User.CastleCompletedRank.NotRanked)
             {
                 // A badge is added on each call and never cleared, so calling Initialize twice on
                 // a rank above NONE leaves two badges in the area.

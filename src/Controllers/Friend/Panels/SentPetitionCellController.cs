@@ -60,7 +60,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
 			});
 
             // 巣をクリアしている場合は、ダンジョンクリアバッジを表示する
-            if(petition.user.GetCastleCompletedRank() != Data.CastleMaster.CastleRank.NONE)
+            if(petition.user.GetCastleCompletedRank() != User.CastleCompletedRank.NotRanked)
             {
                 GameObject g = GameObject.Instantiate (castleCompletedBadgePrefab) as GameObject;
                 // Passing false keeps the prefab's local position and scale under the badge area.

@@ -8,7 +8,6 @@ using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.MonsterList.Enhancement
 {
-	using Extensions = Utils.Extensions.Extensions;
 
 	public class BaseController : SelririxMonoBehaviour
 	{

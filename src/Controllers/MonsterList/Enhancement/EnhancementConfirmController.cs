@@ -14,7 +14,6 @@ using Selririx.Moefan.Managers;
 
 namespace Selririx.Moefan.Controllers.MonsterList.Enhancement
 {
-	using Extensions = Utils.Extensions.Extensions;
 
 	public class EnhancementConfirmController :  OverlayWindowContentController
 	{

@@ -10,7 +10,6 @@ using Selririx.Moefan.Controllers;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Constants;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.Story;
-using Selririx.Moefan.Controllers.Main;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using UniRx;

@@ -109,12 +109,12 @@ namespace Selririx.Moefan.Controllers.Tutorial.Kitchen {
 			// talk with the recipe name, tap the first recipe, talk, tap the popup button, force
 			// finish, tap receive, wait for the exp animation, talk, finish. Reordering breaks the
 			// waits, which look for UI that only the previous tap opens.
-			Observable.FromCoroutine(() => StartTalk (prefix + "/Explain1", isForce:true, isTapAble:true))
+			Observable.FromCoroutine(() => StartTalk (prefix + "/Explain1"))
 				.SelectMany(() => StartLimitedTapLazily(
 					() => startCookingButton.gameObject,
 					() => startCookingButton,
 					c => c.ShowArrowPosition = ArrowPosition.Top))
-				.SelectMany(() => StartTalk(prefix+"/Explain2", isForce:true, storyConverter:(story) => {
+				.SelectMany(() => StartTalk(prefix+"/Explain2", storyFilter:(story) => {
 					// The recipe name is filled in when this talk starts, so it reflects the
 					// tutorial recipe saved by then; with no matching food the placeholder stays
 					// in the text.
@@ -126,27 +126,27 @@ namespace Selririx.Moefan.Controllers.Tutorial.Kitchen {
 						}
 					}
 					return story;
-				}, isTapAble:true))
+				}))
 				.SelectMany(() => WaitUntilTutorialRecipe1ButtonAvailable())
 				.SelectMany(() => StartLimitedTapLazily(
 					() => kitchenTopRecipesController.GetFirstRecipeCell().gameObject,
 					() => kitchenTopRecipesController.GetFirstRecipeCell(),
 					c => c.ShowArrowPosition = ArrowPosition.Bottom))
 
-				.SelectMany(() => StartTalk(prefix+"/Explain3", isForce:true, isTapAble:true))
+				.SelectMany(() => StartTalk(prefix+"/Explain3"))
 				.SelectMany(() => WaitUntilTutorialRecipeCookingStartButtonAvailable())
 				.SelectMany(() => StartLimitedTapLazily(
 					() => popupWindowButton1Object.gameObject,
 					() => popupWindowButton1Object,
 					c => c.ShowArrowPosition = ArrowPosition.Top))
-				.SelectMany(() => StartTalk(prefix+"/Explain4", isForce:true, isTapAble:true))
+				.SelectMany(() => StartTalk(prefix+"/Explain4"))
 				.SelectMany(() => ChangeCookingFinish())
 				.SelectMany(() => StartLimitedTapLazily(
 					() => kitchenSpaceController.GetRecieveButton().gameObject,
 					() => kitchenSpaceController.GetRecieveButton(),
 					c => c.ShowArrowPosition = ArrowPosition.Top))
 				.SelectMany(() => WaitUntilTutorialReceive())
-				.SelectMany(() => StartTalk(prefix+"/Explain5", isForce:true, isTapAble:true))
+				.SelectMany(() => StartTalk(prefix+"/Explain5"))
 				.SelectMany(() => FinishExplainTutorial())
 				.Subscribe()
 				.AddTo (this);

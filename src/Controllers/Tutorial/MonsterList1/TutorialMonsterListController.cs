@@ -77,17 +77,17 @@ namespace Selririx.Moefan.Controllers.Tutorial.MonsterList1
 
             // Each step starts only after the previous one completes, so reordering the SelectMany
             // calls changes what the player must tap next.
-            Observable.FromCoroutine(() => StartTalk("{0}/Explain1".Formats(prefix), useSkip: true))
+            Observable.FromCoroutine(() => StartTalk("{0}/Explain1".Formats(prefix)))
                 .SelectMany(WaitCellsLoaded)
                 .SelectMany(StartLimitedTapLazily(() => GetLastMonster(), () => GetLastMonster().GetComponent<Button>(), c => c.ShowArrowPosition = ArrowPosition.Top))
                 .SelectMany(WaitDetailLoaded)
-                .SelectMany(StartTalk("{0}/Explain2".Formats(prefix), useSkip: true))
+                .SelectMany(StartTalk("{0}/Explain2".Formats(prefix)))
                 .SelectMany(StartLimitedTapLazily(() => GetUserMonsterDetailWindowReturnButton().gameObject, () => GetUserMonsterDetailWindowReturnButton(), c => c.ShowArrowPosition = ArrowPosition.Top))
-                .SelectMany(StartTalk("{0}/Explain3".Formats(prefix), useSkip: true))
+                .SelectMany(StartTalk("{0}/Explain3".Formats(prefix)))
                 .SelectMany(StartLimitedTapLazily(() => oshimusuSelectButton.gameObject, () => oshimusuSelectButton, c => c.ShowArrowPosition = ArrowPosition.Top))
                 .SelectMany(StartLimitedTapLazily(() => GetLastMonster(), () => GetLastMonster().GetComponent<Button>(), c => c.ShowArrowPosition = ArrowPosition.Top))
                 .SelectMany(StartLimitedTapLazily(() => oshimusuSelectCommitButton.gameObject, () => oshimusuSelectCommitButton, c => c.ShowArrowPosition = ArrowPosition.Top))
-                .SelectMany(StartTalk("{0}/Explain4".Formats(prefix), useSkip: false))
+                .SelectMany(StartTalk("{0}/Explain4".Formats(prefix)))
                 .SelectMany(SendTutorialFinish)
                 .Subscribe()
                 .AddTo(this); // トグルがこいつが終わるまで残るように親をthisに指定

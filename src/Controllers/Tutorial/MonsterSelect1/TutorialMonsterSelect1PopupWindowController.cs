@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Selririx.Moefan.Ext;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Data.Dao;
 
@@ -13,7 +12,6 @@ using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Utils;
 
 
-using Selririx.Moefan.Controllers.MonsterList.Common;
 using UniRx;
 
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using Selririx.Framework;
-using Selririx.Moefan.Ext;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using Selririx.Moefan.Ext;
 using Selririx.Moefan.Controllers.Quest;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Framework;

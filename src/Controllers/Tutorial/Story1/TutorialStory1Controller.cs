@@ -1,13 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using Selririx.Moefan.Ext;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Framework;
-using Selririx.Moefan.Controllers.Story;
-using Selririx.Moefan.Characters.Adv;
 using Selririx.Moefan.Utils.Extensions;
 using System.Collections.Generic;
 using UniLinq;

@@ -10,7 +10,6 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Controllers.Common.Story;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Managers.Models;
 using System;
 
 namespace Selririx.Moefan.Controllers.Tutorial.SubTutorial {

@@ -1,4 +1,3 @@
-using Selririx.Moefan.APIInterface.Battle;
 namespace Selririx.Moefan.Models.Battle.Status {
 	/// <summary>
 	/// Marks a barrier effect. It leaves stats unchanged and only supplies the icon id and label to

@@ -1,4 +1,3 @@
-using Selririx.Moefan.APIInterface.Battle;
 using Selririx.Moefan.Models.Battle.Ability;
 namespace Selririx.Moefan.Models.Battle.Status {
 	/**

@@ -1,5 +1,3 @@
-using Selririx.Moefan.Models.Battle.Ability.Targets;
-using Selririx.Moefan.APIInterface.Battle;
 using Selririx.Moefan.Utils;
 
 namespace Selririx.Moefan.Models.Battle.Status {

@@ -1,5 +1,3 @@
-using Selririx.Moefan.APIInterface.Battle;
-using Selririx.Moefan.Models.Battle.Ability.Targets;
 
 namespace Selririx.Moefan.Models.Battle.Status {
 	/**

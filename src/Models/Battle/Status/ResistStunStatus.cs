@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Selririx.Moefan.APIInterface.Battle;
 
 namespace Selririx.Moefan.Models.Battle.Status {
 	/**

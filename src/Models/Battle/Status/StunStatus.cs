@@ -1,4 +1,3 @@
-using Selririx.Moefan.APIInterface.Battle;
 
 namespace Selririx.Moefan.Models.Battle.Status {
 	/**

@@ -47,7 +47,7 @@ namespace Selririx.Moefan.Views.UI.PopupWindow
 
             // The badge appears only above Rank0. A new one is created per call, so calling
             // Initialize twice adds a second badge.
-            if (helperUser.user.GetCastleCompletedRank() != CompletedRank.Rank0)
+            if (helperUser.user.GetCastleCompletedRank() != User.CastleCompletedRank.NotRanked)
             {
                 var castleQuestBadge = Instantiate(castleCompletedBadgePrefab);
                 // Passing false keeps the prefab's local layout instead of its world position.

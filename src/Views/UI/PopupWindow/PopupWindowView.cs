@@ -82,6 +82,7 @@ namespace Selririx.Moefan.Views.UI.PopupWindow
         private void InitializeActions()
         {
             actions = new List<PopupWindowAction>();
+            if (bodyButtons.Count == 0) bodyButtons = PopupWindowButtons.Create(this);
             for (int i = 0; i < bodyButtons.Count; i++)
             {
                 // Every button starts as a Cancel that dismisses the popup, until AddAction
@@ -112,6 +113,7 @@ namespace Selririx.Moefan.Views.UI.PopupWindow
             // actionIndex is never reset. More calls than bodyButtons throw out of range.
             actions[actionIndex] = action;
             bodyButtons[actionIndex].enabled = true;
+            bodyButtons[actionIndex].gameObject.name = action.Type + "Button";
             bodyButtons[actionIndex].sprite = BattleResourceManager.Instance.LoadPopupWindowActionButton(action.Type);
             // A single button gets spacing 0. From the second button on, the configured spacing
             // applies.

@@ -93,7 +93,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell.Detail
 
             // イラストの種類変更ボタンをアライズ以外の場合は無効にする
             // （※この処理は必ず初期化処理の最後で実行しなければならない）
-            if (wrappedUserMonster.Monster.GetCategory() != MonsterCategory.Arise)
+            if (wrappedUserMonster.Monster.GetCategory() != Monster.Category.Normal)
             {
                 // This only ever disables the button. Nothing here turns it back on.
                 imageTypeToggleButton.interactable = false;

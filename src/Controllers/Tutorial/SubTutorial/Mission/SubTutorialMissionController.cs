@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Selririx.Moefan.Managers.Models;
 using Selririx.Moefan.Models.Entities;
 
 namespace Selririx.Moefan.Controllers.Tutorial.SubTutorial.Mission {

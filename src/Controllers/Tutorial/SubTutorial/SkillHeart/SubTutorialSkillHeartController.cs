@@ -1,4 +1,3 @@
-using Selririx.Moefan.Managers.Models;
 using Selririx.Moefan.Models.Entities;
 
 namespace Selririx.Moefan.Controllers.Tutorial.SubTutorial.SkillHeart {

@@ -1,0 +1,162 @@
+// The host: does what Unity does for the game. It registers each scene with the stage controller(s) on its
+// root object, loads Boot, runs the frame loop, and turns typed commands into taps, text input and reads.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class GameHost
+{
+	// Scene name (SceneNames) → the stage controller types on its root, by full name; one not in the build is skipped.
+	static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]> {
+		{ "Boot", new[] { "Selririx.Moefan.Controllers.Boot.BootStageController" } },
+		{ "Title", new[] { "Selririx.Moefan.Controllers.Title.TitleController" } },
+		{ "Load", new[] { "Selririx.Moefan.Controllers.Load.LoadStageController" } },
+		{ "ResourceDownload", new[] { "Selririx.Moefan.Controllers.ResourceDownload.ResourceDownloadStageController" } },
+		{ "GameStart", new[] { "Selririx.Moefan.Controllers.GameStart.GameStartController" } },
+		{ "QuestTop", new[] { "Selririx.Moefan.Controllers.Quest.QuestTopController" } },
+		{ "QuestPreparation", new[] { "Selririx.Moefan.Controllers.QuestPreparation.QuestPreparationController" } },
+		{ "CastleQuestTop", new[] { "Selririx.Moefan.Controllers.CastleQuest.CastleQuestTopController" } },
+		{ "Battle", new[] { "Selririx.Moefan.Controllers.Battle.BattleController" } },
+		{ "BattleResult", new[] { "Selririx.Moefan.Controllers.BattleResult.BattleResultController" } },
+		{ "BattleStory", new[] { "Selririx.Moefan.Controllers.BattleStory.BattleStoryStageController" } },
+		{ "MonsterList", new[] { "Selririx.Moefan.Controllers.MonsterList.MonsterCatalogController" } },
+		{ "EnhancementMonster", new[] { "Selririx.Moefan.Controllers.MonsterList.MonsterEnhancementController" } },
+		{ "EvolutionMonster", new[] { "Selririx.Moefan.Controllers.MonsterList.Evolution.MonsterEvolutionController" } },
+		{ "EvolutionDirector", new[] { "Selririx.Moefan.Controllers.MonsterList.Evolution.EvolutionDirectorStageController", "Selririx.Moefan.Managers.Evolve.EvolveSoundManager" } },
+		{ "Gacha", new[] { "Selririx.Moefan.Controllers.Gacha.GachaController" } },
+		{ "GachaDirector", new[] { "Selririx.Moefan.Controllers.GachaDirector.GachaDirectorStageController" } },
+		{ "GachaResult", new[] { "Selririx.Moefan.Controllers.GachaResult.GachaResultStageController" } },
+		{ "DateTop", new[] { "Selririx.Moefan.Controllers.Date.DateTopStageController" } },
+		{ "DateTalk", new[] { "Selririx.Moefan.Controllers.Date.DateTalkStageController" } },
+		{ "DateResult", new[] { "Selririx.Moefan.Controllers.Date.DateResultStageController" } },
+		{ "Mission", new[] { "Selririx.Moefan.Controllers.Mission.MissionTopController" } },
+		{ "Friend", new[] { "Selririx.Moefan.Controllers.Friend.FriendStageController" } },
+		{ "SerialCode", new[] { "Selririx.Moefan.Controllers.SerialCode.SerialCodeStageController" } },
+		{ "Kitchen", new[] { "Selririx.Moefan.Controllers.Kitchen.KitchenStageController" } },
+		{ "Dining", new[] { "Selririx.Moefan.Controllers.Dining.DiningTopController" } },
+		{ "Album", new[] { "Selririx.Moefan.Controllers.Album.AlbumMonsterCatalogController" } },
+		{ "ScenarioAlbum", new[] { "Selririx.Moefan.Controllers.ScenarioAlbum.ScenarioAlbumStageController" } },
+	};
+
+	// Quiet time that ends a settle: the loop stops once nothing was busy for this long (simulated seconds).
+	const float QuietSeconds = 5f;
+	const float SettleSeconds = 30f;
+
+	public static void Register()
+	{
+		var game = typeof(Selririx.Framework.SelririxMonoBehaviour).Assembly;
+		foreach (var scene in Scenes) {
+			var types = scene.Value.Select(n => game.GetType(n)).Where(t => t != null).ToArray();
+			if (types.Length > 0) {
+				Engine.RegisterScene(scene.Key, types);
+			}
+		}
+	}
+
+	public void Start()
+	{
+		Register();
+		Engine.LoadScene("Boot");
+	}
+
+	public void Settle()
+	{
+		Engine.Settle(SettleSeconds, QuietSeconds);
+	}
+
+	public string Execute(string line)
+	{
+		var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0) {
+			return "";
+		}
+		Settle();
+		switch (parts[0]) {
+		case "tap":
+			return parts.Length > 1 ? Tap(parts[1], parts.Length > 2 ? parts[2] : null) : "tap: name missing";
+		case "type":
+			return parts.Length > 1 ? Type(parts[1], parts.Length > 2 ? parts[2] : "") : "type: name missing";
+		case "wait":
+			Engine.Run(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
+			return "";
+		case "show":
+			return Show();
+		default:
+			return "unknown command: " + parts[0];
+		}
+	}
+
+	static IEnumerable<GameObject> Active()
+	{
+		return Engine.AllObjects.Where(o => o != null && o.activeInHierarchy);
+	}
+
+	string Tap(string target, string index)
+	{
+		var dot = target.LastIndexOf('.');
+		var byName = Active().FirstOrDefault(o => o.name == target);
+		if (byName != null || dot < 0) {
+			if (byName == null) {
+				return "tap: no active object " + target;
+			}
+			var data = new PointerEventData(EventSystem.current) { position = Vector2.zero };
+			foreach (var h in byName.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+			foreach (var h in byName.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+			foreach (var h in byName.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+			foreach (var b in byName.GetComponents<MonoBehaviour>()) {
+				b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null)?.Invoke(b, null);
+			}
+			return "";
+		}
+		var typeName = target.Substring(0, dot);
+		var methodName = target.Substring(dot + 1);
+		var n = index == null ? 0 : int.Parse(index) - 1;
+		var component = Active().SelectMany(o => o.GetComponents<MonoBehaviour>())
+			.Where(c => c != null && c.enabled && c.GetType().Name == typeName).Skip(n).FirstOrDefault();
+		if (component == null) {
+			return "tap: no active " + typeName;
+		}
+		foreach (var m in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == methodName)) {
+			var ps = m.GetParameters();
+			if (ps.Length == 0) {
+				m.Invoke(component, null);
+				return "";
+			}
+			if (ps.Length == 1 && ps[0].ParameterType.IsInstanceOfType(component)) {
+				m.Invoke(component, new object[] { component });
+				return "";
+			}
+		}
+		return "tap: no public method " + target;
+	}
+
+	string Type(string name, string text)
+	{
+		var field = Active().Where(o => o.name == name).SelectMany(o => o.GetComponents<InputField>()).FirstOrDefault();
+		if (field == null) {
+			return "type: no active input field " + name;
+		}
+		field.text = text;
+		field.SendEndEdit();
+		return "";
+	}
+
+	public string Show()
+	{
+		var sb = new StringBuilder();
+		sb.Append("scene: ").Append(Engine.CurrentScene).Append('\n');
+		foreach (var o in Active()) {
+			foreach (var text in o.GetComponents<Text>()) {
+				if (text.enabled) {
+					sb.Append(o.name).Append(": ").Append(text.text).Append('\n');
+				}
+			}
+		}
+		return sb.ToString();
+	}
+}

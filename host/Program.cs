@@ -1,0 +1,20 @@
+// The start: runs the game from its Boot scene and reads typed commands (tap, type, wait, show) on standard input.
+using System;
+
+public static class Program
+{
+	public static void Main()
+	{
+		var host = new GameHost();
+		host.Start();
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			var output = host.Execute(line);
+			if (output.Length > 0) {
+				Console.Write(output.EndsWith("\n") ? output : output + "\n");
+			}
+		}
+		host.Settle();
+		Console.Write(host.Show());
+	}
+}

@@ -1,0 +1,10 @@
+namespace Selririx.Moefan.Models.Entities
+{
+    /// <summary>
+    /// What a castle treasure asks for; CastleTreasure.conditionType names it.
+    /// </summary>
+    public enum CastleTreasureConditionType
+    {
+        Completed
+    }
+}

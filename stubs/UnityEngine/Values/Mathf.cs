@@ -1,0 +1,49 @@
+// Stand-in for Unity's UnityEngine.Mathf: not Unity; float maths with Unity's overloads (float and int; other numbers go through float).
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float NegativeInfinity = float.NegativeInfinity;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Max(float a, float b) => a > b ? a : b;
+		public static int Max(int a, int b) => a > b ? a : b;
+		public static float Max(params float[] values) { var m = values.Length > 0 ? values[0] : 0; foreach (var v in values) if (v > m) m = v; return m; }
+		public static int Max(params int[] values) { var m = values.Length > 0 ? values[0] : 0; foreach (var v in values) if (v > m) m = v; return m; }
+		public static float Min(float a, float b) => a < b ? a : b;
+		public static int Min(int a, int b) => a < b ? a : b;
+		public static float Min(params float[] values) { var m = values.Length > 0 ? values[0] : 0; foreach (var v in values) if (v < m) m = v; return m; }
+		public static int Min(params int[] values) { var m = values.Length > 0 ? values[0] : 0; foreach (var v in values) if (v < m) m = v; return m; }
+		public static float Abs(float f) => Math.Abs(f);
+		public static int Abs(int v) => Math.Abs(v);
+		public static float Sign(float f) => f >= 0 ? 1 : -1;
+		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+		public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
+		public static float Round(float f) => (float)Math.Round(f);
+		public static int RoundToInt(float f) => (int)Math.Round(f);
+		public static float Floor(float f) => (float)Math.Floor(f);
+		public static int FloorToInt(float f) => (int)Math.Floor(f);
+		public static float Ceil(float f) => (float)Math.Ceiling(f);
+		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+		public static float Sqrt(float f) => (float)Math.Sqrt(f);
+		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+		public static float Sin(float f) => (float)Math.Sin(f);
+		public static float Cos(float f) => (float)Math.Cos(f);
+		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
+		public static float PingPong(float t, float length) { t = Repeat(t, length * 2); return length - Abs(t - length); }
+		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+		public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
+		public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
+		public static float MoveTowards(float current, float target, float maxDelta) => Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+		public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2 * t * t * t + 3 * t * t; return to * t + from * (1 - t); }
+		public static bool Approximately(float a, float b) => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8);
+	}
+}
