@@ -15,6 +15,7 @@ public class GameHost
 	static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]> {
 		{ "Boot", new[] { "Selririx.Moefan.Controllers.Boot.BootStageController" } },
 		{ "Title", new[] { "Selririx.Moefan.Controllers.Title.TitleController" } },
+		{ "Home", new[] { "Selririx.Moefan.Controllers.Home.HomeStageController" } },
 		{ "Load", new[] { "Selririx.Moefan.Controllers.Load.LoadStageController" } },
 		{ "ResourceDownload", new[] { "Selririx.Moefan.Controllers.ResourceDownload.ResourceDownloadStageController" } },
 		{ "GameStart", new[] { "Selririx.Moefan.Controllers.GameStart.GameStartController" } },
@@ -41,6 +42,18 @@ public class GameHost
 		{ "Dining", new[] { "Selririx.Moefan.Controllers.Dining.DiningTopController" } },
 		{ "Album", new[] { "Selririx.Moefan.Controllers.Album.AlbumMonsterCatalogController" } },
 		{ "ScenarioAlbum", new[] { "Selririx.Moefan.Controllers.ScenarioAlbum.ScenarioAlbumStageController" } },
+		{ "TutorialStory1", new[] { "Selririx.Moefan.Controllers.Tutorial.Story1.TutorialStory1Controller" } },
+		{ "TutorialDate1", new[] { "Selririx.Moefan.Controllers.Tutorial.Date1.TutorialDateController" } },
+		{ "TutorialMonsterSelect1", new[] { "Selririx.Moefan.Controllers.Tutorial.MonsterSelect1.TutorialMonsterSelect1Controller" } },
+		{ "DebuggersTop", new[] { "Selririx.Moefan.DebugMode.DebuggerTopController" } },
+		{ "MemoryLoadingTest", new[] { "Selririx.Moefan.DebugMode.MemoryLoadingTestController" } },
+		{ "MonsterTest", new[] { "Selririx.Moefan.Controllers.MonsterTest.MonsterTestController" } },
+		{ "MonsterPositionCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.MonsterPositionCheckController" } },
+		{ "EffectTest", new[] { "Selririx.Moefan.DebugMode.EffectTester" } },
+		{ "BackgroundCheck", new[] { "Selririx.Moefan.Controllers.Background.BackgroundCheckController" } },
+		{ "SoundCheck", new[] { "Selririx.Moefan.DebugMode.SoundPlayCheckController" } },
+		{ "DateScenarioCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.DateScenarioCheckStageController" } },
+		{ "DateResultCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.DateResultCheckStageController" } },
 	};
 
 	// Quiet time that ends a settle: the loop stops once nothing was busy for this long (simulated seconds).

@@ -7,7 +7,7 @@ namespace Selririx.Moefan.Models
 	/// </summary>
 	public class HelpList
 	{
-		public List<Help> helps;
+		public List<Entities.Help> helps;
 		
 		public HelpList()
 		{

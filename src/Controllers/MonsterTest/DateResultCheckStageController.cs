@@ -67,7 +67,7 @@ namespace Selririx.Moefan.Controllers.MonsterTest {
       MemoryStorageManager.Instance.Save<long>("DateResultCheck.monsterId", GetMonsterId());
       MemoryStorageManager.Instance.Save<bool>("DateResultCheck.isGreat", IsGreat());
       GlobalMenuManager.Instance.FadeIn(1f);
-      AudioManager.Stop(stop:false);
+      AudioManager.Stop(false);
       // The scenario file is read here, during the fade, so a missing file or a non-numeric ID
       // throws before Render is reached.
       Initialize();

@@ -108,7 +108,7 @@ namespace Selririx.Moefan.Controllers.MonsterTest {
       // Area 10 "boss" background for the story, while the first pass shows area 10 "normal"
       // behind the logo.
       storyPlayerController.SetBackgroundArea(10, "boss");
-      storyPlayerController.SetDisplay (isUI:true , isBackground:false);
+      storyPlayerController.SetDisplay (chara:true , bg:false);
       if(isFirst){
         storyPlayerController.SetBGMKey(BGMKey.Date);
         initialBackgroundObj = QuestResourceManager.Instance.ReadAreaBackground(10, "normal");
@@ -169,7 +169,7 @@ namespace Selririx.Moefan.Controllers.MonsterTest {
             PlayOsawariAfterStory();
           } else {
             storyPlayerController.FadeOutUI(()=>{
-              storyPlayerController.SetDisplay (isUI:true , isBackground:true);
+              storyPlayerController.SetDisplay (chara:true , bg:true);
               GotoOsawari();
             });
           }
@@ -201,7 +201,7 @@ namespace Selririx.Moefan.Controllers.MonsterTest {
       osawariController.gameObject.AppendChild(loveMax);
       yield return new WaitForSeconds (1.5f);
       osawariController.Play(()=>{
-        storyPlayerController.SetDisplay (isUI:true , isBackground:true);
+        storyPlayerController.SetDisplay (chara:true , bg:true);
         DestroyOsawari();
         PlayOsawariAfterStory();
       });

@@ -641,7 +641,7 @@ namespace Selririx.Moefan.Controllers.MonsterTest{
 					var obj = Instantiate (firstGetPrefab) as GameObject;
 					var controller = obj.GetComponent<MonsterGetDirectionController> ();
 
-					controller.Initialize (wrapped, parentVoice:true);
+					controller.Initialize (wrapped, isFirst:true);
 					controller.Render (() => {
 						// The scene object destroys itself when playback ends, so repeated taps do
 						// not pile up instances.

@@ -1,21 +1,36 @@
-// Written from its caller (BattleResultController), only so that it compiles: the tutorial's battle-result step; the tutorial issue owns it.
+// The tutorial's battle-result step, written from its caller (BattleResultController) and GameStartController's routing.
 using Selririx.Framework;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 
 namespace Selririx.Moefan.Controllers.Tutorial.BattleResult
 {
-	public class TutorialBattleResultController : SelririxMonoBehaviour
+	/// <summary>
+	/// At the result's last tap of a tutorial battle, moves the step on (Battle1 → Date1, Battle2/BattleResult1 → Quest2,
+	/// Battle3 → Home2) and hands over to GameStart, which routes by the step.
+	/// </summary>
+	public class TutorialBattleResultController : TutorialSimpleController
 	{
 		public bool IsTutorial()
 		{
-			return ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.CurrentUser.tutorialStatus == User.TutorialStatus.BattleResult1;
+			return NextStatus() != User.TutorialStatus.Clear;
 		}
 
 		public void StartTutorial()
 		{
-			ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.UpdateTutorialStatus(User.TutorialStatus.Quest2);
-			SceneManager.Instance.Load(SceneNames.GameStart);
+			GoEnd(NextStatus(), SceneNames.GameStart);
+		}
+
+		User.TutorialStatus NextStatus()
+		{
+			switch (ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.CurrentUser.tutorialStatus)
+			{
+				case User.TutorialStatus.Battle1: return User.TutorialStatus.Date1;
+				case User.TutorialStatus.Battle2:
+				case User.TutorialStatus.BattleResult1: return User.TutorialStatus.Quest2;
+				case User.TutorialStatus.Battle3: return User.TutorialStatus.Home2;
+				default: return User.TutorialStatus.Clear;
+			}
 		}
 	}
 }

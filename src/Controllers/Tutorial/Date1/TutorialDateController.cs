@@ -86,7 +86,7 @@ namespace Selririx.Moefan.Controllers.Tutorial.Date1
 					storyPlayerController.FadeOutUI (() => {
 						// Display is turned back on after the UI fade so the character stays
 						// visible for the touch mini-game.
-						storyPlayerController.SetDisplay (true);
+						storyPlayerController.SetDisplay (true, true);
 
 						CreateOsawari ();
 
@@ -130,7 +130,7 @@ namespace Selririx.Moefan.Controllers.Tutorial.Date1
 		{
 			// The first story player is discarded and a fresh one is built for the extra story.
 			Destroy(this.storyPlayerObject);
-			GlobalMenuManager.Instance.FadeIn (1.0f, Color.white);
+			GlobalMenuManager.Instance.FadeIn (1.0f, Color.white, null);
 
 			// This local hides the field, so the field still refers to the destroyed object.
 			GameObject storyPlayerObject = this.InstantiateAsChild (storyPlayerPrefab);

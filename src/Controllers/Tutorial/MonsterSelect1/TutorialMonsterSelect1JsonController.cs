@@ -16,7 +16,7 @@ namespace Selririx.Moefan.Controllers.Tutorial.MonsterSelect1
         /// </summary>
         public void StartTutorial()
         {            
-            Observable.FromCoroutine(() => StartTalk("MonsterSelect1/select_01", useSkip: true))
+            Observable.FromCoroutine(() => { StoryPlayerSkipButtonActive = true; return StartTalk("MonsterSelect1/select_01"); })
               .Subscribe()
               .AddTo(this); // トグルがこいつが終わるまで残るように親をthisに指定
         }

@@ -69,7 +69,7 @@ namespace Selririx.Moefan.Controllers.Tutorial.Story1
 
         IEnumerator StopBGM()
         {
-            AudioManager.Stop(waitFade: true);
+            AudioManager.Stop(fade: true);
             yield return null;
         }
 
