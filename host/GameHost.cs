@@ -60,8 +60,16 @@ public class GameHost
 	const float QuietSeconds = 5f;
 	const float SettleSeconds = 30f;
 
+	static bool waitsForWorkers;
+
 	public static void Register()
 	{
+		// The game hands file work to its worker threads (the *ThreadManager classes) and a coroutine of theirs polls
+		// for the result once a frame, as in Unity; while one polls, frames keep pace with real time.
+		if (!waitsForWorkers) {
+			waitsForWorkers = true;
+			Engine.AddBusyCheck(() => Engine.RunningCoroutines.Any(r => r.GetType().DeclaringType?.Name.EndsWith("ThreadManager") == true));
+		}
 		var game = typeof(Selririx.Framework.SelririxMonoBehaviour).Assembly;
 		foreach (var scene in Scenes) {
 			var types = scene.Value.Select(n => game.GetType(n)).Where(t => t != null).ToArray();

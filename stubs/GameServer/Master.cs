@@ -86,7 +86,8 @@ namespace GameServer
             {
                 var content = f.Key.EndsWith(".png") && (string)f.Value == "" ? Png : Encoding.UTF8.GetBytes(f.Value as string ?? JsonSerializer.Serialize(f.Value));
                 var name = resource["file"] + "/" + Path.GetFileNameWithoutExtension(f.Key) + "_cmp" + Path.GetExtension(f.Key);
-                return (name, Zip(new[] { (f.Key, content) }, password));
+                // the client opens the emote's archive without a password (MonsterResourceManager.ReadEmote)
+                return (name, Zip(new[] { (f.Key, content) }, f.Key.StartsWith("emote") ? null : password));
             }), null);
         }
 

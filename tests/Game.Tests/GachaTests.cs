@@ -32,7 +32,8 @@ namespace Game.Tests
 				setUp?.Invoke(Player);
 			}
 			Host.Execute("tap TitleController.OnMouseDown");
-			Assert.True(Engine.RunUntil(() => Engine.CurrentScene != "Title", 60), "still on Title");
+			RunUntilScene("Home", 60);
+			Host.Settle();
 			Load("Gacha");
 		}
 
@@ -40,5 +41,50 @@ namespace Game.Tests
 		{
 			return Object.FindObjectsOfType<GachaDisplayGroupPanelController>()[i];
 		}
+	}
+
+	public class GachaTests : SignedInTest
+	{
+		[Fact]
+		public void BrowsesTheGachaGroups()
+		{
+			SignInToGacha();
+			Assert.Equal(3, Object.FindObjectsOfType<GachaDisplayGroupPanelController>().Length);
+			Assert.Contains("ownedFreeStone: 50", Host.Show());
+		}
+
+
+		[Fact]
+		public void MultiDrawBringsTenMonsters()
+		{
+			SignInToGacha();
+			Panel(0).execButtonRight.onClick.Invoke();
+			Host.Execute("tap SummonButton");
+			RunUntilScene("GachaDirector");
+			Assert.Equal(11, Player.Monsters.Count);
+			Assert.Equal(5, Player.FreeStone);
+		}
+
+
+
+		[Fact]
+		public void PointDrawChecksTheMonsterStockFirst()
+		{
+			SignInToGacha(p => { p.GachaPoint = 100; p.MaxMonsterStockCount = 1; });
+			Panel(2).execButtonLeft.onClick.Invoke();
+			Assert.Contains("ガチャを引けません", Host.Show());
+			Assert.Equal(1, Player.Monsters.Count);
+		}
+
+		[Fact]
+		public void LineUpWindowListsTheGroupsMonsters()
+		{
+			SignInToGacha();
+			Panel(0).OnTapLineUpButton();
+			Host.Settle();
+			Assert.Equal(3, Object.FindObjectOfType<GachaLineUpWindowController>().Cells.Count);
+			Host.Execute("tap GachaLineUpWindowController.OnClose");
+		}
+
 	}
 }

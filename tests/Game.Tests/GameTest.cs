@@ -51,8 +51,10 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			Engine.Reset();
-			if (Directory.Exists(DataDir)) {
+			try {
 				Directory.Delete(DataDir, true);
+			} catch (IOException) {
+				// missing, or a worker thread of the game still writes there
 			}
 		}
 	}

@@ -36,6 +36,9 @@ namespace UnityEngine
 		// Every object in the loaded scenes, each root followed by its children, depth first.
 		public static IEnumerable<GameObject> AllObjects => RootObjects.SelectMany(g => g.Subtree(true)).ToArray();
 
+		// The routines of the running coroutines, nested ones included.
+		public static IEnumerable<IEnumerator> RunningCoroutines => Coroutines.running.Where(c => !c.done).SelectMany(c => c.stack).ToArray();
+
 		public static void RegisterScene(string name, params Type[] rootComponents)
 		{
 			if (!scenes.ContainsKey(name)) {
