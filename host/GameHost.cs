@@ -125,6 +125,16 @@ public class GameHost
 			if (byName == null) {
 				return "tap: no active object " + target;
 			}
+			// A press reaches IMGUI first: each active behaviour's OnGUI sees a MouseDown event, as in Unity.
+			Event.current = new Event { type = EventType.MouseDown };
+			foreach (var b in Active().SelectMany(o => o.GetComponents<MonoBehaviour>()).Where(b => b != null && b.enabled).ToArray()) {
+				try {
+					b.GetType().GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null)?.Invoke(b, null);
+				} catch (TargetInvocationException e) {
+					Debug.LogException(e.InnerException, b);
+				}
+			}
+			Event.current = new Event { type = EventType.Repaint };
 			var data = new PointerEventData(EventSystem.current) { position = Vector2.zero };
 			foreach (var h in byName.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
 			foreach (var h in byName.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);

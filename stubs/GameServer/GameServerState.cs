@@ -29,6 +29,10 @@ namespace GameServer
         public Dictionary<string, object> GachaTokens = new Dictionary<string, object>(); // draw token → its answer (a retry repeats it)
         public Dictionary<string, string> PaymentPayloads = new Dictionary<string, string>(); // started purchase payload → product id
         public HashSet<string> PaymentOrders = new HashSet<string>();                 // store order ids already granted
+        public List<PlayerPresent> PresentHistory = new List<PlayerPresent>();        // received presents, DeliveredTime = when received
+        public DateTime LoginBonusTime;                                               // the last login bonus
+        public int LoginBonusDays;                                                    // login bonuses received so far
+        public bool[] ProtectRarities;                                                // auto-protect rarity 4, 5, 6 once set (else the configuration's)
 
         public PlayerMonster AddMonster(long monsterId)
         {

@@ -28,7 +28,7 @@ namespace GameServer
             // Api host: Title and the login batch (DatabaseDownloadService)
             Api(app, "POST", "users/", false, (p, f, r) => CreateUser(f["nickname"].ToString(), r));
             Api(app, "GET", "users/@me", true, (p, f, r) => Json(r, new { entry = User(p) }));
-            Api(app, "GET", "v1.4.0/configurations/", true, (p, f, r) => Pack(r, new { entry = Master.Data["configuration"] }));
+            Api(app, "GET", "v1.4.0/configurations/", true, (p, f, r) => Pack(r, new { entry = Configuration(p, r) }));
             Api(app, "GET", "v1.3.0/users/@me/quests/", true, (p, f, r) => Pack(r, new { entry = new {
                 areas = Master.List("areas"), quests = Master.List("quests"), questContinueLocks = None,
                 clearedQuests = p.ClearedQuests.Select(q => new { id = q.Key, completedCount = q.Value }).ToList(),

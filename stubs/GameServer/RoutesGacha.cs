@@ -1,4 +1,5 @@
-// Stand-in for the game server's gacha routes (not rebuilt): the list, the line-up and the draw, from master.json's gachas.
+// Stand-in for the game server's gacha routes (not rebuilt): the list, the line-up, the draw, and the group's notice and
+// rates pages, from master.json's gachas.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +21,12 @@ namespace GameServer
                 .Where(g => (string)g["displayGroup"] == (string)r.RouteValues["group"]).SelectMany(g => (List<object>)g["lineUp"])
                 .Distinct().Select(id => Master.Find("monsters", Convert.ToInt64(id))).ToList() }));
             Api(app, "POST", "gachas/{id}/draw", true, (p, f, r) => Draw(p, f, r));
+            // the pages the web view shows: a group's notice (its gachas) and its rates (each line-up monster equally likely, as Draw picks)
+            Api(app, "GET", "notices/gacha/{group}", true, (p, f, r) => Page(Gachas(p).Where(g => (string)g["displayGroup"] == (string)r.RouteValues["group"])
+                .Select(g => g["name"] + ": " + g["description"] + " (" + Trade(g)["name"] + " " + Trade(g)["cost"] + ")")));
+            Api(app, "GET", "gachas/{group}/lineUpRates/{time}", true, (p, f, r) => Page(Gachas(p).Where(g => (string)g["displayGroup"] == (string)r.RouteValues["group"])
+                .SelectMany(g => ((List<object>)g["lineUp"]).GroupBy(Convert.ToInt64).Select(m => g["name"] + ": " + Master.Find("monsters", m.Key)["name"]
+                    + " " + (100.0 * m.Count() / ((List<object>)g["lineUp"]).Count).ToString("0.00") + "%"))));
         }
 
         /// <summary>The gachas the player sees: of a step-up group only the step that comes next.</summary>
@@ -32,6 +39,11 @@ namespace GameServer
                 var steps = all.Count(x => (string)x["displayGroup"] == group && Convert.ToInt64(x["step"]) > 0);
                 return Convert.ToInt64(g["step"]) == 0 || Convert.ToInt64(g["step"]) == p.GachaSteps.GetValueOrDefault(group) % steps + 1;
             });
+        }
+
+        static IResult Page(IEnumerable<string> lines)
+        {
+            return new Reply(System.Text.Encoding.UTF8.GetBytes("<html><body>" + string.Concat(lines.Select(l => "<p>" + System.Net.WebUtility.HtmlEncode(l) + "</p>")) + "</body></html>"), "text/html", 200);
         }
 
         static Dictionary<string, object> Trade(Dictionary<string, object> g) { return (Dictionary<string, object>)g["tradePatternType"]; }

@@ -1,5 +1,6 @@
 // Stand-in for the game server's Google Play payment routes (not rebuilt): the stone packs, purchase start and finish.
 // Finish grants a pack's stones only for a purchase this account started and whose order was not granted before.
+// Also the help categories (the fund-settlement notice the age popup opens is one).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ namespace GameServer
     {
         static void MapPayment(WebApplication app)
         {
+            Api(app, "GET", "help/", false, (p, f, r) => Json(r, new { entry = Master.List("help") }));
             Api(app, "GET", "android/items", true, (p, f, r) => Json(r, new { entry = Master.List("paymentItems") }));
             Api(app, "POST", "android/purchase/start", true, (p, f, r) =>
             {

@@ -22,6 +22,13 @@ namespace Game.Tests
 
 		protected void SignInToGacha(System.Action<Player> setUp = null)
 		{
+			SignIn(setUp);
+			Load("Gacha");
+		}
+
+		// Through Title to Home.
+		protected void SignIn(System.Action<Player> setUp = null)
+		{
 			Engine.LoadScene("Boot");
 			RunUntilScene("Title");
 			new AccountService(new AccountDao(), new TutorialReportStatusDao(), new BackupAccountDao(), new UserMissionConfigDao()).CreateAccount("tester", () => { }, e => { });
@@ -33,8 +40,10 @@ namespace Game.Tests
 			}
 			Host.Execute("tap TitleController.OnMouseDown");
 			RunUntilScene("Home", 60);
+			// on arrival: the notice, then the login bonus
+			Host.Execute("tap OverlayWebViewWindowController.OnClose");
+			Host.Execute("tap LoginBonusController.OnCloseButton");
 			Host.Settle();
-			Load("Gacha");
 		}
 
 		protected GachaDisplayGroupPanelController Panel(int i)
@@ -51,8 +60,35 @@ namespace Game.Tests
 			SignInToGacha();
 			Assert.Equal(3, Object.FindObjectsOfType<GachaDisplayGroupPanelController>().Length);
 			Assert.Contains("ownedFreeStone: 50", Host.Show());
+			// a swipe down moves the count area's mark to the second group
+			var panels = Object.FindObjectOfType<GachaDisplayGroupPanelsController>();
+			Host.Execute("tap VerticalSwiper.OnExecDown");
+			Host.Settle();
+			Assert.Same(panels.currentGachaSprite, panels.countAreaObject.transform.GetChild(1).GetComponent<UnityEngine.UI.Image>().overrideSprite);
 		}
 
+		[Fact]
+		public void SingleDrawSpendsStonesAndShowsTheMonsterThroughDirectorAndResult()
+		{
+			SignInToGacha(p => p.Album.Clear()); // whatever is drawn is a first get
+			Panel(0).execButtonLeft.onClick.Invoke();
+			Assert.Contains("魔鉱石を使用してガチャを回しますか", Host.Show());
+			Host.Execute("tap SummonButton");
+			RunUntilScene("GachaDirector");
+			Host.Execute("tap nextButton");
+			RunUntilScene("GachaResult");
+			Host.Settle();
+			// the first-get direction shows the drawn monster; its next button goes on to the result
+			var drawn = Player.Monsters.Last();
+			Assert.Contains("monsterNameValue: " + Master.Find("monsters", drawn.MonsterId)["name"], Host.Show());
+			Host.Execute("tap nextStepButtons0");
+			Assert.Equal(45, UserDataManager.Instance.CurrentUser.wallet.freeStone);
+			Assert.Equal(45, Player.FreeStone);
+			Assert.Equal(2, Player.Monsters.Count);
+			Assert.Equal(2, new UserMonsterDao().SelectMonsters().Count);
+			Host.Execute("tap nextButton");
+			RunUntilScene("Gacha");
+		}
 
 		[Fact]
 		public void MultiDrawBringsTenMonsters()
@@ -65,7 +101,46 @@ namespace Game.Tests
 			Assert.Equal(5, Player.FreeStone);
 		}
 
+		[Fact]
+		public void StepUpShowsTheNextStepAfterADraw()
+		{
+			SignInToGacha();
+			Panel(1).execButtonLeft.onClick.Invoke();
+			Host.Execute("tap SummonButton");
+			RunUntilScene("GachaDirector");
+			Load("Gacha");
+			Assert.Contains("execButtonTextForStepUp: ステップ2ガチャる", Host.Show());
+		}
 
+		[Fact]
+		public void PaidStoneOnceDrawSpendsPaidStonesOnceADay()
+		{
+			SignInToGacha(p => { p.Stone = 10; });
+			Panel(1).execButtonForPaidStone.onClick.Invoke();
+			Host.Execute("tap SummonButton");
+			RunUntilScene("GachaDirector");
+			Assert.Equal(7, Player.Stone);
+			Assert.Equal(50, Player.FreeStone);
+			Load("Gacha");
+			Assert.False(Panel(1).execButtonForPaidStone.interactable);
+		}
+
+		[Fact]
+		public void NotEnoughStonesIsRefusedAndOffersToBuy()
+		{
+			SignInToGacha(p => { p.FreeStone = 3; });
+			Panel(0).execButtonLeft.onClick.Invoke();
+			Assert.Contains("魔鉱石を購入しますか?", Host.Show());
+			Host.Execute("tap YesButton");
+			Assert.Contains("あなたの年齢確認", Host.Show());
+			// the server's own rule: a draw the player cannot pay is refused and costs nothing, whatever the client claims
+			var http = new HttpClient();
+			http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", GameServerState.AccessTokens.First(t => t.Value.player == Player.Id).Key);
+			var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "method", "Stone" }, { "ownedAmount", "50" }, { "cost", "5" }, { "token", "t" } });
+			Assert.Equal(400, (int)http.PostAsync(Environment.GetEnvironmentVariable("GAME_SERVER") + "/gachas/1/draw", form).Result.StatusCode);
+			Assert.Equal(3, Player.FreeStone);
+			Assert.Equal(1, Player.Monsters.Count);
+		}
 
 		[Fact]
 		public void PointDrawChecksTheMonsterStockFirst()
@@ -86,5 +161,22 @@ namespace Game.Tests
 			Host.Execute("tap GachaLineUpWindowController.OnClose");
 		}
 
+		[Fact]
+		public void DetailAndRatesOpenInTheWebView()
+		{
+			SignInToGacha();
+			Panel(0).OnTapDetailButton();
+			Host.Settle();
+			// pages on the game's host are fetched with the user's token and handed to the web view as HTML
+			var notice = Object.FindObjectOfType<UniWebView>();
+			Assert.EndsWith("notices/gacha/normal", notice.baseUrl);
+			Assert.Contains("ノーマル10連召喚", notice.htmlString);
+			Host.Execute("tap OverlayWebViewWindowController.OnClose");
+			Panel(0).OnTapGachaRateButton();
+			Host.Settle();
+			var rates = Object.FindObjectOfType<UniWebView>();
+			Assert.Contains("gachas/normal/lineUpRates/", rates.baseUrl);
+			Assert.Contains("スライム 33.33%", rates.htmlString);
+		}
 	}
 }

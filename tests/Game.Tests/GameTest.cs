@@ -50,6 +50,8 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
+			// the game's requests and worker-thread jobs end here, not in the next test's data folder
+			Engine.Settle(30f, 0f);
 			Engine.Reset();
 			try {
 				Directory.Delete(DataDir, true);

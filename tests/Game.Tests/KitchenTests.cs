@@ -1,6 +1,7 @@
 using System.Linq;
 using GameServer;
 using Selririx.Moefan.Controllers.Dining;
+using Selririx.Moefan.Controllers.Dining.MealDirection;
 using Selririx.Moefan.Controllers.Kitchen;
 using Selririx.Moefan.Controllers.Tutorial.Kitchen;
 using Selririx.Moefan.Data.Dao;
@@ -27,25 +28,106 @@ namespace Game.Tests
 
 		static void Cook(Player p) { p.Kitchen.Spaces[0].RecipeId = 1; p.Kitchen.Spaces[0].End = 600; }
 
-
-
+		[Fact]
+		public void StartsCookingARecipeInAnEmptyPot()
+		{
+			Open("Kitchen");
+			Host.Execute("tap KitchenSpaceController.OnTapButton");
+			Host.Execute("tap KitchenCookingRecipeCellController.OnTap");
+			Host.Execute("tap KitchenCookingStartConfirmWindowController.OnExecButton");
+			Host.Settle();
+			Assert.Equal(1, Player.Kitchen.Spaces[0].RecipeId);
+			Assert.Equal(2, Player.Foods[1]);
+			Assert.Equal(1, new UserKitchenDao().LoadOrException().spaces[0].cookingRecipeId);
+		}
 
 		[Fact]
-		public void SkipsCookingWithStonesAndCollectsTheDishWithALevelUp()
+		public void CookingTutorialCooksAndReceivesTheTutorialRecipeOnAFirstVisit()
 		{
-			Open("Kitchen", Cook);
-			Host.Execute("tap KitchenSpaceController.OnTapButton");
-			Host.Execute("tap CookingSkipConfirmWindowController.OnTapExec");
-			Host.Settle();
-			Assert.Equal(40, Player.FreeStone);
-			Host.Execute("tap KitchenSpaceController.OnTapButton");
+			Open("Kitchen", p => p.Kitchen.AlreadyCooked = false);
+			Assert.True(Object.FindObjectOfType<TutorialCookingController>().IsExplainTutorialStarted);
+			// each step: the guide's talk, then the highlighted button (the overlay's tap and the handler that button runs)
+			foreach (var handler in new[] { "KitchenSpaceController.OnTapButton", "KitchenCookingRecipeCellController.OnTap",
+				"KitchenCookingStartConfirmWindowController.OnExecButton", "KitchenSpaceController.OnTapButton" }) {
+				Host.Execute("tap StoryPlayerController.PressedNext");
+				Host.Execute("tap LimitedTapOverlayController.OnTap");
+				Host.Execute("tap " + handler);
+			}
 			Host.Execute("wait 5");
 			Assert.Contains("厨房レベルが2になりました。", Host.Show());
-			Assert.Equal(1, Player.Foods[2]);
-			Assert.Equal(2, new UserKitchenDao().LoadOrException().level);
+			Host.Execute("tap StoryPlayerController.PressedNext");
+			Host.Settle();
+			Assert.True(new SubTutorialStatusDao().LoadOrNew().finishedCooking);
+		}
+
+		[Fact]
+		public void BrowsesRecipesByRankTab()
+		{
+			Open("Kitchen");
+			Host.Execute("tap KitchenStageController.OnTapRecipesButton");
+			Assert.Single(Object.FindObjectsOfType<KitchenCookingRecipeCellController>());
+			Host.Execute("tap KitchenTopRecipesController.OnTapRank3Tab");
+			Host.Settle();
+			Assert.Empty(Object.FindObjectsOfType<KitchenCookingRecipeCellController>().Where(c => c.gameObject.activeInHierarchy));
 		}
 
 
+		[Fact]
+		public void RemainingTimeRunsOnTheSimulatedClock()
+		{
+			Open("Kitchen", Cook);
+			Host.Execute("wait 620");
+			Host.Execute("tap KitchenSpaceController.OnTapButton");
+			Host.Settle();
+			Assert.Equal(0, new UserKitchenDao().LoadOrException().spaces[0].cookingEndRemainingSeconds);
+			Host.Execute("tap KitchenSpaceController.OnTapButton");
+			Host.Settle();
+			Assert.Equal(1, Player.Foods[2]);
+		}
 
+		[Fact]
+		public void UnlocksAPotWithStonesOrOpensThePaymentWindowWhenShort()
+		{
+			Open("Kitchen", p => p.FreeStone = 25);
+			Host.Execute("tap KitchenSpaceController.OnTapButton 2");
+			Host.Execute("tap KitchenSpaceExtendConfirmWindowController.OnTapExec");
+			Host.Settle();
+			Assert.Equal(2, Player.Kitchen.Spaces.Count);
+			Assert.Equal(15, Player.FreeStone);
+			Host.Execute("tap KitchenSpaceController.OnTapButton 3");
+			Assert.Contains("魔鉱石が足りません", Host.Show());
+			Host.Execute("tap KitchenSpaceExtendConfirmWindowController.OnTapExec");
+			Assert.Contains("あなたの年齢確認", Host.Show());
+		}
+
+		[Fact]
+		public void FeedsADishToAMonster()
+		{
+			Open("Dining", p => p.Foods[2] = 1);
+			Host.Execute("tap UserMonsterCellController.OnTap");
+			Object.FindObjectsOfType<DiningFoodCellController>().First(c => c.Food.id == 2).SelectButton.onClick.Invoke();
+			Host.Settle();
+			Host.Execute("tap DiningEatConfirmWindowController.OnExecButton");
+			Host.Execute("wait 10");
+			Host.Execute("tap MealDirectionController.OnNext");
+			Host.Settle();
+			Assert.Null(Object.FindObjectOfType<MealDirectionController>());
+			Assert.Contains("slotNameText: 攻撃力アップ", Host.Show());
+			Assert.Equal(1, Player.Monsters[0].FoodAbilityIds[0]);
+			Assert.Equal(0, Player.Foods[2]);
+			Assert.Equal(1, new UserMonsterDao().FindById(Player.Monsters[0].Id).Get().foodAbilityIds[0]);
+		}
+
+		[Fact]
+		public void ReturnsFromTheMealToTheMonsterChoiceThenHome()
+		{
+			Open("Dining");
+			Host.Execute("tap UserMonsterCellController.OnTap");
+			Assert.Contains("headerTitle: 料理の選択", Host.Show());
+			Host.Execute("tap DiningTopController.OnExecReturn");
+			Assert.Contains("headerTitle: モン娘の選択", Host.Show());
+			Host.Execute("tap DiningTopController.OnExecReturn");
+			RunUntilScene("Home");
+		}
 	}
 }

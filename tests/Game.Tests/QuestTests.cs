@@ -3,7 +3,6 @@ using System.Linq;
 using GameServer;
 using Selririx.Moefan.Controllers.CastleQuest;
 using Selririx.Moefan.Controllers.Common.Overlay;
-using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Controllers.Quest;
 using Selririx.Moefan.Controllers.QuestPreparation;
 using Selririx.Moefan.Data.Dao;
@@ -15,10 +14,14 @@ namespace Game.Tests
 {
 	public class QuestTests : SignedInTest
 	{
-		void Open(Action<Player> setUp = null)
+		// from Home's quest sub-menu, as a player goes
+		void Open(Action<Player> setUp = null, string button = "MainQuest", string scene = "QuestTop")
 		{
 			SignInToGacha(setUp);
-			Load("QuestTop");
+			Load("Home");
+			Tap("SubCommandController.On" + button + "ButtonDown");
+			RunUntilScene(scene);
+			Host.Settle();
 		}
 
 		void Tap(string what)
@@ -39,23 +42,197 @@ namespace Game.Tests
 			Host.Settle();
 		}
 
+		[Fact]
+		public void SwitchesAreasPicksADifficultyAndChoosesAQuest()
+		{
+			Open();
+			Assert.Contains("水辺の村", Host.Show());
+			Tap("QuestTopController.OnSpecialAreaButton");
+			Assert.Contains("常夏の島", Host.Show());
+			Assert.DoesNotContain("水辺の村", Host.Show());
+			Tap("QuestTopController.OnMainAreaButton");
+			OpenArea("水辺の村");
+			Assert.Contains("村はずれ", Host.Show());
+			Tap("QuestTopController.OnHardQuestButton");
+			Assert.Contains("村はずれの沼", Host.Show());
+			Tap("QuestTopController.OnNormalQuestButton");
+			ChooseQuest("村はずれ");
+			RunUntilScene("QuestPreparation");
+			Assert.Equal(10011, MemoryStorageManager.Instance.Load<Selririx.Moefan.Models.Entities.Quest>(MemoryStorageManager.StorageKey.SelectedQuest).Get().id);
+		}
 
+		[Fact]
+		public void PressingAQuestShowsItsMissions()
+		{
+			Open();
+			OpenArea("水辺の村");
+			Tap("QuestTopController.OnHardQuestButton");
+			var cell = UnityEngine.Object.FindObjectsOfType<QuestCellController>().First(c => c.quest.name == "村はずれの沼");
+			cell.OnPress();
+			Host.Settle();
+			Assert.Contains("クエストを3回クリア(0/3)", Host.Show());
+			cell.OnPressExit();
+			Host.Settle();
+			Assert.DoesNotContain("クエストを3回クリア", Host.Show());
+		}
 
+		[Fact]
+		public void ReturnGoesFromTheQuestListToTheAreaListThenHome()
+		{
+			Open();
+			OpenArea("水辺の村");
+			Assert.Contains("村はずれ", Host.Show());
+			Tap("returnButton");
+			Assert.Contains("月影の洞窟", Host.Show());
+			Tap("returnButton");
+			RunUntilScene("Home");
+		}
 
+		[Fact]
+		public void UnlocksALockedAreaWithAKey()
+		{
+			Open();
+			OpenArea("月影の洞窟");
+			Tap("YesButton");
+			Assert.Contains("洞窟の奥", Host.Show());
+			Assert.Equal(0, Player.AreaKeys[1]);
+			Assert.True(Player.AreaUnlocks[2] > DateTime.Now);
+		}
 
+		[Fact]
+		public void RecoversQuestPointsWithStonesBeforeTheQuest()
+		{
+			Open(p => { p.QuestPoint = 1; p.FreeStone = 7; });
+			OpenArea("水辺の村");
+			ChooseQuest("村はずれ");
+			Assert.Contains("必要魔鉱石：5", Host.Show());
+			Tap("YesButton");
+			Assert.Contains("回復しました", Host.Show());
+			Assert.Equal(20, Player.QuestPoint);
+			Assert.Equal(2, Player.FreeStone);
+			Tap("OKButton");
+			RunUntilScene("QuestPreparation");
+		}
+
+		[Fact]
+		public void AStoneShortfallOffersThePaymentWindow()
+		{
+			Open(p => { p.QuestPoint = 1; p.FreeStone = 0; });
+			OpenArea("水辺の村");
+			ChooseQuest("村はずれ");
+			Tap("YesButton");
+			Assert.Contains("魔鉱石が足りません。", Host.Show());
+			Tap("YesButton");
+			Assert.Equal(1, Player.QuestPoint);
+			Assert.Equal("QuestTop", Engine.CurrentScene);
+		}
+
+		[Fact]
+		public void AFullMonsterBoxStopsTheQuest()
+		{
+			Open(p => p.MaxMonsterStockCount = 1);
+			OpenArea("水辺の村");
+			ChooseQuest("村はずれ");
+			Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<OverMaxMonsterStockWindowController>());
+			Assert.Equal("QuestTop", Engine.CurrentScene);
+		}
 
 		[Fact]
 		public void TheCastleIsLockedBelowItsLevel()
 		{
-			SignInToGacha();
-			Load("CastleQuestTop");
+			Open(null, "CastleQuest", "CastleQuestTop");
 			Assert.Contains("魔王ランク3以上で解放されます", Host.Show());
 			Tap("OKButton");
 			RunUntilScene("Home");
 		}
 
+		[Fact]
+		public void ShowsTheCastleItsTreasuresRankingAndARankedParty()
+		{
+			Open(p => {
+				p.Exp = 300;
+				var mia = GameServerState.Players.Values.First(x => x.Nickname == "ミア");
+				foreach (var q in new long[] { 900011, 900021 }) {
+					mia.ClearedQuests[q] = 1;
+					mia.CastleRuns[q] = (DateTime.Now, mia.Monsters.Select(m => m.Id).ToList());
+				}
+			}, "CastleQuest", "CastleQuestTop");
+			Assert.Contains("魔王城が解放されました。", Host.Show());
+			Tap("OKButton");
+			Tap("CastleQuestTopController.OnTapTreasureDetail");
+			Assert.Contains("ハードを踏破", Host.Show());
+			Tap("CastleQuestTreasureDetailWindowController.OnClose");
+			Tap("CastleQuestTopController.OnTapRankingDetail");
+			Assert.Contains("ミア", Host.Show());
+			Tap("CastleQuestRankingDetailController.OnClick");
+			Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<CastleQuestCompletedMemberWindowController>());
+			Tap("CastleQuestCompletedMemberWindowController.OnOk");
+			Tap("CastleQuestRankingDetailWindowController.OnClose");
+			Tap("CastleQuestTopController.OnTapReturnButton");
+			RunUntilScene("Home");
+		}
 
-		// The confirm panel's two party cells are scene content (TeamOrganizationLayoutController.OrganizeMonsterCells):
-		// the test puts them there as the scene file would, before the scene's Start.
+		[Fact]
+		public void PicksTheCastleDifficultyAndChallengesAFloor()
+		{
+			Open(p => p.Exp = 300, "CastleQuest", "CastleQuestTop");
+			Tap("OKButton");
+			Tap("CastleQuestTopController.OnTapDifficultySelect");
+			Tap("CastleQuestDifficultySelectWindowController.OnTapHard");
+			// the game keeps the normal panels (2F, 1F) and adds the hard ones after them, floors now reversed (1F, 2F):
+			// the third button is the first floor's hard quest, the one ready
+			Tap("CastleQuestButtonController.OnClick 3");
+			Assert.Contains("【消費魔力: 8】", Host.Show());
+			Tap("CastleQuestExecuteConfirmWindowController.OnTapSubmit");
+			RunUntilScene("QuestPreparation");
+			Assert.Equal(2, MemoryStorageManager.Instance.Load<Selririx.Moefan.Models.Entities.Quest>(MemoryStorageManager.StorageKey.SelectedQuest).Get().level);
+			Assert.True(MemoryStorageManager.Instance.Load<Selririx.Moefan.Models.Entities.Castle>(MemoryStorageManager.StorageKey.SelectedCastleQuest).IsDefined());
+			Tap("QuestPreparationController.OnReturnExec");
+			RunUntilScene("CastleQuestTop");
+		}
+
+		[Fact]
+		public void SortsTheHelpers()
+		{
+			Open(p => {
+				foreach (var friend in GameServerState.Players.Values.Where(x => x.Nickname == "ミア" || x.Nickname == "ルゥ").ToList()) {
+					GameServerState.Friendships.Add(new Friendship { Id = GameServerState.NextId(), AId = p.Id, BId = friend.Id, Time = DateTime.Now });
+				}
+			});
+			OpenArea("水辺の村");
+			ChooseQuest("村はずれ");
+			RunUntilScene("QuestPreparation");
+			var grid = UnityEngine.Object.FindObjectOfType<QuestPreparationHelperSelectController>().friendCharacterCellGrid.transform;
+			Func<string> first = () => grid.GetChild(0).GetComponent<FriendGridController>().nameText.text;
+			Assert.Equal("ルゥ", first());
+			// by element: ミア's air monster before ルゥ's earth one
+			Tap("MonsterListElementSortController.OnTap");
+			Assert.Equal("ミア", first());
+		}
+
+		[Fact]
+		public void ChoosesAHelperTakesTheRecommendedPartyAndStartsTheBattle()
+		{
+			Player mia = null;
+			Open(p => {
+				mia = GameServerState.Players.Values.First(x => x.Nickname == "ミア");
+				GameServerState.Friendships.Add(new Friendship { Id = GameServerState.NextId(), AId = p.Id, BId = mia.Id, Time = DateTime.Now });
+			});
+			OpenArea("水辺の村");
+			UnityEngine.Object.FindObjectsOfType<QuestCellController>().First(c => c.quest.name == "村はずれ").OnTap();
+			RunUntilScene("QuestPreparation");
+			Tap("FriendGridController.OnTap");
+			Tap("QuestPreparationConfirmController.OnOsusumeExec");
+			Tap("OKButton");
+			Tap("QuestPreparationConfirmController.OnBattleExec");
+			// the quest's opening story is unread: it plays first, then the battle
+			RunUntilScene("BattleStory", 60);
+			Tap("BattleStoryStageController.Skip");
+			RunUntilScene("Battle", 60);
+			Assert.Equal(new[] { Player.Monsters[0].Id }, Player.QuestTransaction.UserMonsterIds);
+			Assert.Equal(mia.LeaderUserMonsterId, Player.QuestTransaction.HelperUserMonsterId);
+			Assert.Equal(15, Player.QuestPoint);
+			Assert.Equal(Player.Monsters[0].Id, new TeamOrgnaizationDao().FindByAreaIdAndLevel(1, 1).Get().details[0].userMonsterId);
+		}
 	}
 }

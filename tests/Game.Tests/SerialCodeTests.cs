@@ -23,7 +23,26 @@ namespace Game.Tests
 			Host.Settle();
 		}
 
+		[Fact]
+		public void ListsTheCampaigns()
+		{
+			Open();
+			var show = Host.Show();
+			Assert.Contains("titleText: 友達招待", show);
+			Assert.Contains("titleText: リリース記念キャンペーン", show);
+		}
 
+		[Fact]
+		public void RegistersTheValidCodeAndRefusesAWrongOne()
+		{
+			var cell = Open("リリース記念キャンペーン");
+			Submit(cell, "WRONG");
+			Assert.Contains("シリアルコードが正しくありません。", Host.Show());
+			Host.Execute("tap OKButton");
+			Submit(cell, "MOEFAN2026");
+			Assert.Contains("報酬をGETしました。", Host.Show());
+			Assert.Single(Player.Presents, x => x.ItemKind == "Stone" && x.ItemCount == 10);
+		}
 
 		[Fact]
 		public void RegistersAFriendsInvitationId()

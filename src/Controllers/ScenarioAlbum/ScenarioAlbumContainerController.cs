@@ -58,6 +58,7 @@ namespace Selririx.Moefan.Controllers.ScenarioAlbum
                 yield return null;
             }
 
+			foreach (Transform child in chaptersContainer.transform) { Destroy(child.gameObject); }
 			// On the failure path chapters is still null here, so this loop throws and callback is
 			// not reached.
 			foreach (ScenarioAlbumChapter chapter in chapters) {

@@ -1,5 +1,5 @@
-// Stand-in for msgpack-unity's MsgPack.ObjectPacker: not msgpack-unity; an object is a map keyed by its public fields'
-// names (lists and arrays are arrays, enums their numbers, unknown keys ignored on reading), written and read by
+// Stand-in for msgpack-unity's MsgPack.ObjectPacker: not msgpack-unity; an object is a map keyed by the names of its public fields
+// and read-write properties of concrete types (lists and arrays are arrays, enums their numbers, unknown keys ignored on reading), written and read by
 // MessagePack-CSharp. The server stand-in's maps (contractless, keyed by member name) read the same way.
 using System;
 using System.Collections;
@@ -16,7 +16,10 @@ namespace MsgPack
 
 		public T Unpack<T>(byte[] buf) => (T)FromTree(typeof(T), MessagePackSerializer.Deserialize<object>(buf, MessagePackSerializerOptions.Standard));
 
-		static FieldInfo[] Fields(Type type) => type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+		static IEnumerable<(string Name, Type Type, Func<object, object> Get, Action<object, object> Set)> Members(Type type) =>
+			type.GetFields(BindingFlags.Instance | BindingFlags.Public).Select(f => (f.Name, f.FieldType, (Func<object, object>)f.GetValue, (Action<object, object>)f.SetValue))
+				.Concat(type.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(p => p.GetIndexParameters().Length == 0 && p.GetGetMethod() != null && p.GetSetMethod() != null && !p.PropertyType.IsAbstract)
+					.Select(p => (p.Name, p.PropertyType, (Func<object, object>)p.GetValue, (Action<object, object>)p.SetValue)));
 
 		static object ToTree(object o)
 		{
@@ -36,7 +39,7 @@ namespace MsgPack
 			if (o is IEnumerable list) {
 				return list.Cast<object>().Select(ToTree).ToArray();
 			}
-			return Fields(o.GetType()).ToDictionary(f => (object)f.Name, f => ToTree(f.GetValue(o)));
+			return Members(o.GetType()).ToDictionary(f => (object)f.Name, f => ToTree(f.Get(o)));
 		}
 
 		static object FromTree(Type type, object v)
@@ -81,9 +84,9 @@ namespace MsgPack
 			var o = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 			var map = (IDictionary<object, object>)v;
-			foreach (var f in Fields(type)) {
+			foreach (var f in Members(type)) {
 				if (map.TryGetValue(f.Name, out var value)) {
-					f.SetValue(o, FromTree(f.FieldType, value));
+					f.Set(o, FromTree(f.Type, value));
 				}
 			}
 			return o;

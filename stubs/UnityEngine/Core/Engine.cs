@@ -25,6 +25,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 		static readonly Dictionary<Type, Type[]> required = new Dictionary<Type, Type[]>();
 		internal static Phase phase;
+		internal static volatile int generation;
 		static bool loadedInFrame;
 
 		// The loaded (non-additive) scene's name.
@@ -153,6 +154,7 @@ namespace UnityEngine
 			foreach (var go in objects.Where(g => g.tr.parentTr is null).ToArray()) {
 				DestroyNow(go);
 			}
+			generation++;
 			objects.Clear();
 			behaviours.Clear();
 			toStart.Clear();
@@ -165,6 +167,7 @@ namespace UnityEngine
 			CurrentScene = null;
 			phase = Phase.None;
 			Time.Reset();
+			Input.Reset();
 			Resources.Clear();
 			Application.Reset();
 		}

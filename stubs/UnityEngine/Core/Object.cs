@@ -15,7 +15,14 @@ namespace UnityEngine
 		static readonly Dictionary<Type, FieldInfo[]> copiedFields = new Dictionary<Type, FieldInfo[]>();
 		int instanceId = Interlocked.Increment(ref lastId);
 		string objectName = "";
-		internal bool destroyed;
+		bool destroyedFlag;
+		// Engine.Reset ends every object made before it, those a game thread makes while it runs included.
+		readonly int generation = Engine.generation;
+
+		internal bool destroyed {
+			get => destroyedFlag || generation != Engine.generation;
+			set => destroyedFlag = value;
+		}
 
 		public Object()
 		{

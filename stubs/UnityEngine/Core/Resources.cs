@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Resources and AssetBundle: not Unity; there are no asset files, so loads hand back blank assets (a GameObject is a prefab placeholder, see Placeholders, built from its view file where one ships).
+// Stand-in for Unity's UnityEngine.Resources and AssetBundle: not Unity; there are no asset files, so loads hand back blank assets (a GameObject is a prefab placeholder, see Placeholders, built from its view file where one ships; a TextAsset is Resources/<path>.json where one ships).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +18,9 @@ namespace UnityEngine
 			var key = typeof(T).FullName + ":" + path;
 			if (!loaded.TryGetValue(key, out var asset) || asset == null) {
 				var name = path.Substring(path.LastIndexOf('/') + 1);
-				loaded[key] = asset = typeof(T) == typeof(GameObject) ? LoadView(path, name) : Placeholders.Blank(typeof(T), name);
+				var text = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+				loaded[key] = asset = typeof(T) == typeof(GameObject) ? LoadView(path, name)
+					: typeof(T) == typeof(TextAsset) && File.Exists(text) ? new TextAsset(File.ReadAllText(text)) { name = name } : Placeholders.Blank(typeof(T), name);
 			}
 			return asset as T;
 		}
@@ -49,10 +51,14 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Children first, so a field can point at one: {"ref": "Child/Path"} is that object, or its component of the
-		// field's type. Fields left null then get blank placeholders.
+		// A node's "tag" is its GameObject's tag. Children first, so a field can point at one: {"ref": "Child/Path"} is that
+		// object, or its component of the field's type; {"prefab": "path"} is the prefab Load builds from that path (outside
+		// the scenes). Fields left null then get blank placeholders.
 		static void Build(GameObject go, JsonElement node, Transform root)
 		{
+			if (node.TryGetProperty("tag", out var tag)) {
+				go.tag = tag.GetString();
+			}
 			if (node.TryGetProperty("children", out var children)) {
 				foreach (var c in children.EnumerateArray()) {
 					var child = new GameObject(c.GetProperty("name").GetString(), go.tr is RectTransform) { prefabPlaceholder = true, fillPath = new HashSet<Type>() };
@@ -67,8 +73,11 @@ namespace UnityEngine
 					var component = Engine.AddComponent(go, type, null);
 					if (c.TryGetProperty("fields", out var fields)) {
 						foreach (var f in fields.EnumerateObject()) {
+							// a field, or else a property an engine component keeps (e.g. Canvas.worldCamera)
 							var field = type.GetField(f.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-							field.SetValue(component, Value(f.Value, field.FieldType, root ?? go.tr, go, f.Name));
+							var property = field == null ? type.GetProperty(f.Name) : null;
+							var value = Value(f.Value, field?.FieldType ?? property.PropertyType, root ?? go.tr, go, f.Name);
+							if (field != null) field.SetValue(component, value); else property.SetValue(component, value);
 						}
 					}
 					Placeholders.Fill(component, go, new HashSet<Type> { type });
@@ -76,22 +85,24 @@ namespace UnityEngine
 			}
 		}
 
-		// A number for a list or array of objects: that many blank placeholders, children named after the field.
+		// A number for a list or array of objects: that many blank placeholders, children named after the field; a JSON
+		// array: its items; {"prefab": "path"}: the prefab asset at that Resources path (or its component of the field's type).
 		static object Value(JsonElement v, Type type, Transform root, GameObject owner, string name)
 		{
-			if (v.ValueKind == JsonValueKind.Number && (type.IsArray || type.IsGenericType)) {
+			if ((v.ValueKind == JsonValueKind.Number || v.ValueKind == JsonValueKind.Array) && (type.IsArray || type.IsGenericType)) {
 				var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-				var items = Enumerable.Range(0, v.GetInt32()).Select(i => {
+				var items = v.ValueKind == JsonValueKind.Array ? v.EnumerateArray().Select(e => Value(e, element, root, owner, name)).ToArray()
+					: Enumerable.Range(0, v.GetInt32()).Select(i => {
 					var child = new GameObject(name + i, owner.tr is RectTransform) { prefabPlaceholder = true, fillPath = new HashSet<Type>() };
 					child.tr.Link(owner.tr, false);
-					return element == typeof(GameObject) ? child : (object)child.GetComponent(element);
+					return element == typeof(GameObject) ? child : typeof(Component).IsAssignableFrom(element) ? child.GetComponent(element) : Placeholders.Blank(element, name + i);
 				}).ToArray();
 				var array = Array.CreateInstance(element, items.Length);
 				Array.Copy(items, array, items.Length);
 				return type.IsArray ? array : Activator.CreateInstance(type, array);
 			}
 			if (v.ValueKind == JsonValueKind.Object) {
-				var target = root.Find(v.GetProperty("ref").GetString()).gameObject;
+				var target = v.TryGetProperty("prefab", out var prefab) ? Load<GameObject>(prefab.GetString()) : root.Find(v.GetProperty("ref").GetString()).gameObject;
 				return type == typeof(GameObject) ? target : (object)target.GetComponent(type);
 			}
 			return type.IsEnum ? Enum.Parse(type, v.GetString()) : v.ValueKind == JsonValueKind.String ? v.GetString()

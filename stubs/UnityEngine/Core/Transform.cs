@@ -203,11 +203,18 @@ namespace UnityEngine
 			set { lp = new Vector3(value.x, value.y, lp.z); }
 		}
 
-		// The size is sizeDelta plus the anchors' share of the parent's rect, as in Unity.
+		static bool InCanvas(Transform t) => t is not null && (t.go.components.OfType<Canvas>().Any() || InCanvas(t.parentTr));
+
+		// The size is sizeDelta plus the anchors' share of the parent's rect, as in Unity; a root canvas (no canvas above it)
+		// not in world space is sized to the screen, as Unity drives it.
 		public Rect rect {
 			get {
 				float w = size.x, h = size.y;
-				if (parentTr is RectTransform p) {
+				if (go.components.OfType<Canvas>().Any(c => c.renderMode != RenderMode.WorldSpace)
+					&& !InCanvas(parentTr)) {
+					w = Screen.width;
+					h = Screen.height;
+				} else if (parentTr is RectTransform p) {
 					var pr = p.rect;
 					w += pr.width * (aMax.x - aMin.x);
 					h += pr.height * (aMax.y - aMin.y);

@@ -36,6 +36,7 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] current) { touchList = current ?? new Touch[0]; }
 		public static void SetMouseButton(int button, bool held) => Set(buttons, button, held);
 		public static void SetKey(KeyCode key, bool held) => Set(keys, key, held);
+		internal static void Reset() { touchList = new Touch[0]; buttons.Clear(); keys.Clear(); }
 
 		static void Set<T>(Dictionary<T, (bool held, int frame)> d, T id, bool held)
 		{

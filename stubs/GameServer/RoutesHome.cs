@@ -1,0 +1,96 @@
+// Stand-in for the game server's Home routes (not rebuilt): the notice page and its newer-notice check, the daily login
+// bonus (into the present box), the present box (list, receive, history) and the protect setting.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+
+namespace GameServer
+{
+    static partial class Routes
+    {
+        static void MapHome(WebApplication app)
+        {
+            Api(app, "GET", "notices/", true, (p, f, r) => Page(Master.Items("notices").Select(n => n["time"] + " " + n["title"] + ": " + n["body"])));
+            // "/notices/inquire_newer?lastInquiredTime=…" arrives with its query escaped into the path
+            Api(app, "GET", "notices/{**rest}", true, (p, f, r) =>
+            {
+                var last = Uri.UnescapeDataString((string)r.RouteValues["rest"] ?? "").Split('=').Last();
+                var newest = Master.Items("notices").Max(n => (string)n["time"]);
+                return Json(r, new { entry = new { status = string.CompareOrdinal(newest, last) > 0 ? "Updated" : "AlreadyRead", lastInquiredTime = Time(DateTime.Now) } });
+            });
+            Api(app, "POST", "v2.1.0/users/@me/login_bonuses/receive", true, (p, f, r) =>
+            {
+                object main = null;
+                if (p.LoginBonusTime.Date != DateTime.Now.Date)
+                {
+                    p.LoginBonusTime = DateTime.Now;
+                    var days = Master.Items("loginBonuses").ToList();
+                    var bonus = days[p.LoginBonusDays++ % days.Count];
+                    var present = GiveToPresentBox(p, (string)bonus["itemKind"], Convert.ToInt64(bonus["itemId"]), Convert.ToInt64(bonus["itemCount"]), (string)bonus["name"], "ログインボーナス");
+                    main = new { id = bonus["id"], message = bonus["message"], voiceId = bonus["voiceId"], userPresent = PresentEntry(present) };
+                }
+                return Pack(r, new { entry = new { user = User(p), mainItem = main, eventItem = (object)null, donations = None, advertisements = None, loginBonusReceivedUrls = None } });
+            });
+            Api(app, "GET", "v1.4.0/users/@me/presents/", true, (p, f, r) => Pack(r, new { entry = p.Presents.Select(PresentEntry).ToList() }));
+            Api(app, "GET", "v1.4.0/users/@me/presents/history", true, (p, f, r) => Pack(r, new { entry = p.PresentHistory.Select(x => new { id = x.Id, itemKind = x.ItemKind,
+                itemId = x.ItemId, itemCount = x.ItemCount, name = x.Name, description = x.Description, receivedTime = Time(x.DeliveredTime) }).ToList() }));
+            Api(app, "POST", "v3.0.0/users/@me/presents/receive", true, (p, f, r) =>
+            {
+                var ids = f.Keys.Where(k => k.StartsWith("userPresentIds[")).Select(k => (string)f[k]).ToList();
+                var chosen = p.Presents.Where(x => ids.Contains(x.Id.ToString())).ToList();
+                if (chosen.Count < ids.Count)
+                    return Bad("present_not_found");
+                var results = new List<object>();
+                var monsters = new List<object>();
+                foreach (var x in chosen)
+                {
+                    if (x.ItemKind == "Monster" && p.Monsters.Count + x.ItemCount > p.MaxMonsterStockCount)
+                    {
+                        results.Add(new { status = "Skip", reason = "MonsterStockFull", userPresent = PresentEntry(x) });
+                        continue;
+                    }
+                    switch (x.ItemKind)
+                    {
+                        case "Gold": p.Gold += x.ItemCount; break;
+                        case "Stone": p.FreeStone += x.ItemCount; break;
+                        case "GachaPoint": p.GachaPoint += x.ItemCount; break;
+                        case "QuestPoint": p.QuestPoint += (int)x.ItemCount; break;
+                        case "AreaKey": p.AreaKeys[x.ItemId] = p.AreaKeys.GetValueOrDefault(x.ItemId) + x.ItemCount; break;
+                        case "CurrencyItem": p.CurrencyItems[x.ItemId] = p.CurrencyItems.GetValueOrDefault(x.ItemId) + x.ItemCount; break;
+                        case "Food": p.Foods[x.ItemId] = p.Foods.GetValueOrDefault(x.ItemId) + x.ItemCount; break;
+                        case "Monster":
+                            for (var i = 0; i < x.ItemCount; i++)
+                            {
+                                var first = !p.Album.Contains(x.ItemId);
+                                monsters.Add(new { isFirst = first, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(x.ItemId)) });
+                            }
+                            break;
+                    }
+                    p.Presents.Remove(x);
+                    p.PresentHistory.Add(x);
+                    x.DeliveredTime = DateTime.Now;
+                    results.Add(new { status = "Receive", reason = (string)null, userPresent = PresentEntry(x) });
+                }
+                return Pack(r, new { entry = new { user = User(p), receivedUserMonsters = monsters, userPresents = p.Presents.Select(PresentEntry).ToList(), results } });
+            });
+            Api(app, "PUT", "configurations/protect", true, (p, f, r) =>
+            {
+                p.ProtectRarities = new[] { f["rarity4"] == "true", f["rarity5"] == "true", f["rarity6"] == "true" };
+                return Pack(r, new { entry = new { userProtectSetting = Protect(p) } });
+            });
+        }
+
+        static object Protect(Player p) { return new { rarity4 = p.ProtectRarities[0], rarity5 = p.ProtectRarities[1], rarity6 = p.ProtectRarities[2] }; }
+
+        /// <summary>The configuration as the account sees it: the notice page on this server, its own protect setting.</summary>
+        static Dictionary<string, object> Configuration(Player p, Microsoft.AspNetCore.Http.HttpRequest r)
+        {
+            var c = new Dictionary<string, object>((Dictionary<string, object>)Master.Data["configuration"]);
+            c["noticeTopUrl"] = r.Scheme + "://" + r.Host + "/" + c["noticeTopUrl"];
+            if (p.ProtectRarities != null)
+                c["protectSetting"] = new { protectSetting = Protect(p) };
+            return c;
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System.Linq;
+using GameServer;
+using Selririx.Moefan.Controllers.Common.GlobalMenu;
+using Selririx.Moefan.Controllers.ProtectSetting;
+using Selririx.Moefan.Data.Dao;
+using Selririx.Moefan.Services;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class HomeTests : SignedInTest
+	{
+		// Arrival: the notice (read once it is closed), then the day's login bonus into the present box; a second visit the same
+		// day shows neither.
+		[Fact]
+		public void ArrivalShowsTheNoticeOnceAndGivesTheDailyLoginBonus()
+		{
+			SignIn();
+			Assert.True(new NoticeReadService().IsRead());
+			Assert.Equal("ガチャポイント", Player.Presents.Single().Name);
+			Assert.Contains("presentCountText: 1", Host.Execute("show"));
+
+			Load("Home");
+			Assert.Empty(Object.FindObjectsOfType<Selririx.Moefan.Controllers.Common.Overlay.OverlayWebViewWindowController>());
+			Assert.Equal(1, Player.LoginBonusDays);
+		}
+
+		[Fact]
+		public void PresentBoxReceivesOneThenAllAndShowsTheHistory()
+		{
+			SignIn(p => p.Presents.Add(new PlayerPresent { Id = GameServerState.NextId(), ItemKind = "Stone", ItemCount = 3, Name = "魔鉱石" }));
+			var points = Player.GachaPoint;
+			Host.Execute("tap GlobalMenuController.ShowPresentBox");
+			Assert.Contains("ガチャポイント", Host.Execute("show"));
+			Host.Execute("tap receiveButton");
+			Host.Settle();
+			Assert.Single(Player.Presents);
+			Host.Execute("tap PresentBoxController.AllReceive");
+			Host.Execute("tap OKButton");
+			Assert.Empty(Player.Presents);
+			Assert.Equal(points + 100, Player.GachaPoint);
+			Assert.Equal(53, Player.FreeStone);
+			Host.Execute("tap PresentBoxController.OnHistoryButton");
+			Assert.Contains("魔鉱石", Host.Execute("show"));
+			Host.Execute("tap PresentBoxController.OnCloseButton");
+			Assert.Contains("presentCountText: \n", Host.Execute("show"));
+		}
+
+		[Fact]
+		public void MenuEntriesGoToTheirScenes()
+		{
+			SignIn();
+			foreach (var (menu, entry, scene) in new[] {
+				("OnQuestButtonDown", "SubCommandController.OnMainQuestButtonDown", "QuestTop"),
+				("OnMonsterButtonDown", "SubCommandController.OnEnhancementButtonDown", "EnhancementMonster"),
+				("OnRestaurantButtonDown", "SubCommandController.OnKitchenButtonDown", "Kitchen"),
+				("OnDateButtonDown", null, "DateTop"),
+				("OnHomeButtonDown", null, "Home"),
+				("OnTitleDown", null, "Title") }) {
+				Host.Execute("tap GlobalMenuController." + menu);
+				if (entry != null) {
+					Host.Execute("tap " + entry);
+				}
+				RunUntilScene(scene);
+				Host.Settle();
+			}
+		}
+
+		[Fact]
+		public void RestaurantIsNotReadyWhileTheKitchenIsClosed()
+		{
+			var conf = (System.Collections.Generic.Dictionary<string, object>)Master.Data["configuration"];
+			conf["openedKitchen"] = false;
+			try {
+				SignIn();
+				Host.Execute("tap GlobalMenuController.OnRestaurantButtonDown");
+				Assert.Contains("準備中", Host.Execute("show"));
+			} finally {
+				conf["openedKitchen"] = true;
+			}
+		}
+
+		[Fact]
+		public void OptionsOpenTheCreditsAndSaveTheProtectSettingOnTheServer()
+		{
+			SignIn();
+			Host.Execute("tap OptionController.OnTap");
+			Host.Execute("tap GameConfigController.OnCreditButton");
+			Assert.Single(Object.FindObjectsOfType<Selririx.Moefan.Controllers.Credit.CreditWindowController>());
+			Host.Execute("tap CreditWindowController.OnClose");
+			Host.Execute("tap GameConfigController.OnProtectSettingButton");
+			Host.Settle();
+			Object.FindObjectOfType<ProtectSettingWindowController>().rare4ToggleController.toggle.isOn = true;
+			Host.Execute("tap ProtectSettingWindowController.OnOk");
+			Host.Settle();
+			Assert.Equal(new[] { true, true, true }, Player.ProtectRarities);
+		}
+
+		[Fact]
+		public void TheLeaderTalksWhenTouched()
+		{
+			SignIn();
+			Host.Execute("tap allTouchController");
+			Engine.Run(1);
+			Assert.Contains("なあに？", Host.Show());
+		}
+	}
+}
