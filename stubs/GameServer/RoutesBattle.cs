@@ -39,7 +39,7 @@ namespace GameServer
             });
         }
 
-        /// <summary>Ends the quest in play: the user and each party monster gain the quest's exp and gold, its treasure monsters join the box.</summary>
+        /// <summary>Ends the quest in play: the user and each party monster gain the quest's exp and gold, its treasure monsters join the box; the helper's owner is named.</summary>
         static object Finish(Player p)
         {
             var t = p.QuestTransaction;
@@ -64,13 +64,15 @@ namespace GameServer
                 var isFirst = !p.Album.Contains(Convert.ToInt64(id));
                 return new { isFirst, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(Convert.ToInt64(id))) };
             }).ToList();
+            var helper = GameServerState.Players.Values.FirstOrDefault(x => x.Id != p.Id && x.Monsters.Any(m => m.Id == t.HelperUserMonsterId));
             p.ClearedQuests[t.QuestId] = p.ClearedQuests.GetValueOrDefault(t.QuestId) + 1;
             p.QuestTransaction = null;
             return new { gotUserExp = Get("userExp"), gotMonsterExp = Get("monsterExp"), gotGold = Get("gold"), gotDatePoint = 0,
                 beforeUser, afterUser = User(p), beforeUserMonsters = beforeMonsters, afterUserMonsters = party.Select(m => UserMonster(p, m)).ToList(),
                 treasureUserMonsters = treasures, treasureGotFoods = None, beforeQuest = quest, afterQuest = quest, openedQuests = None,
                 missionUserMonsters = None, afterUserAreaKeys = None, gotMissionCurrencyItems = None, gotCurrencyItems = None,
-                gotCastleTreasures = None, castleTreasureUserMonsters = None, gotFoodsByFoodAbility = None, gotFoodsByMission = None };
+                gotCastleTreasures = None, castleTreasureUserMonsters = None, gotFoodsByFoodAbility = None, gotFoodsByMission = None,
+                helperUser = helper == null ? null : new { isFriend = FriendOf(p, helper.Id) != null, user = SimpleUser(helper) } };
         }
     }
 }

@@ -71,6 +71,20 @@ namespace Game.Tests
 			Assert.Empty(Object.FindObjectsOfType<KitchenCookingRecipeCellController>().Where(c => c.gameObject.activeInHierarchy));
 		}
 
+		[Fact]
+		public void SkipsCookingWithStonesAndCollectsTheDishWithALevelUp()
+		{
+			Open("Kitchen", Cook);
+			Host.Execute("tap KitchenSpaceController.OnTapButton");
+			Host.Execute("tap CookingSkipConfirmWindowController.OnTapExec");
+			Host.Settle();
+			Assert.InRange(Player.FreeStone, 40, 49); // a stone a started minute left; sign-in takes a load-dependent part of the 10
+			Host.Execute("tap KitchenSpaceController.OnTapButton");
+			Host.Execute("wait 5");
+			Assert.Contains("厨房レベルが2になりました。", Host.Show());
+			Assert.Equal(1, Player.Foods[2]);
+			Assert.Equal(2, new UserKitchenDao().LoadOrException().level);
+		}
 
 		[Fact]
 		public void RemainingTimeRunsOnTheSimulatedClock()

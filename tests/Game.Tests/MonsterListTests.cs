@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using Selririx.Framework;
+using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Controllers.MonsterList;
+using Selririx.Moefan.Controllers.MonsterList.Enhancement;
 using Selririx.Moefan.Controllers.MonsterList.Evolution;
 using Selririx.Moefan.Controllers.MonsterList.Filter;
 using Selririx.Moefan.Controllers.MonsterList.Sort;
@@ -18,9 +20,13 @@ namespace Game.Tests
 {
 	public class MonsterListTests : SignedInTest
 	{
+		// The enhancement and evolution sub-tutorials count as seen: their talk files are not part of the first commit.
 		void SignInTo(string scene, Action<Player> setUp = null)
 		{
+			// a fresh run: no detail window left open by an earlier test (the flag is static)
+			typeof(UserMonsterCellController).GetField("detailOpened", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 			SignInToGacha(setUp);
+			new SubTutorialStatusDao().Save(new SubTutorialStatus { finishedEnhancement = true, finishedEvolution = true });
 			Load(scene);
 		}
 
@@ -108,13 +114,194 @@ namespace Game.Tests
 			return UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().First(c => c.WrappedUserMonster?.Monster.id == monsterId);
 		}
 
+		[Fact]
+		public void BrowsesNormalAndStockListsAndReturnsHome()
+		{
+			SignInTo("MonsterList", p => p.AddMonster(2));
+			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().Count(c => c.WrappedUserMonster != null));
+			Host.Execute("tap MonsterCatalogController.OnChangeListModeToStock");
+			Host.Settle();
+			Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>(), c => c.WrappedUserMonster != null);
+			Host.Execute("tap MonsterCatalogController.OnChangeListModeToNormal");
+			Host.Execute("tap MonsterCatalogController.OnExecReturn");
+			RunUntilScene("Home");
+		}
 
+		[Fact]
+		public void SortsAndFiltersAndKeepsTheChoice()
+		{
+			SignInTo("MonsterList", p => p.AddMonster(2));
+			Host.Execute("tap UserMonsterListController.OnTapSortAndFilter");
+			Host.Execute("tap Rarity");
+			Host.Execute("tap FilterTab");
+			Host.Execute("tap ElementAir");
+			Host.Execute("tap okButton");
+			Host.Settle();
+			Assert.Contains("currentSortNameText: レアリティ", Host.Show());
+			Assert.Equal(new long[] { 2 }, UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().Where(c => c.WrappedUserMonster != null).Select(c => c.WrappedUserMonster.Monster.id));
+			Load("MonsterList");
+			Assert.Contains("currentSortNameText: レアリティ", Host.Show());
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>(), c => c.WrappedUserMonster != null);
+		}
 
+		[Fact]
+		public void OverStockWindowLeadsToSaleEnhancementOrMoreRoom()
+		{
+			SignInToGacha(p => { p.GachaPoint = 100; p.MaxMonsterStockCount = 1; });
+			new SubTutorialStatusDao().Save(new SubTutorialStatus { finishedEnhancement = true });
+			Panel(2).execButtonLeft.onClick.Invoke();
+			Host.Execute("tap OverMaxMonsterStockWindowController.GoToSellMonster");
+			RunUntilScene("MonsterList");
+			Assert.Contains("titleText: 売却", Host.Execute("show"));
+			Load("Gacha");
+			Panel(2).execButtonLeft.onClick.Invoke();
+			Host.Execute("tap OverMaxMonsterStockWindowController.GoToEnhancement");
+			RunUntilScene("EnhancementMonster");
+			Load("Gacha");
+			Panel(2).execButtonLeft.onClick.Invoke();
+			Host.Execute("tap OverMaxMonsterStockWindowController.ExtendMaxMonster");
+			Host.Execute("tap YesButton");
+			Host.Execute("tap OKButton");
+			Assert.Equal(6, Player.MaxMonsterStockCount);
+			Assert.Equal(45, Player.FreeStone);
+		}
 
+		[Fact]
+		public void ShowsDetailAndProtectsTheMonster()
+		{
+			SignInTo("MonsterList");
+			CellOf(1).OnTap();
+			Host.Execute("tap UserMonsterDetailWindowController.OnChangeSkill");
+			Host.Execute("tap UserMonsterDetailWindowController.OnChangeProfile");
+			Assert.Contains("スライム", Host.Show());
+			Host.Execute("tap UserMonsterDetailWindowController.OnChangeProtection");
+			Host.Execute("tap UserMonsterDetailWindowController.OnCloseButton");
+			Host.Settle();
+			Assert.True(Player.Monsters[0].Protection);
+			Assert.True(new UserMonsterDao().SelectAll()[0].protection);
+		}
 
+		[Fact]
+		public void GoesToDiningFromAnEmptyAbilitySlot()
+		{
+			SignInTo("MonsterList");
+			CellOf(1).OnTap();
+			UnityEngine.Object.FindObjectsOfType<FoodAbilityCellController>().First(c => c.SlotIndex == 0).OnTap();
+			Assert.Contains("魔界食堂へ向かいますか", Host.Show());
+			Host.Execute("tap YesButton");
+			RunUntilScene("Dining");
+			Assert.Equal(Player.Monsters[0].Id, MemoryStorageManager.Instance.Load<long>(MemoryStorageManager.StorageKey.UserMonsterIdForDining).Get());
+		}
 
+		[Fact]
+		public void SetsTheLeader()
+		{
+			SignInTo("MonsterList", p => p.AddMonster(2));
+			Host.Execute("tap MonsterCatalogController.OnChangeSelectLeaderMonsterMode");
+			UnityEngine.Object.FindObjectOfType<MonsterCatalogController>().OnCellTap(CellOf(2));
+			Host.Execute("tap MonsterCatalogSelectLeaderController.OnSettingExec");
+			Host.Settle();
+			Assert.Equal(Player.Monsters[1].Id, Player.LeaderUserMonsterId);
+			Assert.Equal(Player.Monsters[1].Id, UserDataManager.Instance.CurrentUser.leaderUserMonsterId);
+		}
 
+		[Fact]
+		public void ExtendsTheStorageWithStones()
+		{
+			SignInTo("MonsterList");
+			Host.Execute("tap stockAddCellPrefab(Clone)");
+			Host.Execute("tap YesButton");
+			Assert.Contains("拡張しました", Host.Execute("show"));
+			Host.Execute("tap OKButton");
+			Assert.Equal(105, Player.MaxMonsterStockCount);
+			Assert.Equal(45, Player.FreeStone);
+		}
 
+		[Fact]
+		public void EnhancesWithAMaterialForGoldAndSkillLevel()
+		{
+			SignInTo("EnhancementMonster", p => p.AddMonster(1));
+			var enhancement = UnityEngine.Object.FindObjectOfType<MonsterEnhancementController>();
+			var cells = UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().Where(c => c.WrappedUserMonster != null).ToList();
+			enhancement.OnCellTap(cells.First(c => c.WrappedUserMonster.UserMonster.id == Player.LeaderUserMonsterId));
+			Host.Execute("tap MonsterEnhancementController.OnChangeSacrifice");
+			enhancement.OnCellTap(cells.First(c => c.WrappedUserMonster.UserMonster.id != Player.LeaderUserMonsterId));
+			Host.Execute("tap MonsterEnhancementController.OnCommitMaterial");
+			Host.Execute("tap MonsterEnhancementController.OnEnhancementExec");
+			Host.Execute("tap EnhancementConfirmController.OnOk");
+			Host.Settle();
+			Assert.Equal(10000 - 100, Player.Gold);
+			Assert.Equal(75, Player.Monsters.Single().Exp);
+			Assert.Equal(2, Player.Monsters.Single().SkillLevels[0]);
+			Assert.Equal(2, new UserMonsterDao().SelectAll().Single().skill1Level);
+			Host.Execute("wait 5");
+			Host.Execute("tap nextButton");  // level up shown
+			Host.Execute("wait 5");
+			Host.Execute("tap nextButton");  // skill up shown
+			Host.Execute("wait 5");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<EnhancementDirectionController>());
+			Host.Execute("tap MonsterEnhancementController.OnReturn");
+			Host.Execute("tap MonsterEnhancementController.OnReturn");
+			RunUntilScene("Home");
+		}
 
+		[Fact]
+		public void ProtectedMonsterIsRefusedForSale()
+		{
+			SignInTo("MonsterList", p => p.Monsters[0].Protection = true);
+			var cell = UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().First(c => c.WrappedUserMonster != null);
+			Host.Execute("tap MonsterCatalogController.OnChangeSellMode");
+			UnityEngine.Object.FindObjectOfType<MonsterCatalogController>().OnCellTap(cell);
+			Host.Execute("tap MonsterCatalogSellController.OnSellExec");
+			Assert.Contains("売却するキャラクターが選択されていません", Host.Show());
+			Assert.Single(Player.Monsters);
+		}
+
+		[Fact]
+		public void SellsAMonsterForGold()
+		{
+			SignInTo("MonsterList", p => p.AddMonster(2));
+			var gold = Player.Gold;
+			var cell = UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().First(c => c.WrappedUserMonster?.UserMonster.id != Player.LeaderUserMonsterId);
+			Host.Execute("tap MonsterCatalogController.OnChangeSellMode");
+			UnityEngine.Object.FindObjectOfType<MonsterCatalogController>().OnCellTap(cell);
+			Host.Execute("tap MonsterCatalogSellController.OnSellExec");
+			Host.Execute("tap MonsterSellConfirmOverlayWindowController.OnOk");
+			Host.Settle();
+			Assert.Equal(gold + 350, Player.Gold);
+			Assert.Single(new UserMonsterDao().SelectAll());
+		}
+
+		[Fact]
+		public void EvolutionDirectorPlaysTheStoredEvolutionAndReturnsToTheList()
+		{
+			SignInTo("EvolutionMonster", p => { p.Monsters[0].Level = 3; p.Monsters[0].Exp = 250; p.AddMonster(2); });
+			UnityEngine.Object.FindObjectOfType<MonsterEvolutionController>().OnCellTap(CellOf(1));
+			Host.Execute("tap MonsterEvolutionConfirmController.OnEvolutionExec");
+			Host.Execute("tap EvolutionButton");
+			RunUntilScene("EvolutionDirector");
+			Host.Execute("wait 10");
+			Host.Execute("tap NextButton");
+			RunUntilScene("EvolutionMonster", 60);
+			Assert.Equal(4, Player.Monsters.Single().MonsterId);
+			Assert.Equal(4, new UserMonsterDao().SelectAll().Single().monster.id);
+			Host.Execute("tap MonsterEvolutionController.OnExecReturn");
+			RunUntilScene("Home");
+		}
+
+		[Fact]
+		public void EvolutionDirectorPlaysTheStoredResultThenShowsTheEvolutionList()
+		{
+			SignInToGacha();
+			var before = new UserMonsterDao().SelectAll()[0];
+			var after = new UserMonster { id = before.id, level = 1, skill1Level = 1, currentLoveLevel = before.currentLoveLevel, gotTime = before.gotTime, foodAbilityIds = before.foodAbilityIds,
+				monster = new AlbumMonsterDao().SelectAll().First(a => a.monster.id == 4).monster };
+			MemoryStorageManager.Instance.Save(MemoryStorageManager.StorageKey.EvolutionResult, new EvolutionResult { before = before, after = after, isFirst = true });
+			Load("EvolutionDirector");
+			Host.Execute("wait 10");
+			Host.Execute("tap NextButton");
+			RunUntilScene("EvolutionMonster", 60);
+			Assert.False(MemoryStorageManager.Instance.Load<EvolutionResult>(MemoryStorageManager.StorageKey.EvolutionResult).IsDefined());
+		}
 	}
 }

@@ -101,6 +101,10 @@ namespace UnityEngine
 				Array.Copy(items, array, items.Length);
 				return type.IsArray ? array : Activator.CreateInstance(type, array);
 			}
+			if (type == typeof(Mesh)) {
+				// a mesh asset as the list of its vertices, [[x, y, z], ...]
+				return new Mesh { vertices = v.EnumerateArray().Select(p => new Vector3(p[0].GetSingle(), p[1].GetSingle(), p[2].GetSingle())).ToArray() };
+			}
 			if (v.ValueKind == JsonValueKind.Object) {
 				var target = v.TryGetProperty("prefab", out var prefab) ? Load<GameObject>(prefab.GetString()) : root.Find(v.GetProperty("ref").GetString()).gameObject;
 				return type == typeof(GameObject) ? target : (object)target.GetComponent(type);
