@@ -33,6 +33,8 @@ namespace GameServer
         public DateTime LoginBonusTime;                                               // the last login bonus
         public int LoginBonusDays;                                                    // login bonuses received so far
         public bool[] ProtectRarities;                                                // auto-protect rarity 4, 5, 6 once set (else the configuration's)
+        public List<long> TutorialDraw;                                               // the tutorial gacha's last draw, not yet committed
+        public bool TutorialPicked;                                                   // the tutorial's free monster was picked
 
         public PlayerMonster AddMonster(long monsterId)
         {
