@@ -105,5 +105,13 @@ namespace Game.Tests
 			Engine.Run(1);
 			Assert.Contains("なあに？", Host.Show());
 		}
+
+		[Fact]
+		public void TappingTheHomeBannerGoesWhereItSays()
+		{
+			SignIn();
+			Host.Execute("tap BodyController.OnTapBanner");
+			RunUntilScene("QuestTop");
+		}
 	}
 }

@@ -234,5 +234,24 @@ namespace Game.Tests
 			Assert.Equal(15, Player.QuestPoint);
 			Assert.Equal(Player.Monsters[0].Id, new TeamOrgnaizationDao().FindByAreaIdAndLevel(1, 1).Get().details[0].userMonsterId);
 		}
+
+		[Fact]
+		public void EditsThePartyFromTheMemberList()
+		{
+			Open(p => {
+				p.AddMonster(2);
+				GameServerState.Friendships.Add(new Friendship { Id = GameServerState.NextId(), AId = p.Id, BId = GameServerState.Players.Values.First(x => x.Nickname == "ミア").Id, Time = DateTime.Now });
+			});
+			OpenArea("水辺の村");
+			ChooseQuest("村はずれ");
+			RunUntilScene("QuestPreparation");
+			Tap("FriendGridController.OnTap");
+			Tap("QuestPreparationConfirmController.OnMemberSelect");
+			UnityEngine.Object.FindObjectsOfType<Selririx.Moefan.Controllers.Common.MonsterCell.UserMonsterCellController>().First(c => c.gameObject.activeInHierarchy && c.WrappedUserMonster.UserMonster.id == Player.Monsters[1].Id).OnTap();
+			Tap("QuestPreparationConfirmController.OnMemberSelectCommit");
+			Tap("QuestPreparationConfirmController.OnBattleExec");
+			RunUntilScene("BattleStory", 60);
+			Assert.Contains(Player.Monsters[1].Id, Player.QuestTransaction.UserMonsterIds);
+		}
 	}
 }

@@ -81,6 +81,30 @@ namespace Game.Tests
 			Assert.Equal(0, new AccountDao().LoadOrException().resourceVersion);
 		}
 
+		[Fact]
+		public void InquiryOpensTheMailerWithTheTakeOverId()
+		{
+			Settings();
+			Host.Execute("tap ConfigurationController.OnInquiryButton");
+			Host.Execute("tap InquiryWindowController.OpenMailer");
+			Assert.StartsWith("mailto:", Application.LastOpenedURL);
+			Assert.Contains(new AccountDao().LoadOrException().username, Uri.UnescapeDataString(Application.LastOpenedURL));
+		}
+
+		// A date whose result was not watched (the app closed in the date) is replayed after the login.
+		[Fact]
+		public void AnUnwatchedDateResultIsReplayedAfterTheLogin()
+		{
+			Settings();
+			Host.Execute("tap ConfigurationController.OnCloseButton");
+			new DateFinishResultDao().Save(new Selririx.Moefan.Models.Entities.DateFinishResult());
+			lock (GameServerState.Lock) {
+				GameServerState.Players.Values.Single(p => p.Username == new AccountDao().LoadOrException().username).TutorialStatus = 99;
+			}
+			Host.Execute("tap TitleController.OnMouseDown");
+			RunUntilScene("DateTalk", 60);
+		}
+
 		// The request layer: a request with an expired access token refreshes it and is sent again; 503 shows the
 		// maintenance text.
 		[Fact]
