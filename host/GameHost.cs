@@ -54,6 +54,8 @@ public class GameHost
 		{ "SoundCheck", new[] { "Selririx.Moefan.DebugMode.SoundPlayCheckController" } },
 		{ "DateScenarioCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.DateScenarioCheckStageController" } },
 		{ "DateResultCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.DateResultCheckStageController" } },
+		{ "ScenarioCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.ScenarioCheckStageController" } },
+		{ "MonsterHomePositionCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.MonsterHomePositionCheckController" } },
 	};
 
 	// Quiet time that ends a settle: the loop stops once nothing was busy for this long (simulated seconds).

@@ -51,9 +51,9 @@ namespace UnityEngine
 			return go;
 		}
 
-		// A node's "tag" is its GameObject's tag. Children first, so a field can point at one: {"ref": "Child/Path"} is that
-		// object, or its component of the field's type; {"prefab": "path"} is the prefab Load builds from that path (outside
-		// the scenes). Fields left null then get blank placeholders.
+		// A node's "tag" is its GameObject's tag; "active": false leaves it inactive. Children first, so a field can point at
+		// one: {"ref": "Child/Path"} is that object, or its component of the field's type; {"prefab": "path"} is the prefab
+		// Load builds from that path (outside the scenes). Fields left null then get blank placeholders.
 		static void Build(GameObject go, JsonElement node, Transform root)
 		{
 			if (node.TryGetProperty("tag", out var tag)) {
@@ -82,6 +82,9 @@ namespace UnityEngine
 					}
 					Placeholders.Fill(component, go, new HashSet<Type> { type });
 				}
+			}
+			if (node.TryGetProperty("active", out var active)) {
+				go.SetActive(active.GetBoolean());
 			}
 		}
 
