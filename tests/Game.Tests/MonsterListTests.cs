@@ -281,7 +281,7 @@ namespace Game.Tests
 			Host.Execute("tap EvolutionButton");
 			RunUntilScene("EvolutionDirector");
 			Host.Execute("wait 10");
-			Host.Execute("tap NextButton");
+			Host.Execute("tap nextStepButtons0");
 			RunUntilScene("EvolutionMonster", 60);
 			Assert.Equal(4, Player.Monsters.Single().MonsterId);
 			Assert.Equal(4, new UserMonsterDao().SelectAll().Single().monster.id);
@@ -299,7 +299,7 @@ namespace Game.Tests
 			MemoryStorageManager.Instance.Save(MemoryStorageManager.StorageKey.EvolutionResult, new EvolutionResult { before = before, after = after, isFirst = true });
 			Load("EvolutionDirector");
 			Host.Execute("wait 10");
-			Host.Execute("tap NextButton");
+			Host.Execute("tap nextStepButtons0");
 			RunUntilScene("EvolutionMonster", 60);
 			Assert.False(MemoryStorageManager.Instance.Load<EvolutionResult>(MemoryStorageManager.StorageKey.EvolutionResult).IsDefined());
 		}
