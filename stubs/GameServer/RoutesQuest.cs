@@ -113,6 +113,11 @@ namespace GameServer
             var questId = Convert.ToInt64(quest["id"]);
             if ((string)area["category"] == "Castle" && !p.ClearedQuests.ContainsKey(questId))
                 p.CastleRuns[questId] = (DateTime.Now, team);
+            // The server keeps the tutorial's step: a quest started before the tutorial's end is its first, second or third
+            // battle (Battle1, Battle2, Battle3) by the quests won so far.
+            var won = p.ClearedQuests.Values.Sum();
+            if (p.TutorialStatus != 99)
+                p.TutorialStatus = won < 1 ? 1 : won < 2 ? 5 : 9;
             p.QuestTransaction = new QuestTransactionState { Id = GameServerState.NextId(), QuestId = questId, UserMonsterIds = team,
                 HelperUserMonsterId = helper, ExpiryTime = DateTime.Now.AddDays(1) };
             return Pack(r, new { entry = Transaction(p) });

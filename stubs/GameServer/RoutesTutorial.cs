@@ -45,6 +45,7 @@ namespace GameServer
                 if (!TutorialMonsters(p).Contains(id))
                     return Bad("not_found");
                 p.TutorialPicked = true;
+                p.TutorialStatus = 16; // the step after the pick (MonsterSelect1Result)
                 var first = !p.Album.Contains(id);
                 return Pack(r, new { entry = new { gotUserMonster = new { isFirst = first, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(id)) }, user = User(p) } });
             });

@@ -41,7 +41,7 @@ namespace Game.Tests
 		{
 			Open("Album");
 			Assert.Contains("gotCount: 1", Host.Show());
-			Assert.Equal(4, Active<AlbumMonsterCellController>().Length);
+			Assert.Equal(5, Active<AlbumMonsterCellController>().Length);
 			Host.Execute("tap AlbumMonsterCatalogController.OnTapSortAndFilter");
 			Host.Execute("tap ElementWater");
 			Host.Execute("tap okButton");

@@ -1,6 +1,7 @@
 using System.Linq;
 using GameServer;
 using Selririx.Framework;
+using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Controllers.Date;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
@@ -63,6 +64,23 @@ namespace Game.Tests
 			Assert.Equal(User.TutorialStatus.Battle1, Status());
 		}
 
+		// GameStart sends the first battle to Battle with no quest chosen: it starts the tutorial area's quest itself.
+		[Fact]
+		public void TheFirstBattleStartsTheTutorialQuestThenItsResultLeadsToDateOne()
+		{
+			SignIn(User.TutorialStatus.Battle1);
+			RunUntilScene("Battle");
+			Host.Settle();
+			Assert.Equal(1000011, Player.QuestTransaction.QuestId);
+			Do("tap BattleSystemGameSpeedController.OnMouseDown", "tap BattleSystemGameAutoController.OnMouseDown");
+			RunUntilScene("BattleResult", 600);
+			for (int i = 0; i < 10 && Engine.CurrentScene == "BattleResult"; i++) {
+				Do("tap BattleResultController.OnTap");
+			}
+			RunUntilScene("TutorialDate1");
+			Assert.Equal(User.TutorialStatus.Date1, Status());
+		}
+
 		[Fact]
 		public void DateOneStrokesTheGirlThenGoesHome()
 		{
@@ -108,6 +126,8 @@ namespace Game.Tests
 			SignIn(User.TutorialStatus.Quest2, p => {
 				mia = GameServerState.Players.Values.First(x => x.Nickname == "ミア");
 				GameServerState.Friendships.Add(new Friendship { Id = GameServerState.NextId(), AId = p.Id, BId = mia.Id, Time = System.DateTime.Now });
+				p.ClearedQuests[1000011] = 1;
+				p.ClearedQuests[10011] = 1;
 			});
 			RunUntilScene("QuestTop");
 			// the tutorial taps the first area itself (its button's handler: the area cell's)
@@ -116,8 +136,9 @@ namespace Game.Tests
 			RunUntilScene("QuestPreparation");
 			Assert.Contains("talk: クエストの前にチームを組みます。", Host.Show());
 			Do(Next, Overlay, "tap QuestPreparationConfirmController.OnOsusumeExec", "tap OKButton", "tap QuestPreparationConfirmController.OnBattleExec");
-			// the tap made the step Battle3; the quest start's answer then renews the user with the server's step
+			// the tap made the step Battle3; the quest start's answer then renews the user with the server's step, the third battle
 			Assert.Equal(mia.LeaderUserMonsterId, Player.QuestTransaction.HelperUserMonsterId);
+			Assert.Equal(User.TutorialStatus.Battle3, Status());
 			// the quest's opening story first where its scenario is downloaded
 			Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "Battle" || Engine.CurrentScene == "BattleStory", 60));
 		}
@@ -152,6 +173,28 @@ namespace Game.Tests
 			Assert.Equal(User.TutorialStatus.MonsterList1, Status());
 			RunUntilScene("MonsterList");
 		}
+
+		// By then the tutorial's battles have brought treasure monsters: the list waits for four.
+		[Fact]
+		public void TheMonsterListTutorialSetsTheNewestMonsterAsLeaderThenFinishesTheTutorial()
+		{
+			SignIn(User.TutorialStatus.MonsterList1, p => { p.AddMonster(2); p.AddMonster(2); p.AddMonster(3); });
+			RunUntilScene("MonsterList");
+			Do(Next, Overlay);
+			var newest = Object.FindObjectsOfType<UserMonsterCellController>().Where(c => c.WrappedUserMonster != null).OrderBy(c => c.WrappedUserMonster.UserMonster.id).Last();
+			newest.OnTap();
+			Host.Settle();
+			Assert.Contains("monsterNameValue: ドライアド", Host.Show());
+			Do(Next, Overlay, "tap UserMonsterDetailWindowController.OnCloseButton", Next, Overlay, "tap MonsterCatalogController.OnChangeSelectLeaderMonsterMode", Overlay);
+			newest.OnTap();
+			Do(Overlay, "tap MonsterCatalogSelectLeaderController.OnSettingExec");
+			Assert.Equal(Player.Monsters.Last().Id, Player.LeaderUserMonsterId);
+			Assert.Contains("talk: これでチュートリアルはおしまいです。", Host.Show());
+			Do(Next);
+			RunUntilScene("Home");
+			Assert.Equal(99, Player.TutorialStatus);
+			Assert.Equal(User.TutorialStatus.Clear, Status());
+		}
 	}
 
 	// A screen's first visit plays its sub-tutorial once.
@@ -170,6 +213,16 @@ namespace Game.Tests
 			Assert.True(new SubTutorialStatusDao().LoadOrNew().finishedMission);
 			Load("Mission");
 			Assert.DoesNotContain("ミッションを達成すると", Host.Show());
+		}
+
+		// The skill-heart explanation waits for the first skill heart owned (a quest's treasure).
+		[Fact]
+		public void TheDateScreenExplainsSkillHeartsOnceOneIsOwned()
+		{
+			SignIn(p => p.AddMonster(5));
+			new SubTutorialStatusDao().Save(new SubTutorialStatus { finishedDate = true });
+			Load("DateTop");
+			Assert.Contains("talk: スキルハートでスキルを強くできます。", Host.Show());
 		}
 	}
 }

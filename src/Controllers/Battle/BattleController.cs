@@ -2,6 +2,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using Selririx.Framework;
+using Selririx.Moefan.Data;
+using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Managers.Battle;
@@ -12,6 +14,7 @@ using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Battle;
 using Selririx.Moefan.Views.UI.PopupWindow;
+using UniLinq;
 using UnityEngine;
 
 namespace Selririx.Moefan.Controllers.Battle
@@ -51,7 +54,35 @@ namespace Selririx.Moefan.Controllers.Battle
 
 		void Start()
 		{
-			questTransaction = MemoryStorageManager.Instance.Load<QuestTransaction>(MemoryStorageManager.StorageKey.QuestTransaction).GetOrException();
+			var stored = MemoryStorageManager.Instance.Load<QuestTransaction>(MemoryStorageManager.StorageKey.QuestTransaction);
+			// GameStart sends the tutorial's first battle here with no quest chosen: it is the tutorial area's first quest.
+			if (!stored.IsDefined() && UserDataManager.Instance.CurrentUser.tutorialStatus == User.TutorialStatus.Battle1)
+			{
+				StartTutorialQuest();
+				return;
+			}
+			Begin(stored.GetOrException());
+		}
+
+		void StartTutorialQuest()
+		{
+			var quest = new QuestDao().FindByAreaId(GlobalSetting.TutorialAreaId).OrderBy(q => q.priority).First();
+			// The team is picked as the tutorial's first quest picks it: the first two normal monsters.
+			var team = new UserMonsterDao().Load().GetOrElse(new List<UserMonster>()).Filter(m => m.monster.GetCategory() == Monster.Category.Normal).Take(2).ToList().Map(m => m.id);
+			var request = new QuestTransactionStartApiRequest(quest.id, quest.questPoint, UserDataManager.Instance.CurrentUser.wallet.GetTotal(), team, new None<long>(), new None<long>());
+			request.ApiRequestHandler = new ApiRequestHandlerWithLoadingIndicator<ApiDataSimple<QuestTransaction>>(r => {
+				var transaction = r.GetApiResponse().Data.entry;
+				new QuestTransactionDao().Save(transaction);
+				MemoryStorageManager.Instance.Save(MemoryStorageManager.StorageKey.QuestTransaction, transaction);
+				UserDataManager.Instance.Renew(transaction.user);
+				Begin(transaction);
+			}, _ => true);
+			request.Send();
+		}
+
+		void Begin(QuestTransaction transaction)
+		{
+			questTransaction = transaction;
 			var userFoodDao = new UserFoodDao();
 			var missionReadService = new MissionReadService(new UserMissionConfigService(new UserMissionConfigDao()), new MissionService(new MissionSetLoopDao()));
 			var present = new PresentReceiveService(new UserPresentDao(), new UserMonsterDao(), new AlbumMonsterDao(), userFoodDao, new CurrencyItemService(new OwnedCurrencyItemDao(), new SellCurrencyItemIdDao()), missionReadService);
