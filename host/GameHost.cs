@@ -70,7 +70,8 @@ public class GameHost
 		// for the result once a frame, as in Unity; while one polls, frames keep pace with real time.
 		if (!waitsForWorkers) {
 			waitsForWorkers = true;
-			Engine.AddBusyCheck(() => Engine.RunningCoroutines.Any(r => r.GetType().DeclaringType?.Name.EndsWith("ThreadManager") == true));
+			// (the login's database download waits on MultiThreadManager's workers from its DownloadProcessor)
+			Engine.AddBusyCheck(() => Engine.RunningCoroutines.Any(r => r.GetType().DeclaringType?.Name.EndsWith("ThreadManager") == true || r.GetType().DeclaringType?.Name == "DownloadProcessor"));
 		}
 		var game = typeof(Selririx.Framework.SelririxMonoBehaviour).Assembly;
 		foreach (var scene in Scenes) {

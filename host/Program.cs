@@ -16,5 +16,7 @@ public static class Program
 		}
 		host.Settle();
 		Console.Write(host.Show());
+		// The app closes: the game's worker threads end with it.
+		Environment.Exit(0);
 	}
 }
