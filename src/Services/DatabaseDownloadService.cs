@@ -584,11 +584,12 @@ namespace Selririx.Moefan.Services {
 				int failure = 0;
 				for (int i = 0; i < processes.Count; i++) {
 					DownloadProcess p = processes [i];
+					// the finalize reports come from MultiThreadManager's worker threads at once
 					p.onSuccessFinalize = () => {
-						success++;
+						System.Threading.Interlocked.Increment (ref success);
 					};
 					p.onFailureFinalize = () => {
-						failure++;
+						System.Threading.Interlocked.Increment (ref failure);
 					};
 					p.DoFinalize ();
 				}
