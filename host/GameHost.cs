@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -64,6 +65,10 @@ public class GameHost
 
 	static bool waitsForWorkers;
 
+	// A `wait` runs at once and a `show` right after it prints the screen as it stands, so a text that stays a few
+	// seconds can be read.
+	bool waited;
+
 	public static void Register()
 	{
 		// The game hands file work to its worker threads (the *ThreadManager classes) and a coroutine of theirs polls
@@ -99,7 +104,21 @@ public class GameHost
 		if (parts.Length == 0) {
 			return "";
 		}
-		Settle();
+		if (parts[0] != "wait" && !(waited && parts[0] == "show")) {
+			Settle();
+		}
+		waited = parts[0] == "wait";
+		try {
+			return Run(parts, line);
+		} catch (Exception e) {
+			// As in Unity, a handler's exception is logged and the game goes on.
+			Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
+			return "";
+		}
+	}
+
+	string Run(string[] parts, string line)
+	{
 		switch (parts[0]) {
 		case "tap":
 			return parts.Length > 1 ? Tap(parts[1], parts.Length > 2 ? parts[2] : null) : "tap: name missing";
@@ -110,6 +129,17 @@ public class GameHost
 			return "";
 		case "show":
 			return Show();
+		case "link":
+			return parts.Length > 1 ? Link(parts[1]) : "link: address missing";
+		case "open":
+			// as the editor's play opens a scene
+			if (parts.Length < 2 || !Engine.IsRegistered(parts[1])) {
+				return "open: no registered scene " + (parts.Length > 1 ? parts[1] : "");
+			}
+			Engine.LoadScene(parts[1]);
+			return "";
+		case "press":
+			return Press(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray());
 		default:
 			return "unknown command: " + parts[0];
 		}
@@ -123,7 +153,8 @@ public class GameHost
 	string Tap(string target, string index)
 	{
 		var dot = target.LastIndexOf('.');
-		var byName = Active().FirstOrDefault(o => o.name == target);
+		var n = index == null ? 0 : int.Parse(index) - 1;
+		var byName = Active().Where(o => o.name == target).Skip(n).FirstOrDefault();
 		if (byName != null || dot < 0) {
 			if (byName == null) {
 				return "tap: no active object " + target;
@@ -149,7 +180,6 @@ public class GameHost
 		}
 		var typeName = target.Substring(0, dot);
 		var methodName = target.Substring(dot + 1);
-		var n = index == null ? 0 : int.Parse(index) - 1;
 		var component = Active().SelectMany(o => o.GetComponents<MonoBehaviour>())
 			.Where(c => c != null && c.enabled && c.GetType().Name == typeName).Skip(n).FirstOrDefault();
 		if (component == null) {
@@ -171,12 +201,38 @@ public class GameHost
 
 	string Type(string name, string text)
 	{
-		var field = Active().Where(o => o.name == name).SelectMany(o => o.GetComponents<InputField>()).FirstOrDefault();
+		// `type NAME N TEXT` fills the N-th active field of that name
+		var n = Regex.Match(text, @"^(\d+) ");
+		var field = Active().Where(o => o.name == name).SelectMany(o => o.GetComponents<InputField>()).Skip(n.Success ? int.Parse(n.Groups[1].Value) - 1 : 0).FirstOrDefault();
 		if (field == null) {
 			return "type: no active input field " + name;
 		}
-		field.text = text;
+		field.text = text.Substring(n.Length);
 		field.SendEndEdit();
+		return "";
+	}
+
+	// A tap on a link (e.g. uniwebview://close) of the newest open web page: the page's message reaches the game.
+	string Link(string address)
+	{
+		var view = Active().SelectMany(o => o.GetComponents<UniWebView>()).LastOrDefault();
+		if (view == null) {
+			return "link: no open web view";
+		}
+		view.SendMessageFromPage(address);
+		return "";
+	}
+
+	// One continuous press through the points (screen pixels: x y ...), a frame at each, then the release.
+	string Press(float[] xy)
+	{
+		for (int i = 0; i + 1 < xy.Length; i += 2) {
+			Input.mousePosition = new Vector3(xy[i], xy[i + 1], 0f);
+			Input.SetMouseButton(0, true);
+			Engine.Frame();
+		}
+		Input.SetMouseButton(0, false);
+		Engine.Frame();
 		return "";
 	}
 
@@ -188,6 +244,12 @@ public class GameHost
 			foreach (var text in o.GetComponents<Text>()) {
 				if (text.enabled) {
 					sb.Append(o.name).Append(": ").Append(text.text).Append('\n');
+				}
+			}
+			foreach (var view in o.GetComponents<UniWebView>()) {
+				sb.Append("webview: ").Append(view.url ?? view.baseUrl).Append('\n');
+				foreach (Match link in Regex.Matches(view.htmlString ?? "", "href=\"([^\"]*)\"")) {
+					sb.Append("link: ").Append(System.Net.WebUtility.HtmlDecode(link.Groups[1].Value)).Append('\n');
 				}
 			}
 		}

@@ -41,9 +41,9 @@ namespace GameServer
             });
         }
 
-        static IResult Page(IEnumerable<string> lines)
+        static IResult Page(IEnumerable<string> lines, string links = "")
         {
-            return new Reply(System.Text.Encoding.UTF8.GetBytes("<html><body>" + string.Concat(lines.Select(l => "<p>" + System.Net.WebUtility.HtmlEncode(l) + "</p>")) + "</body></html>"), "text/html", 200);
+            return new Reply(System.Text.Encoding.UTF8.GetBytes("<html><body>" + string.Concat(lines.Select(l => "<p>" + System.Net.WebUtility.HtmlEncode(l) + "</p>")) + links + "</body></html>"), "text/html", 200);
         }
 
         static Dictionary<string, object> Trade(Dictionary<string, object> g) { return (Dictionary<string, object>)g["tradePatternType"]; }

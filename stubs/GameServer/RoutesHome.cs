@@ -11,7 +11,8 @@ namespace GameServer
     {
         static void MapHome(WebApplication app)
         {
-            Api(app, "GET", "notices/", true, (p, f, r) => Page(Master.Items("notices").Select(n => n["time"] + " " + n["title"] + ": " + n["body"])));
+            // a notice's link to the story album, the only way there from Home
+            Api(app, "GET", "notices/", true, (p, f, r) => Page(Master.Items("notices").Select(n => n["time"] + " " + n["title"] + ": " + n["body"]), "<a href=\"uniwebview://scene?name=ScenarioAlbum\">ストーリーアルバム</a>"));
             // "/notices/inquire_newer?lastInquiredTime=…" arrives with its query escaped into the path
             Api(app, "GET", "notices/{**rest}", true, (p, f, r) =>
             {

@@ -67,6 +67,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheFourCornerGestureOpensTheOverlay()
+		{
+			SignIn();
+			// one press through top right, bottom left, bottom right, bottom left of the 1920x1080 area on the 405x720 screen
+			Tap("press 384 453 21 267 384 267 21 267");
+			Assert.Contains("UserId:\n " + Player.Id, Host.Execute("show"));
+		}
+
+		[Fact]
+		public void AHandlersExceptionIsLoggedAndTheHostReadsOn()
+		{
+			SignIn();
+			new ConnectSettingDao().Save(new ConnectSetting { connectType = "nowhere" });
+			var log = new StringWriter();
+			var stderr = Console.Error;
+			Console.SetError(log);
+			try {
+				Tap("tap SelririxDebug.ChangeConnectType");
+			} finally {
+				Console.SetError(stderr);
+			}
+			Assert.Contains("ArgumentException", log.ToString());
+			Assert.StartsWith("scene: Home", Host.Execute("show"));
+		}
+
+		[Fact]
 		public void OverlayResetsFilesSwitchesAccountsAndReturns()
 		{
 			SignIn();
@@ -132,11 +158,20 @@ namespace Game.Tests
 		{
 			SignIn();
 			Load("MonsterPositionCheck");
-			Tap("type monsterIdText 1", "tap MonsterPositionCheckController.OnPlay", "wait 5");
+			Tap("type monsterIdText 1", "tap MonsterPositionCheckController.OnPlay", "wait 8");
 			Assert.Contains("talk: 今日はデートだね！一緒に行こう♪", Host.Execute("show"));
 			Load("MonsterHomePositionCheck");
 			Tap("type monsterIdText 1", "tap MonsterHomePositionCheckController.OnChangeEmoteCharacter", "tap MonsterHomePositionCheckController.UpdateTouchPosition");
 			Assert.Contains("copyAndPeast: 200\t300\t320\t800", Host.Execute("show"));
+		}
+
+		[Fact]
+		public void TheHostOpensACheckSceneByName()
+		{
+			SignIn();
+			Tap("open MonsterHomePositionCheck");
+			Assert.StartsWith("scene: MonsterHomePositionCheck", Host.Execute("show"));
+			Assert.Equal("open: no registered scene Nowhere", Host.Execute("open Nowhere"));
 		}
 
 		[Fact]
@@ -189,7 +224,7 @@ namespace Game.Tests
 				Write(dir, "0_OsawariAfter.json", Story.Replace("TALK", "ただいま"));
 				Write(dir, "date_result_great.json", "{\"timeLine\":\"嬉しい\",\"talk\":\"たのしかった!\"}");
 				Load("DateScenarioCheck");
-				Tap("type monsterIdText 1", "type loveLevelText 0", "tap DateScenarioCheckStageController.OnPlayButton", "wait 3");
+				Tap("type monsterIdText 1", "type loveLevelText 0", "tap DateScenarioCheckStageController.OnPlayButton", "wait 8");
 				Assert.Contains("talk: いってきます", Host.Execute("show"));
 				Tap("tap StoryPlayerController.PressedNext", "wait 3");
 				Assert.Contains("talk: ただいま", Host.Execute("show"));

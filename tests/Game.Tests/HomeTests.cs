@@ -107,6 +107,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheNoticesLinkLeadsToTheStoryAlbum()
+		{
+			SignIn();
+			Host.Execute("tap GlobalMenuController.OnNoticeButtonDown");
+			Assert.Contains("link: uniwebview://scene?name=ScenarioAlbum\n", Host.Execute("show"));
+			Assert.Equal("", Host.Execute("link uniwebview://scene?name=ScenarioAlbum"));
+			RunUntilScene("ScenarioAlbum");
+		}
+
+		[Fact]
 		public void TappingTheHomeBannerGoesWhereItSays()
 		{
 			SignIn();

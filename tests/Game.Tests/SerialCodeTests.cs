@@ -45,6 +45,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheHostReachesTheSecondCellsFieldAndButton()
+		{
+			Open();
+			Host.Execute("type inputField 2 MOEFAN2026");
+			Host.Execute("tap submitButton 2");
+			Assert.Contains("報酬をGETしました。", Host.Execute("show"));
+		}
+
+		[Fact]
 		public void RegistersAFriendsInvitationId()
 		{
 			var cell = Open();

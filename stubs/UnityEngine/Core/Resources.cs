@@ -108,6 +108,10 @@ namespace UnityEngine
 				// a mesh asset as the list of its vertices, [[x, y, z], ...]
 				return new Mesh { vertices = v.EnumerateArray().Select(p => new Vector3(p[0].GetSingle(), p[1].GetSingle(), p[2].GetSingle())).ToArray() };
 			}
+			if (type == typeof(Rect)) {
+				// a rectangle as [x, y, width, height]
+				return new Rect(v[0].GetSingle(), v[1].GetSingle(), v[2].GetSingle(), v[3].GetSingle());
+			}
 			if (v.ValueKind == JsonValueKind.Object) {
 				var target = v.TryGetProperty("prefab", out var prefab) ? Load<GameObject>(prefab.GetString()) : root.Find(v.GetProperty("ref").GetString()).gameObject;
 				return type == typeof(GameObject) ? target : (object)target.GetComponent(type);
