@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,8 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_LOG", "0");
 			Engine.Reset();
 			GameHost.Register();
+			// a static outlives the objects as in one app run: the popups an earlier test left open keep the swipers' lock
+			typeof(Selririx.Moefan.Views.Swipe.VerticalSwiper).GetField("RootControlLockCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		}
 
 		protected void Load(string scene)

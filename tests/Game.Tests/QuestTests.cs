@@ -7,6 +7,7 @@ using Selririx.Moefan.Controllers.Quest;
 using Selririx.Moefan.Controllers.QuestPreparation;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
+using Selririx.Moefan.Views.Swipe;
 using UnityEngine;
 using Xunit;
 
@@ -74,6 +75,21 @@ namespace Game.Tests
 			cell.OnPressExit();
 			Host.Settle();
 			Assert.DoesNotContain("クエストを3回クリア", Host.Show());
+		}
+
+		[Fact]
+		public void AQuestWithMissionsShowsThemBeforeItsBattle()
+		{
+			Open();
+			OpenArea("水辺の村");
+			Tap("QuestTopController.OnHardQuestButton");
+			ChooseQuest("村はずれの沼");
+			RunUntilScene("QuestPreparation");
+			Assert.Contains("description: クエストを3回クリア(0/3)", Host.Show());
+			Tap("QuestPreparationConfirmController.OnOsusumeExec");
+			Tap("OKButton");
+			Tap("QuestPreparationConfirmController.OnBattleExec");
+			RunUntilScene("Battle", 60);
 		}
 
 		[Fact]
@@ -170,6 +186,19 @@ namespace Game.Tests
 			Tap("CastleQuestRankingDetailWindowController.OnClose");
 			Tap("CastleQuestTopController.OnTapReturnButton");
 			RunUntilScene("Home");
+		}
+
+		// the swiper lays out the floors (2F, 1F) around the one ready, 1F
+		[Fact]
+		public void TheCastleSwiperHoldsItsFloors()
+		{
+			Open(p => p.Exp = 300, "CastleQuest", "CastleQuestTop");
+			Host.Execute("wait 1");
+			Tap("OKButton");
+			// a tap on the ready floor's first quest: the swiper has laid out both floors by then, that one centred
+			Tap("questButtonControllers0");
+			var floors = UnityEngine.Object.FindObjectsOfType<CastleQuestPanelController>().Select(c => c.GetComponent<SwiperCell>().SmoothDiff);
+			Assert.Equal(new[] { 0f, 1f }, floors.OrderBy(d => d));
 		}
 
 		[Fact]

@@ -174,6 +174,17 @@ namespace Game.Tests
 			RunUntilScene("MonsterList");
 		}
 
+		[Fact]
+		public void ALongTapInTheFreePickShowsTheMonstersDetail()
+		{
+			SignIn(User.TutorialStatus.MonsterSelect1);
+			RunUntilScene("TutorialMonsterSelect1");
+			Do(Next, "tap AlbumMonsterCellController.OnCellLongTap 2");
+			Assert.Contains("monsterNameValue: ドライアド", Host.Show());
+			Do("tap UserMonsterDetailWindowController.OnCloseButton");
+			Assert.DoesNotContain("monsterNameValue", Host.Show());
+		}
+
 		// By then the tutorial's battles have brought treasure monsters: the list waits for four.
 		[Fact]
 		public void TheMonsterListTutorialSetsTheNewestMonsterAsLeaderThenFinishesTheTutorial()
