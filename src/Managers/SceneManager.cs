@@ -40,6 +40,8 @@ namespace Selririx.Moefan.Managers
         /// <param name="sceneName">読み込むシーン名</param>
         public void Load(SceneNames sceneName)
         {
+            // Overlays opened in the scene close with it.
+            GlobalMenuManager.Instance.AllCloseOverlay();
             Application.LoadLevel(sceneName.ToString());
         }
 

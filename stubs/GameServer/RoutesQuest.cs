@@ -41,9 +41,10 @@ namespace GameServer
                 p.QuestPoint = Convert.ToInt32(Level(p, 0)["maxQuestPoint"]);
                 return Json(r, new { entry = new { reduceStone = cost, beforeUser, afterUser = User(p) } });
             });
-            // friends first, then other recent players
+            // friends first, then other recent players; before the tutorial's end the players to befriend (RoutesFriend.cs) lend
+            // their leaders as friends, so the tutorial's helper step has a helper to pick
             Api(app, "GET", "v1.4.0/users/@me/quests/helpers/", true, (p, f, r) => Pack(r, new { entry = GameServerState.Players.Values
-                .Where(x => x.Id != p.Id && x.Monsters.Count > 0).Select(x => new { isFriend = FriendOf(p, x.Id) != null, user = x })
+                .Where(x => x.Id != p.Id && x.Monsters.Count > 0).Select(x => new { isFriend = FriendOf(p, x.Id) != null || p.TutorialStatus != 99 && FriendUsers.Contains(x), user = x })
                 .OrderByDescending(x => x.isFriend).ThenByDescending(x => x.user.LastAccess).Take(20)
                 .Select(x => new { x.isFriend, user = SimpleUser(x.user) }).ToList() }));
             Api(app, "POST", "v4.0.0/users/@me/quests/transaction/start", true, (p, f, r) => StartQuest(p, f, r));

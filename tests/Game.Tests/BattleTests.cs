@@ -65,18 +65,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ATappedMonsterFiresItsReadySkillAtTheChosenEnemy()
+		public void ATappedMonsterFiresItsReadySkillAtTheEnemyTappedAsItsTarget()
 		{
 			ResumeQuest();
-			var enemies = UnityEngine.Object.FindObjectsOfType<EnemyMonsterController>().Select(c => c.GetMonster()).ToList();
+			var enemies = UnityEngine.Object.FindObjectsOfType<EnemyMonsterController>();
+			// normal attacks go to the second enemy; the skill's target is the first
 			Host.Execute("tap EnemyMonsterController.OnTap 2");
 			var monster = UnityEngine.Object.FindObjectOfType<PlayerTeamController>().GetPlayerTeam().GetMonsters()[0];
 			Assert.True(Engine.RunUntil(() => monster.Skills[0].CanUse(), 120), "skill never ready");
 			Host.Execute("tap PlayerMonsterController.OnTap");
 			Host.Execute("tap PlayerAllSkillController.OnSkill1");
-			Assert.True(Engine.RunUntil(() => enemies[1].CurrentLifePoint < enemies[1].MaxLifePoint, 10), "the chosen enemy not hit");
+			Assert.True(monster.Skills[0].CanUse());
+			var other = enemies[1].GetMonster().CurrentLifePoint;
+			enemies[0].OnTapAsSelectingSkillTarget();
+			Assert.True(Engine.RunUntil(() => enemies[0].GetMonster().CurrentLifePoint < enemies[0].GetMonster().MaxLifePoint, 10), "the tapped enemy not hit");
 			Assert.False(monster.Skills[0].CanUse());
-			Assert.Equal(enemies[0].MaxLifePoint, enemies[0].CurrentLifePoint);
+			Assert.Equal(other, enemies[1].GetMonster().CurrentLifePoint);
 		}
 
 		[Fact]

@@ -158,6 +158,7 @@ namespace Game.Tests
 			Panel(0).OnTapLineUpButton();
 			Host.Settle();
 			Assert.Equal(3, Object.FindObjectOfType<GachaLineUpWindowController>().Cells.Count);
+			Assert.All(Object.FindObjectOfType<GachaLineUpWindowController>().Cells, c => Assert.True(c.gameObject.activeInHierarchy));
 			Host.Execute("tap GachaLineUpWindowController.OnClose");
 		}
 

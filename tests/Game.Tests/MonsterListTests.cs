@@ -182,7 +182,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GoesToDiningFromAnEmptyAbilitySlot()
+		public void GoesToDiningFromAnEmptyAbilitySlotAndBackADetailOpensAgain()
 		{
 			SignInTo("MonsterList");
 			CellOf(1).OnTap();
@@ -191,6 +191,12 @@ namespace Game.Tests
 			Host.Execute("tap YesButton");
 			RunUntilScene("Dining");
 			Assert.Equal(Player.Monsters[0].Id, MemoryStorageManager.Instance.Load<long>(MemoryStorageManager.StorageKey.UserMonsterIdForDining).Get());
+			// the detail window closed with MonsterList
+			Host.Settle();
+			Assert.DoesNotContain("monsterNameValue", Host.Show());
+			Load("MonsterList");
+			CellOf(1).OnTap();
+			Assert.Contains("monsterNameValue: スライム", Host.Show());
 		}
 
 		[Fact]

@@ -236,6 +236,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APlayerWithNoFriendsStartsTheQuestWithoutAHelper()
+		{
+			Open();
+			OpenArea("水辺の村");
+			ChooseQuest("村はずれ");
+			RunUntilScene("QuestPreparation");
+			// the only cell: "no helper"
+			Tap("FriendGridController.OnTap");
+			Assert.Contains("headerTitleText: クエスト確認", Host.Show());
+			Tap("QuestPreparationConfirmController.OnOsusumeExec");
+			Tap("OKButton");
+			Tap("QuestPreparationConfirmController.OnBattleExec");
+			RunUntilScene("BattleStory", 60);
+			Assert.Equal(0, Player.QuestTransaction.HelperUserMonsterId);
+		}
+
+		[Fact]
 		public void EditsThePartyFromTheMemberList()
 		{
 			Open(p => {

@@ -122,10 +122,8 @@ namespace Game.Tests
 		[Fact]
 		public void QuestTwoPicksTheQuestThenTheTeamTakesAHelperIntoTheBattle()
 		{
-			Player mia = null;
+			// a new account with no friends: the server lends its players to befriend for the tutorial
 			SignIn(User.TutorialStatus.Quest2, p => {
-				mia = GameServerState.Players.Values.First(x => x.Nickname == "ミア");
-				GameServerState.Friendships.Add(new Friendship { Id = GameServerState.NextId(), AId = p.Id, BId = mia.Id, Time = System.DateTime.Now });
 				p.ClearedQuests[1000011] = 1;
 				p.ClearedQuests[10011] = 1;
 			});
@@ -137,7 +135,7 @@ namespace Game.Tests
 			Assert.Contains("talk: クエストの前にチームを組みます。", Host.Show());
 			Do(Next, Overlay, "tap QuestPreparationConfirmController.OnOsusumeExec", "tap OKButton", "tap QuestPreparationConfirmController.OnBattleExec");
 			// the tap made the step Battle3; the quest start's answer then renews the user with the server's step, the third battle
-			Assert.Equal(mia.LeaderUserMonsterId, Player.QuestTransaction.HelperUserMonsterId);
+			Assert.Equal(GameServerState.Players.Values.First(x => x.Nickname == "ルゥ").LeaderUserMonsterId, Player.QuestTransaction.HelperUserMonsterId);
 			Assert.Equal(User.TutorialStatus.Battle3, Status());
 			// the quest's opening story first where its scenario is downloaded
 			Assert.True(Engine.RunUntil(() => Engine.CurrentScene == "Battle" || Engine.CurrentScene == "BattleStory", 60));

@@ -135,10 +135,11 @@ namespace Selririx.Moefan.Controllers.Battle
 		{
 			var wave = questTransaction.quest.waves[battleWaveController.CurrentWave - 1];
 			enemyTeamController.Initialize(wave.GetAppearMonsters().Map(q => new EnemyBattleMonster(q, monsterParameterDao.FindBy(q.monster).GetOrException(null))));
-			// The layout reuses its enemy slots each wave, so each slot's drops are joined once.
+			// The layout reuses its enemy slots each wave, so each slot's drops and skill-target taps are joined once.
 			enemyTeamController.GetEnemyMonsterControllers().FindAll(joinedEnemies.Add).ForEach(c => {
 				c.AddOnDropTreasure(battleTreasureContainer.AddDrop);
 				c.AddOnDropTreasureFood(battleTreasureContainer.AddDrop);
+				c.onCommitSelectingSkillTarget += playerTeamController.playerAllSkillController.OnCommitSelectingSkillTarget;
 			});
 			monsterActionManager.AddActionObjects(playerTeam.GetMonsters().Filter(m => m.IsAlive()));
 			monsterActionManager.AddActionObjects(enemyTeamController.GetEnemyTeam().GetMonsters());

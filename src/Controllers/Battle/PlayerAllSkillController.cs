@@ -20,12 +20,19 @@ namespace Selririx.Moefan.Controllers.Battle
 
 		private PlayerMonsterController owner;
 		private ChainSkill chainSkill;
+		private EnemyTeamController enemyTeamController;
+		private BattleSkill targetingSkill;
 
 		public bool IsOpened { get; private set; }
 
 		public void SetChainSkill(ChainSkill chainSkill)
 		{
 			this.chainSkill = chainSkill;
+		}
+
+		public void SetEnemyTeamController(EnemyTeamController enemyTeamController)
+		{
+			this.enemyTeamController = enemyTeamController;
 		}
 
 		public void Initialize(PlayerMonsterController owner)
@@ -74,9 +81,31 @@ namespace Selririx.Moefan.Controllers.Battle
 			{
 				return;
 			}
+			// A skill aimed at one enemy waits for the enemy tapped as its target; each living enemy shows how the
+			// skill's element meets it.
+			if (skill.Skill.NeedTarget())
+			{
+				targetingSkill = skill;
+				enemyTeamController.GetEnemyMonsterControllers().FindAll(c => c.GetMonster().IsAlive()).ForEach(c => c.ShowSkillTargetIcon(skill.Skill, owner.GetMonster()));
+				return;
+			}
+			Fire(skill, null);
+		}
+
+		// Each enemy's onCommitSelectingSkillTarget (joined by BattleController): the tapped enemy is the waiting skill's target.
+		public void OnCommitSelectingSkillTarget(BattleMonster target)
+		{
+			if (IsOpened && targetingSkill != null)
+			{
+				Fire(targetingSkill, target);
+			}
+		}
+
+		private void Fire(BattleSkill skill, BattleMonster target)
+		{
 			var caller = owner;
 			Close();
-			UseSkill(skill, caller.GetMonster(), null);
+			UseSkill(skill, caller.GetMonster(), target);
 			caller.OnSkillSelectAfter(true);
 		}
 
@@ -98,6 +127,8 @@ namespace Selririx.Moefan.Controllers.Battle
 		{
 			IsOpened = false;
 			owner = null;
+			targetingSkill = null;
+			enemyTeamController.GetEnemyMonsterControllers().ForEach(c => c.OnRemoveSkillTargetAfter());
 			gameObject.SetActive(false);
 		}
 	}

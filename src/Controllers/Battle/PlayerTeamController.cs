@@ -90,6 +90,7 @@ namespace Selririx.Moefan.Controllers.Battle
 
 			this.playerTeam.SetChainSkill(chainSkill);
 			playerAllSkillController.SetChainSkill(chainSkill);
+			playerAllSkillController.SetEnemyTeamController(enemyTeamController);
 
 			// One auto controller per active slot, built after the loop so hidden slots get none.
 			autoPlayerMonsterControllers = new List<AutoPlayerMonsterContoller>();

@@ -271,12 +271,13 @@ namespace Selririx.Moefan.Controllers.Gacha
                 var monster = sortedMonsters[i];
                 GameObject cellObj = Instantiate(gridCellPrefab) as GameObject;
 				monsterCellGridObject.AppendChild(cellObj, false);
-				// Cells start inactive. Per the scroll monitor, images are shown only near the
-				// scroll position.
+				// A cell is set up inactive and shown once its monster is set. Per the scroll
+				// monitor, images are shown only near the scroll position.
 				cellObj.SetActive(false);
 
                 UserMonsterCellController cell = cellObj.GetComponent<UserMonsterCellController>();
                 cell.SetMonster(monster, monsterParameterDao, UserMonsterCellController.LevelSetting.Min);
+				cellObj.SetActive(true);
 				
                 Cells.Add(cell);
 

@@ -145,6 +145,8 @@ namespace Selririx.Moefan.Controllers.QuestPreparation
 				// One cell per frame so a long friend list does not stall a single frame.
 				yield return null;
 			}
+			// The "no helper" cell comes after the helpers, where a sort keeps it.
+			friendCharacterCells.Add(CreateFriendGrid());
 		}
 
 		/// <summary>

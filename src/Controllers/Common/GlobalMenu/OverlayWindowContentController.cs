@@ -106,6 +106,8 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu {
 				if (turnBackgroundOff) {
 					BackgroundOff();
 				}
+				// A window closed again (by its own button, then by a scene change in the same frame) releases nothing twice.
+				isInitialized = false;
 			}
 			// ちなみにMissingReference扱いされたGameObjectにもnullが入りうる
 			if (this != null) {
