@@ -9,6 +9,7 @@ namespace GameServer
         public long Id, Exp, Gold, GachaPoint, Stone, FreeStone, LeaderUserMonsterId;
         public string Username, Password, AliasId, Nickname;
         public int QuestPoint, DatePoint, MaxMonsterStockCount, TutorialStatus;
+        public DateTime QuestPointTime = GameServerState.Now, DatePointTime = GameServerState.Now; // where the next point's recovery counts from
         public DateTime LastAccess = DateTime.Now;
         public List<PlayerMonster> Monsters = new List<PlayerMonster>();
         public HashSet<long> Album = new HashSet<long>();                       // monster ids ever owned
@@ -39,7 +40,7 @@ namespace GameServer
         public PlayerMonster AddMonster(long monsterId)
         {
             var m = new PlayerMonster { Id = GameServerState.NextId(), MonsterId = monsterId, Level = 1, LoveLevel = 1, GotTime = DateTime.Now,
-                FoodAbilityIds = Master.List("foodAbilitySlots").ConvertAll(x => Convert.ToInt64(x)) };
+                FoodAbilityIds = Master.List("foodAbilitySlots").ConvertAll(x => Convert.ToInt64(x)), Protection = Routes.AutoProtected(this, monsterId) };
             Monsters.Add(m);
             Album.Add(monsterId);
             return m;
@@ -88,6 +89,14 @@ namespace GameServer
         public static string Maintenance;
         /// <summary>Stand-in only: how long an access token lives.</summary>
         public static TimeSpan AccessTokenLifetime = TimeSpan.FromHours(1);
+        /// <summary>Stand-in only: how far a test has moved the server's clock (Now) past real time.</summary>
+        public static TimeSpan ClockOffset;
+        /// <summary>Stand-in only, as GoogleIAB.TestOnlyPurchaseResult on the client: a store receipt passes verification only
+        /// while a test's own call sets this; nothing in the server's start, settings or data does.</summary>
+        public static bool TestOnlyReceiptValid;
+
+        /// <summary>The server's clock, one across runs: real time, moved by ClockOffset. Timed things (cooking, point recovery) count on it.</summary>
+        public static DateTime Now { get { return DateTime.Now + ClockOffset; } }
 
         public static readonly object Lock = new object();
         public static readonly Dictionary<long, Player> Players = new Dictionary<long, Player>();

@@ -90,6 +90,7 @@ namespace GameServer
                         }
                         p = GameServerState.Players[t.player];
                         p.LastAccess = DateTime.Now;
+                        Recover(p);
                     }
                     return h(p, f, c.Request);
                 }
@@ -169,9 +170,34 @@ namespace GameServer
             return new { id = p.Id, aliasId = p.AliasId, nickname = p.Nickname, currentLevel = Level(p, 0), nextLevel = Level(p, 1),
                 exp = p.Exp, gold = p.Gold, gachaPoint = p.GachaPoint, questPoint = p.QuestPoint, datePoint = p.DatePoint,
                 maxMonsterStockCount = p.MaxMonsterStockCount, wallet = new { stone = p.Stone, freeStone = p.FreeStone, usedMoneyInThisMonth = 0L },
-                leaderUserMonsterId = p.LeaderUserMonsterId, questPointRecoverySeconds = 0L, datePointRecoverySeconds = 0L,
+                leaderUserMonsterId = p.LeaderUserMonsterId, questPointRecoverySeconds = UntilFull(p.QuestPoint, MaxQuestPoint(p), "oneQuestPointRecoverySeconds", p.QuestPointTime),
+                datePointRecoverySeconds = UntilFull(p.DatePoint, (int)Master.Long("maxDatePoint"), "oneDatePointRecoverySeconds", p.DatePointTime),
                 oneQuestPointRecoverySeconds = Master.Long("oneQuestPointRecoverySeconds"), oneDatePointRecoverySeconds = Master.Long("oneDatePointRecoverySeconds"),
                 tutorialStatus = p.TutorialStatus, currentCastleCompletedRank = "NotRanked" };
+        }
+
+        static int MaxQuestPoint(Player p) { return Convert.ToInt32(Level(p, 0)["maxQuestPoint"]); }
+
+        /// <summary>Points come back one per oneQuestPointRecoverySeconds / oneDatePointRecoverySeconds (master.json) up to the
+        /// level's maxQuestPoint / maxDatePoint; at the maximum the count waits, and starts again from the next point spent.</summary>
+        static void Recover(Player p)
+        {
+            p.QuestPoint = Recover(p.QuestPoint, MaxQuestPoint(p), "oneQuestPointRecoverySeconds", ref p.QuestPointTime);
+            p.DatePoint = Recover(p.DatePoint, (int)Master.Long("maxDatePoint"), "oneDatePointRecoverySeconds", ref p.DatePointTime);
+        }
+
+        static int Recover(int points, int max, string one, ref DateTime since)
+        {
+            var now = GameServerState.Now;
+            var got = points >= max ? 0 : (int)Math.Min(max - points, (now - since).Ticks / TimeSpan.FromSeconds(Master.Long(one)).Ticks);
+            since = points + got >= max ? now : since.AddSeconds(got * Master.Long(one));
+            return points + got;
+        }
+
+        /// <summary>The seconds until the points are full again, which the client counts down.</summary>
+        static long UntilFull(int points, int max, string one, DateTime since)
+        {
+            return points >= max ? 0 : (max - points) * Master.Long(one) - (long)(GameServerState.Now - since).TotalSeconds;
         }
 
         static object SimpleUser(Player p)

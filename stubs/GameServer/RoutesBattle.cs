@@ -1,5 +1,6 @@
-// Stand-in for the game server's battle routes (not rebuilt): quest finish (grants master.json's questRewards) and
-// continue (spends stones), and friend petition send (the result screen's request to the helper).
+// Stand-in for the game server's battle routes (not rebuilt): quest finish (grants master.json's questRewards, the
+// helper's gacha points and a completed castle level's treasures) and continue (spends stones), and friend petition send
+// (the result screen's request to the helper, and the friend screen's).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,15 +32,23 @@ namespace GameServer
                 var to = GameServerState.Players.GetValueOrDefault(long.Parse((string)r.RouteValues["userId"]));
                 if (to == null)
                     return Bad("not_found");
-                if (GameServerState.Petitions.Any(x => x.FromId == p.Id && x.ToId == to.Id))
-                    return Bad("already_petitioned");
+                // friends up to the level's maxFriendCount, pending petitions up to maxPetitionCount (master.json) sent and received
+                var max = Master.Long("maxPetitionCount");
+                var error = FriendOf(p, to.Id) != null ? "already_friend"
+                    : GameServerState.Petitions.Any(x => x.FromId == p.Id && x.ToId == to.Id) ? "already_petitioned"
+                    : Full(p) ? "exceed_limit_for_own" : Full(to) ? "exceed_limit_for_other"
+                    : GameServerState.Petitions.Count(x => x.FromId == p.Id) >= max ? "exceed_petition_limit_for_own"
+                    : GameServerState.Petitions.Count(x => x.ToId == to.Id) >= max ? "exceed_petition_limit_for_other" : null;
+                if (error != null)
+                    return Bad(error);
                 var petition = new Petition { Id = GameServerState.NextId(), FromId = p.Id, ToId = to.Id, Time = DateTime.Now };
                 GameServerState.Petitions.Add(petition);
                 return Json(r, new { entry = new { id = petition.Id, petitionedTime = Time(petition.Time), user = SimpleUser(to) } });
             });
         }
 
-        /// <summary>Ends the quest in play: the user and each party monster gain the quest's exp and gold, its treasure monsters join the box; the helper's owner is named.</summary>
+        /// <summary>Ends the quest in play: the user and each party monster gain the quest's exp and gold, its treasure monsters join the box; the helper's owner is named
+        /// and the helper brings the configuration's gacha points (a friend's more); a castle floor that completes its level's floors grants the level's treasures.</summary>
         static object Finish(Player p)
         {
             var t = p.QuestTransaction;
@@ -65,13 +74,42 @@ namespace GameServer
                 return new { isFirst, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(Convert.ToInt64(id))) };
             }).ToList();
             var helper = GameServerState.Players.Values.FirstOrDefault(x => x.Id != p.Id && x.Monsters.Any(m => m.Id == t.HelperUserMonsterId));
+            if (helper != null)
+                p.GachaPoint += Convert.ToInt64(Config(FriendOf(p, helper.Id) != null ? "giveGachaPointForFriend" : "giveGachaPointForOther"));
+            var castle = (string)Master.Find("areas", Convert.ToInt64(quest["areaId"]))["category"] == "Castle" ? Castle() : null;
+            var level = Convert.ToInt32(quest["level"]);
+            var completedBefore = Completion(p, level) != null;
             p.ClearedQuests[t.QuestId] = p.ClearedQuests.GetValueOrDefault(t.QuestId) + 1;
             p.QuestTransaction = null;
+            var castleTreasures = castle == null || completedBefore || Completion(p, level) == null ? new List<Dictionary<string, object>>()
+                : ((List<object>)((Dictionary<string, object>)Master.Data["castleQuest"])["castleTreasures"]).Cast<Dictionary<string, object>>()
+                    .Where(x => (string)x["conditionType"] == "Completed" && Convert.ToInt32(x["conditionValue"]) == level).ToList();
+            var castleMonsters = new List<object>();
+            foreach (var x in castleTreasures)
+            {
+                var count = Convert.ToInt64(x["itemCount"]);
+                switch ((string)x["itemKind"])
+                {
+                    case "Stone": p.FreeStone += count; break;
+                    case "Monster":
+                        for (var i = 0; i < count; i++)
+                        {
+                            var isFirst = !p.Album.Contains(Convert.ToInt64(x["itemId"]));
+                            castleMonsters.Add(new { isFirst, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(Convert.ToInt64(x["itemId"]))) });
+                        }
+                        break;
+                }
+            }
+            var afterUser = User(p);
+            // The answer keeps a tutorial battle's step, from which the result screen leads on (TutorialBattleResultController:
+            // Battle1 → Date1, Battle2 → Quest2, Battle3 → Home2); the account's step moves past the result, so a relaunch
+            // from there resumes after this battle instead of playing it again.
+            p.TutorialStatus = p.TutorialStatus == 1 ? 2 : p.TutorialStatus == 5 ? 7 : p.TutorialStatus == 9 ? 10 : p.TutorialStatus;
             return new { gotUserExp = Get("userExp"), gotMonsterExp = Get("monsterExp"), gotGold = Get("gold"), gotDatePoint = 0,
-                beforeUser, afterUser = User(p), beforeUserMonsters = beforeMonsters, afterUserMonsters = party.Select(m => UserMonster(p, m)).ToList(),
+                beforeUser, afterUser, beforeUserMonsters = beforeMonsters, afterUserMonsters = party.Select(m => UserMonster(p, m)).ToList(),
                 treasureUserMonsters = treasures, treasureGotFoods = None, beforeQuest = quest, afterQuest = quest, openedQuests = None,
                 missionUserMonsters = None, afterUserAreaKeys = None, gotMissionCurrencyItems = None, gotCurrencyItems = None,
-                gotCastleTreasures = None, castleTreasureUserMonsters = None, gotFoodsByFoodAbility = None, gotFoodsByMission = None,
+                castle, gotCastleTreasures = castleTreasures, castleTreasureUserMonsters = castleMonsters, gotFoodsByFoodAbility = None, gotFoodsByMission = None,
                 helperUser = helper == null ? null : new { isFriend = FriendOf(p, helper.Id) != null, user = SimpleUser(helper) } };
         }
     }

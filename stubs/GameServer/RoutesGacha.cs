@@ -60,8 +60,14 @@ namespace GameServer
             var t = Trade(g);
             return new { id = g["id"], name = g["name"], description = g["description"], isFirst = !p.GachaDraws.ContainsKey(Convert.ToInt64(g["id"])),
                 displayGroup = g["displayGroup"], closeRemainingSeconds = 0L, drawingCount = g["drawingCount"], step = g["step"],
-                tradePatternType = new { method = t["method"], name = t["name"], cost = t["cost"], firstCost = t["firstCost"], ownedAmount = 0L,
+                tradePatternType = new { method = t["method"], name = t["name"], cost = t["cost"], firstCost = t["firstCost"], ownedAmount = Owned(p, (string)t["method"]),
                     executableToday = ExecutableToday(p, g) } };
+        }
+
+        /// <summary>What the player holds of the method's currency.</summary>
+        static long Owned(Player p, string method)
+        {
+            return method == "Stone" ? p.Stone + p.FreeStone : method == "PaidStoneOnce" ? p.Stone : method == "GachaPoint" ? p.GachaPoint : 0;
         }
 
         /// <summary>Takes the cost (the first draw's cost the first time) from the method's currency, or refuses; then draws
@@ -77,8 +83,7 @@ namespace GameServer
                 return Bad("not_found");
             var method = (string)Trade(g)["method"];
             var cost = Convert.ToInt64(Trade(g)[p.GachaDraws.ContainsKey(id) ? "cost" : "firstCost"]);
-            var owned = method == "Stone" ? p.Stone + p.FreeStone : method == "PaidStoneOnce" ? p.Stone : method == "GachaPoint" ? p.GachaPoint : 0;
-            if (owned < cost)
+            if (Owned(p, method) < cost)
                 return Bad("not_enough_" + method, "確認", "所持" + Trade(g)["name"] + "が不足しています。");
             if (method == "GachaPoint")
                 p.GachaPoint -= cost;

@@ -83,6 +83,14 @@ namespace GameServer
 
         static object Protect(Player p) { return new { rarity4 = p.ProtectRarities[0], rarity5 = p.ProtectRarities[1], rarity6 = p.ProtectRarities[2] }; }
 
+        /// <summary>A monster got while its rarity's auto-protect is on (the account's setting, else the configuration's) comes protected.</summary>
+        internal static bool AutoProtected(Player p, long monsterId)
+        {
+            var rarity = Convert.ToInt32(Master.Find("monsters", monsterId)["rarity"]);
+            var set = (Dictionary<string, object>)((Dictionary<string, object>)Config("protectSetting"))["protectSetting"];
+            return rarity >= 4 && rarity <= 6 && (p.ProtectRarities != null ? p.ProtectRarities[rarity - 4] : (bool)set["rarity" + rarity]);
+        }
+
         /// <summary>The configuration as the account sees it: the notice page on this server, its own protect setting.</summary>
         static Dictionary<string, object> Configuration(Player p, Microsoft.AspNetCore.Http.HttpRequest r)
         {

@@ -1,9 +1,8 @@
 // Stand-in for the game server's kitchen and dining routes (not rebuilt): cooking master, the user's kitchen and foods,
 // start / remaining time / skip / receive, pot release, and a monster eating a food. Cooking ends are counted on the
-// client's clock (header X-Simulated-Time, simulated seconds), or on the server's own when the header is absent.
+// server's clock (GameServerState.Now).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -28,15 +27,15 @@ namespace GameServer
     {
         public long Id = GameServerState.NextId(), RecipeId;
         public int Number;
-        public double End;      // cooking end on the client's clock (seconds)
+        public DateTime End;    // cooking end on the server's clock
     }
 
     static partial class Routes
     {
         static void MapKitchen(WebApplication app)
         {
-            Api(app, "GET", "users/@me/kitchens/", true, (p, f, r) => Pack(r, new { entry = Kitchen(p, r) }));
-            Api(app, "GET", "users/@me/foods/", true, (p, f, r) => Pack(r, new { entry = Foods(p, p.Foods.Keys) }));
+            Api(app, "GET", "users/@me/kitchens/", true, (p, f, r) => Pack(r, new { entry = Kitchen(p) }));
+            Api(app, "GET", "users/@me/foods/", true, (p, f, r) => Pack(r, new { entry = Foods(p, p.Foods.Where(x => x.Value > 0).Select(x => x.Key)) }));
             Api(app, "POST", "users/@me/kitchens/{space}/create/{recipe}", true, (p, f, r) =>
             {
                 var s = Space(p, r);
@@ -53,29 +52,29 @@ namespace GameServer
                 foreach (var m in materials)
                     p.Foods[m.Key] -= m.Value;
                 s.RecipeId = Convert.ToInt64(recipe["id"]);
-                s.End = Clock(r) + Convert.ToInt64(recipe["requireMinutes"]) * 60;
-                return Pack(r, new { entry = new { afterUser = User(p), consumedUserFoods = Foods(p, materials.Keys), spaces = Spaces(p, r) } });
+                s.End = GameServerState.Now.AddMinutes(Convert.ToInt64(recipe["requireMinutes"]));
+                return Pack(r, new { entry = new { afterUser = User(p), consumedUserFoods = Foods(p, materials.Keys), spaces = Spaces(p) } });
             });
             Api(app, "GET", "users/@me/kitchens/{space}/remaining_time", true, (p, f, r) =>
             {
                 var s = Space(p, r);
                 return s == null || s.RecipeId == 0 ? Bad("not_found")
-                    : Pack(r, new { entry = new { cookingEndRemainingSeconds = Remaining(s, r), needStone = SkipStone(s, r) } });
+                    : Pack(r, new { entry = new { cookingEndRemainingSeconds = Remaining(s), needStone = SkipStone(s) } });
             });
             Api(app, "POST", "users/@me/kitchens/{space}/skip", true, (p, f, r) =>
             {
                 var s = Space(p, r);
-                if (s == null || s.RecipeId == 0 || Remaining(s, r) == 0)
+                if (s == null || s.RecipeId == 0 || Remaining(s) == 0)
                     return Bad("not_found");
-                if (!Spend(p, SkipStone(s, r)))
+                if (!Spend(p, SkipStone(s)))
                     return Bad("stone_shortage");
-                s.End = Clock(r);
-                return Pack(r, new { entry = new { afterUser = User(p), spaces = Spaces(p, r) } });
+                s.End = GameServerState.Now;
+                return Pack(r, new { entry = new { afterUser = User(p), spaces = Spaces(p) } });
             });
             Api(app, "POST", "users/@me/kitchens/{space}/receive", true, (p, f, r) =>
             {
                 var s = Space(p, r);
-                if (s == null || s.RecipeId == 0 || Remaining(s, r) > 0)
+                if (s == null || s.RecipeId == 0 || Remaining(s) > 0)
                     return Bad("not_finished");
                 var recipe = Cooking("cookingRecipes").First(x => Convert.ToInt64(x["id"]) == s.RecipeId);
                 var foodId = Convert.ToInt64(recipe["foodId"]);
@@ -83,7 +82,7 @@ namespace GameServer
                 p.Kitchen.Exp += Convert.ToInt64(recipe["exp"]);
                 p.Kitchen.AlreadyCooked = true;
                 s.RecipeId = 0;
-                return Pack(r, new { entry = new { kitchen = Kitchen(p, r), receivedUserFood = Foods(p, new[] { foodId })[0] } });
+                return Pack(r, new { entry = new { kitchen = Kitchen(p), receivedUserFood = Foods(p, new[] { foodId })[0] } });
             });
             Api(app, "POST", "users/@me/kitchens/release", true, (p, f, r) =>
             {
@@ -95,7 +94,7 @@ namespace GameServer
                 if (!Spend(p, need))
                     return Bad("stone_shortage");
                 p.Kitchen.Spaces.Add(new KitchenSpaceState { Number = count + 1 });
-                return Pack(r, new { entry = new { afterUser = User(p), kitchen = Kitchen(p, r) } });
+                return Pack(r, new { entry = new { afterUser = User(p), kitchen = Kitchen(p) } });
             });
             Api(app, "POST", "users/@me/monsters/{id}/eat", true, (p, f, r) =>
             {
@@ -124,17 +123,10 @@ namespace GameServer
             return ((List<object>)((Dictionary<string, object>)Master.Data["cooking"])[name]).Cast<Dictionary<string, object>>();
         }
 
-        /// <summary>The client's clock: simulated seconds in X-Simulated-Time, else the server's own.</summary>
-        static double Clock(HttpRequest r)
-        {
-            var h = r.Headers["X-Simulated-Time"].ToString();
-            return h != "" ? double.Parse(h, CultureInfo.InvariantCulture) : DateTime.UtcNow.Ticks / (double)TimeSpan.TicksPerSecond;
-        }
-
-        static long Remaining(KitchenSpaceState s, HttpRequest r) { return s.RecipeId == 0 ? 0 : (long)Math.Max(0, Math.Ceiling(s.End - Clock(r))); }
+        static long Remaining(KitchenSpaceState s) { return s.RecipeId == 0 ? 0 : (long)Math.Max(0, Math.Ceiling((s.End - GameServerState.Now).TotalSeconds)); }
 
         // one stone a started minute
-        static long SkipStone(KitchenSpaceState s, HttpRequest r) { return (Remaining(s, r) + 59) / 60; }
+        static long SkipStone(KitchenSpaceState s) { return (Remaining(s) + 59) / 60; }
 
         static bool Spend(Player p, long stone)
         {
@@ -155,16 +147,16 @@ namespace GameServer
             return i < levels.Count ? levels[i] : null;
         }
 
-        static List<object> Spaces(Player p, HttpRequest r)
+        static List<object> Spaces(Player p)
         {
             return p.Kitchen.Spaces.Select(s => (object)new { id = s.Id, spaceNumber = s.Number, cookingRecipeId = s.RecipeId,
-                cookingEndRemainingSeconds = Remaining(s, r), baseTime = Time(DateTime.Now) }).ToList();
+                cookingEndRemainingSeconds = Remaining(s), baseTime = Time(DateTime.Now) }).ToList();
         }
 
-        static object Kitchen(Player p, HttpRequest r)
+        static object Kitchen(Player p)
         {
             return new { id = p.Kitchen.Id, userId = p.Id, level = Convert.ToInt32(KitchenLevel(p, 0)["level"]), exp = p.Kitchen.Exp,
-                currentLevel = KitchenLevel(p, 0), nextLevel = KitchenLevel(p, 1), spaces = Spaces(p, r), alreadyCooked = p.Kitchen.AlreadyCooked,
+                currentLevel = KitchenLevel(p, 0), nextLevel = KitchenLevel(p, 1), spaces = Spaces(p), alreadyCooked = p.Kitchen.AlreadyCooked,
                 tutorialCookingRecipeId = Convert.ToInt64(Cooking("cookingRecipes").First()["id"]) };
         }
 

@@ -1,5 +1,7 @@
 // Stand-in for the game server's Google Play payment routes (not rebuilt): the stone packs, purchase start and finish.
-// Finish grants a pack's stones only for a purchase this account started and whose order was not granted before.
+// Finish refuses every store receipt (its signature can't be verified here) unless a test's own call sets
+// GameServerState.TestOnlyReceiptValid; then it grants a pack's stones only for a purchase this account started and whose
+// order was not granted before.
 // Also the help categories (the fund-settlement notice the age popup opens is one).
 using System;
 using System.Collections.Generic;
@@ -35,6 +37,8 @@ namespace GameServer
                     payload = data.TryGetProperty("developerPayload", out var d) ? d.GetString() : null;
                 }
                 catch (Exception) { return Bad("order_verify_failed"); }
+                if (!GameServerState.TestOnlyReceiptValid)
+                    return Bad("order_verify_failed");
                 if (p.PaymentOrders.Contains(orderId))
                     return Bad("already_purchased");
                 var item = Master.Items("paymentItems").FirstOrDefault(i => (string)i["productId"] == productId);

@@ -114,7 +114,7 @@ namespace GameServer
             if ((string)area["category"] == "Castle" && !p.ClearedQuests.ContainsKey(questId))
                 p.CastleRuns[questId] = (DateTime.Now, team);
             // The server keeps the tutorial's step: a quest started before the tutorial's end is its first, second or third
-            // battle (Battle1, Battle2, Battle3) by the quests won so far.
+            // battle (Battle1, Battle2, Battle3) by the quests won so far; its finish moves the step past the result (Finish).
             var won = p.ClearedQuests.Values.Sum();
             if (p.TutorialStatus != 99)
                 p.TutorialStatus = won < 1 ? 1 : won < 2 ? 5 : 9;

@@ -17,7 +17,7 @@ namespace Game.Tests
 	{
 		Player player;
 
-		void ResumeQuest(string helper = null)
+		void ResumeQuest(string helper = null, long questId = 10011, Action<Player> setUp = null)
 		{
 			Engine.LoadScene("Boot");
 			RunUntilScene("Title");
@@ -26,20 +26,21 @@ namespace Game.Tests
 			lock (GameServerState.Lock) {
 				player = GameServerState.Players[new AccountDao().LoadOrException().id];
 				player.TutorialStatus = 99;
-				player.QuestTransaction = new QuestTransactionState { Id = GameServerState.NextId(), QuestId = 10011,
+				player.QuestTransaction = new QuestTransactionState { Id = GameServerState.NextId(), QuestId = questId,
 					UserMonsterIds = player.Monsters.Select(m => m.Id).ToList(), ExpiryTime = DateTime.Now.AddHours(1),
 					HelperUserMonsterId = GameServerState.Players.Values.FirstOrDefault(p => p.Nickname == helper)?.LeaderUserMonsterId ?? 0 };
+				setUp?.Invoke(player);
 			}
-			new QuestStartRequestDao().Save(new QuestStartRequest { questId = 10011 });
+			new QuestStartRequestDao().Save(new QuestStartRequest { questId = questId });
 			Host.Execute("tap TitleController.OnMouseDown");
 			Host.Execute("tap YesButton");
 			RunUntilScene("Battle", 60);
 			Host.Settle();
 		}
 
-		void WinQuest(string helper = null)
+		void WinQuest(string helper = null, long questId = 10011, Action<Player> setUp = null)
 		{
-			ResumeQuest(helper);
+			ResumeQuest(helper, questId, setUp);
 			Host.Execute("tap BattleSystemGameSpeedController.OnMouseDown");
 			Host.Execute("tap BattleSystemGameAutoController.OnMouseDown");
 			RunUntilScene("BattleResult", 600);
@@ -142,6 +143,46 @@ namespace Game.Tests
 			Host.Settle();
 			Assert.Contains("申請しました", Host.Show());
 			Assert.Contains(GameServerState.Petitions, x => x.FromId == player.Id && GameServerState.Players[x.ToId].Nickname == "ミア");
+		}
+
+		// a helper not yet a friend brings giveGachaPointForOther (its cell's +5)
+		[Fact]
+		public void TheHelpersGachaPointsArriveAtTheFinish()
+		{
+			WinQuest("ミア");
+			Assert.Equal(5, player.GachaPoint);
+			Assert.Equal(5, UserDataManager.Instance.CurrentUser.gachaPoint);
+		}
+
+		// the first floor's normal quest ends the normal level's floors (the second already cleared): its treasure, 10 stones
+		[Fact]
+		public void ACastleFloorThatCompletesItsLevelGrantsTheTreasureAndLeadsBackToTheCastle()
+		{
+			WinQuest(null, 900011, p => {
+				foreach (var q in new long[] { 900011, 900021 }) {
+					p.CastleRuns[q] = (DateTime.Now, p.Monsters.Select(m => m.Id).ToList());
+				}
+				p.ClearedQuests[900021] = 1;
+			});
+			Assert.Equal(60, player.FreeStone);
+			Assert.Equal(60, UserDataManager.Instance.CurrentUser.wallet.freeStone);
+			Assert.Equal(10500, player.Gold);
+			Host.Execute("tap BattleResultController.OnTouchOtherQuestButton");
+			RunUntilScene("CastleQuestTop", 60);
+		}
+
+		// a new account's team can't win 嵐の岬: defeat offers the continue, and short of stones the payment window
+		[Fact]
+		public void AWeakTeamLosesTheStrongQuestAndIsOfferedTheContinue()
+		{
+			ResumeQuest(null, 30012);
+			SetStones(0);
+			Host.Execute("tap BattleSystemGameSpeedController.OnMouseDown");
+			Host.Execute("tap BattleSystemGameAutoController.OnMouseDown");
+			Assert.True(Engine.RunUntil(() => Host.Show().Contains("コンティニュー"), 300), "no continue offer");
+			Host.Execute("tap YesButton");
+			Assert.Contains("あなたの年齢確認", Host.Show());
+			Assert.NotNull(player.QuestTransaction);
 		}
 
 		[Fact]

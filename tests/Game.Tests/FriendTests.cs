@@ -59,6 +59,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RefusesARequestToAFriendAndOnePastThePetitionLimit()
+		{
+			Open(p => GameServerState.Friendships.Add(new Friendship { Id = GameServerState.NextId(), AId = p.Id, BId = Ruu.Id, Time = DateTime.Now }));
+			Host.Execute("type aliasInputField " + Ruu.AliasId);
+			Answer("sendPetitionButton");
+			Answer("YesButton");
+			Assert.Contains("既にフレンドになっています。", Host.Show());
+			Answer("OKButton");
+			var max = Master.Data["maxPetitionCount"];
+			Master.Data["maxPetitionCount"] = 0L; // the player's pending petitions (none) are at the limit
+			try {
+				Host.Execute("type aliasInputField " + Mia.AliasId);
+				Answer("sendPetitionButton");
+				Answer("YesButton");
+			} finally {
+				Master.Data["maxPetitionCount"] = max;
+			}
+			Assert.Contains("フレンド申請数が限界です。", Host.Show());
+			Assert.DoesNotContain(GameServerState.Petitions, x => x.FromId == Player.Id);
+		}
+
+		[Fact]
 		public void SendsARequestToARecommendedPlayer()
 		{
 			Open(p => Mia.LastAccess = DateTime.Now); // recommended: the players last online

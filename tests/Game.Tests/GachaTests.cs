@@ -126,6 +126,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ANewMonsterOfAnAutoProtectedRarityComesProtected()
+		{
+			SignInToGacha(p => { p.Stone = 10; p.ProtectRarities = new[] { true, false, false }; });
+			Panel(1).execButtonForPaidStone.onClick.Invoke(); // ドライアド, rarity 4
+			Host.Execute("tap SummonButton");
+			RunUntilScene("GachaDirector");
+			Assert.True(Player.Monsters.Last().Protection);
+			Assert.True(new UserMonsterDao().FindById(Player.Monsters.Last().Id).Get().protection);
+		}
+
+		[Fact]
 		public void NotEnoughStonesIsRefusedAndOffersToBuy()
 		{
 			SignInToGacha(p => { p.FreeStone = 3; });
@@ -140,6 +151,17 @@ namespace Game.Tests
 			Assert.Equal(400, (int)http.PostAsync(Environment.GetEnvironmentVariable("GAME_SERVER") + "/gachas/1/draw", form).Result.StatusCode);
 			Assert.Equal(3, Player.FreeStone);
 			Assert.Equal(1, Player.Monsters.Count);
+		}
+
+		[Fact]
+		public void PointDrawSpendsThePlayersGachaPoints()
+		{
+			SignInToGacha(p => p.GachaPoint = 150);
+			Panel(2).execButtonLeft.onClick.Invoke();
+			Host.Execute("tap SummonButton");
+			RunUntilScene("GachaDirector");
+			Assert.Equal(50, Player.GachaPoint);
+			Assert.Equal(2, Player.Monsters.Count);
 		}
 
 		[Fact]

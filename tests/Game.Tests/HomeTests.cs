@@ -3,6 +3,7 @@ using GameServer;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.ProtectSetting;
 using Selririx.Moefan.Data.Dao;
+using Selririx.Moefan.Managers;
 using Selririx.Moefan.Services;
 using UnityEngine;
 using Xunit;
@@ -95,6 +96,16 @@ namespace Game.Tests
 			Host.Execute("tap ProtectSettingWindowController.OnOk");
 			Host.Settle();
 			Assert.Equal(new[] { true, true, true }, Player.ProtectRarities);
+		}
+
+		// one point each oneQuestPointRecoverySeconds (300) on the server's clock, which the test moves before the sign-in
+		[Fact]
+		public void SpentQuestPointsComeBackWithTime()
+		{
+			SignIn(p => { p.QuestPoint = 10; GameServerState.ClockOffset += System.TimeSpan.FromSeconds(650); });
+			Assert.Equal(12, Player.QuestPoint);
+			Assert.Equal(12, UserDataManager.Instance.CurrentUser.questPoint);
+			Assert.InRange(UserDataManager.Instance.NextQuestPointRecoverySeconds.Get(), 200, 250);
 		}
 
 		[Fact]

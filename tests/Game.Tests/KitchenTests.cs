@@ -26,7 +26,7 @@ namespace Game.Tests
 			Host.Settle();
 		}
 
-		static void Cook(Player p) { p.Kitchen.Spaces[0].RecipeId = 1; p.Kitchen.Spaces[0].End = 600; }
+		static void Cook(Player p) { p.Kitchen.Spaces[0].RecipeId = 1; p.Kitchen.Spaces[0].End = GameServerState.Now.AddMinutes(10); }
 
 		[Fact]
 		public void StartsCookingARecipeInAnEmptyPot()
@@ -86,11 +86,16 @@ namespace Game.Tests
 			Assert.Equal(2, new UserKitchenDao().LoadOrException().level);
 		}
 
+		// the server counts on its own clock, the same across runs: the game's simulated seconds move no pot, the server's do
 		[Fact]
-		public void RemainingTimeRunsOnTheSimulatedClock()
+		public void RemainingTimeRunsOnTheServersClock()
 		{
 			Open("Kitchen", Cook);
 			Host.Execute("wait 620");
+			Host.Execute("tap KitchenSpaceController.OnTapButton");
+			Assert.InRange(new UserKitchenDao().LoadOrException().spaces[0].cookingEndRemainingSeconds, 500, 600);
+			Host.Execute("tap CookingSkipConfirmWindowController.OnCloseButton");
+			lock (GameServerState.Lock) GameServerState.ClockOffset += System.TimeSpan.FromMinutes(11);
 			Host.Execute("tap KitchenSpaceController.OnTapButton");
 			Host.Settle();
 			Assert.Equal(0, new UserKitchenDao().LoadOrException().spaces[0].cookingEndRemainingSeconds);
@@ -130,6 +135,14 @@ namespace Game.Tests
 			Assert.Equal(1, Player.Monsters[0].FoodAbilityIds[0]);
 			Assert.Equal(0, Player.Foods[2]);
 			Assert.Equal(1, new UserMonsterDao().FindById(Player.Monsters[0].Id).Get().foodAbilityIds[0]);
+		}
+
+		[Fact]
+		public void ListsNoFoodWithNoneLeft()
+		{
+			Open("Dining", p => { p.Foods[1] = 0; p.Foods[2] = 1; });
+			Host.Execute("tap UserMonsterCellController.OnTap");
+			Assert.Equal(new long[] { 2 }, Object.FindObjectsOfType<DiningFoodCellController>().Select(c => c.Food.id));
 		}
 
 		[Fact]

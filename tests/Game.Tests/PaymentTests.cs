@@ -1,3 +1,4 @@
+using GameServer;
 using Prime31;
 using Selririx.Moefan.Controllers.Payment;
 using Selririx.Moefan.Managers;
@@ -75,16 +76,36 @@ namespace Game.Tests
 			Assert.Equal(0, Player.Stone);
 		}
 
+		void Buy(string orderId)
+		{
+			OpenPaymentWindow();
+			GoogleIAB.TestOnlyPurchaseResult = new GooglePurchase { orderId = orderId, signature = "test",
+				originalJson = "{\"orderId\":\"" + orderId + "\",\"productId\":\"stone_10\"}" };
+			Host.Execute("tap PaymentItemController.OnTap");
+		}
+
 		[Fact]
 		public void PaidBranchSetByTheTestAddsThePacksStones()
 		{
-			OpenPaymentWindow();
-			GoogleIAB.TestOnlyPurchaseResult = new GooglePurchase { orderId = "GPA.test-1", signature = "test",
-				originalJson = "{\"orderId\":\"GPA.test-1\",\"productId\":\"stone_10\"}" };
-			Host.Execute("tap PaymentItemController.OnTap");
-			Assert.Contains("購入が完了しました。", Host.Execute("show"));
+			GameServerState.TestOnlyReceiptValid = true;
+			try {
+				Buy("GPA.test-1");
+				Assert.Contains("購入が完了しました。", Host.Execute("show"));
+			} finally {
+				GameServerState.TestOnlyReceiptValid = false;
+			}
 			Assert.Equal(10, Player.Stone);
 			Assert.Equal(10, UserDataManager.Instance.CurrentUser.wallet.stone);
+		}
+
+		// the server verifies the receipt: a made-up one (the store stand-in paid, nothing the server trusts) is refused
+		[Fact]
+		public void AMadeUpReceiptIsRefused()
+		{
+			Buy("GPA.made-up");
+			Assert.Contains("購入に失敗しました。", Host.Execute("show"));
+			Assert.Equal(0, Player.Stone);
+			GoogleIAB.consumeProduct("stone_10"); // the store would offer the unconsumed purchase again; the next test starts without it
 		}
 	}
 }

@@ -28,6 +28,18 @@ namespace Game.Tests
 			Assert.True(File.Exists(Path.Combine(DataDir, "DAT/Db/Account.dat")));
 		}
 
+		[Fact]
+		public void TheAccountCreationShowsTheTermsOfUse()
+		{
+			Load("Boot");
+			RunUntilScene("Title");
+			Host.Execute("tap TitleController.OnMouseDown");
+			Host.Execute("tap PopupWindowAccountCreateView.OnAgreementButton");
+			Assert.Contains("この規約をよくお読みください", Host.Execute("show"));
+			Host.Execute("tap HelpWindowController.OnClose");
+			Assert.Contains("headerTitle: ユーザー登録", Host.Execute("show"));
+		}
+
 		// A stored account on Title: its settings window.
 		void Settings()
 		{

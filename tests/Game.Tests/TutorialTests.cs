@@ -81,6 +81,27 @@ namespace Game.Tests
 			Assert.Equal(User.TutorialStatus.Date1, Status());
 		}
 
+		// the finish moves the server's step past the result: quit in Date 1, a relaunch resumes there, not at battle 1 again
+		[Fact]
+		public void ARelaunchAfterTheFirstBattleResumesAtDateOne()
+		{
+			SignIn(User.TutorialStatus.Battle1);
+			RunUntilScene("Battle");
+			Do("tap BattleSystemGameSpeedController.OnMouseDown", "tap BattleSystemGameAutoController.OnMouseDown");
+			RunUntilScene("BattleResult", 600);
+			Assert.Equal(User.TutorialStatus.Battle1, Status());
+			Engine.Settle(30f, 0f);
+			Engine.Reset();
+			GameHost.Register();
+			Load("Boot");
+			RunUntilScene("Title");
+			Host.Execute("tap TitleController.OnMouseDown");
+			RunUntilScene("GameStart", 60);
+			Do("tap NoButton");
+			RunUntilScene("TutorialDate1");
+			Assert.Equal(User.TutorialStatus.Date1, Status());
+		}
+
 		[Fact]
 		public void DateOneStrokesTheGirlThenGoesHome()
 		{

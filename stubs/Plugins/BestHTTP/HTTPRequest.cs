@@ -120,8 +120,6 @@ namespace BestHTTP
 					message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 				}
 			}
-			// the device clock is the simulated one: the server stand-in counts timed things (cooking) on it
-			message.Headers.TryAddWithoutValidation("X-Simulated-Time", Time.realtimeSinceStartup.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			HTTPManager.Begin(message, this);
 			Task.Run(() => Run(message));
 			return this;
