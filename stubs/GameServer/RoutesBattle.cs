@@ -86,20 +86,7 @@ namespace GameServer
                     .Where(x => (string)x["conditionType"] == "Completed" && Convert.ToInt32(x["conditionValue"]) == level).ToList();
             var castleMonsters = new List<object>();
             foreach (var x in castleTreasures)
-            {
-                var count = Convert.ToInt64(x["itemCount"]);
-                switch ((string)x["itemKind"])
-                {
-                    case "Stone": p.FreeStone += count; break;
-                    case "Monster":
-                        for (var i = 0; i < count; i++)
-                        {
-                            var isFirst = !p.Album.Contains(Convert.ToInt64(x["itemId"]));
-                            castleMonsters.Add(new { isFirst, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(Convert.ToInt64(x["itemId"]))) });
-                        }
-                        break;
-                }
-            }
+                Grant(p, (string)x["itemKind"], Convert.ToInt64(x["itemId"]), Convert.ToInt64(x["itemCount"]), castleMonsters);
             var afterUser = User(p);
             // The answer keeps a tutorial battle's step, from which the result screen leads on (TutorialBattleResultController:
             // Battle1 → Date1, Battle2 → Quest2, Battle3 → Home2); the account's step moves past the result, so a relaunch

@@ -51,23 +51,7 @@ namespace GameServer
                         results.Add(new { status = "Skip", reason = "MonsterStockFull", userPresent = PresentEntry(x) });
                         continue;
                     }
-                    switch (x.ItemKind)
-                    {
-                        case "Gold": p.Gold += x.ItemCount; break;
-                        case "Stone": p.FreeStone += x.ItemCount; break;
-                        case "GachaPoint": p.GachaPoint += x.ItemCount; break;
-                        case "QuestPoint": p.QuestPoint += (int)x.ItemCount; break;
-                        case "AreaKey": p.AreaKeys[x.ItemId] = p.AreaKeys.GetValueOrDefault(x.ItemId) + x.ItemCount; break;
-                        case "CurrencyItem": p.CurrencyItems[x.ItemId] = p.CurrencyItems.GetValueOrDefault(x.ItemId) + x.ItemCount; break;
-                        case "Food": p.Foods[x.ItemId] = p.Foods.GetValueOrDefault(x.ItemId) + x.ItemCount; break;
-                        case "Monster":
-                            for (var i = 0; i < x.ItemCount; i++)
-                            {
-                                var first = !p.Album.Contains(x.ItemId);
-                                monsters.Add(new { isFirst = first, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(x.ItemId)) });
-                            }
-                            break;
-                    }
+                    Grant(p, x.ItemKind, x.ItemId, x.ItemCount, monsters);
                     p.Presents.Remove(x);
                     p.PresentHistory.Add(x);
                     x.DeliveredTime = DateTime.Now;
@@ -80,6 +64,28 @@ namespace GameServer
                 p.ProtectRarities = new[] { f["rarity4"] == "true", f["rarity5"] == "true", f["rarity6"] == "true" };
                 return Pack(r, new { entry = new { userProtectSetting = Protect(p) } });
             });
+        }
+
+        /// <summary>Grants an item (a present, a castle treasure); each monster got is added to monsters as the client reads it.</summary>
+        static void Grant(Player p, string itemKind, long itemId, long itemCount, List<object> monsters)
+        {
+            switch (itemKind)
+            {
+                case "Gold": p.Gold += itemCount; break;
+                case "Stone": p.FreeStone += itemCount; break;
+                case "GachaPoint": p.GachaPoint += itemCount; break;
+                case "QuestPoint": p.QuestPoint += (int)itemCount; break;
+                case "AreaKey": p.AreaKeys[itemId] = p.AreaKeys.GetValueOrDefault(itemId) + itemCount; break;
+                case "CurrencyItem": p.CurrencyItems[itemId] = p.CurrencyItems.GetValueOrDefault(itemId) + itemCount; break;
+                case "Food": p.Foods[itemId] = p.Foods.GetValueOrDefault(itemId) + itemCount; break;
+                case "Monster":
+                    for (var i = 0; i < itemCount; i++)
+                    {
+                        var first = !p.Album.Contains(itemId);
+                        monsters.Add(new { isFirst = first, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(itemId)) });
+                    }
+                    break;
+            }
         }
 
         static object Protect(Player p) { return new { rarity4 = p.ProtectRarities[0], rarity5 = p.ProtectRarities[1], rarity6 = p.ProtectRarities[2] }; }
