@@ -30,7 +30,7 @@ namespace GameServer
             Api(app, "GET", "users/@me", true, (p, f, r) => Json(r, new { entry = User(p) }));
             Api(app, "GET", "v1.4.0/configurations/", true, (p, f, r) => Pack(r, new { entry = Configuration(p, r) }));
             Api(app, "GET", "v1.3.0/users/@me/quests/", true, (p, f, r) => Pack(r, new { entry = new {
-                areas = Master.List("areas"), quests = Master.List("quests"), questContinueLocks = None,
+                areas = Master.List("areas"), quests = Master.Items("quests").Select(q => QuestOf(p, q)).ToList(), questContinueLocks = None,
                 clearedQuests = p.ClearedQuests.Select(q => new { id = q.Key, completedCount = q.Value }).ToList(),
                 userAreaKeys = AreaKeysOf(p), userUnlockAreas = UnlocksOf(p), categoryMessages = Master.List("categoryMessages") } }));
             Api(app, "GET", "v1.3.0/users/@me/albums/", true, (p, f, r) => Pack(r, new { entry = Album(p) }));
@@ -173,7 +173,7 @@ namespace GameServer
                 leaderUserMonsterId = p.LeaderUserMonsterId, questPointRecoverySeconds = UntilFull(p.QuestPoint, MaxQuestPoint(p), "oneQuestPointRecoverySeconds", p.QuestPointTime),
                 datePointRecoverySeconds = UntilFull(p.DatePoint, (int)Master.Long("maxDatePoint"), "oneDatePointRecoverySeconds", p.DatePointTime),
                 oneQuestPointRecoverySeconds = Master.Long("oneQuestPointRecoverySeconds"), oneDatePointRecoverySeconds = Master.Long("oneDatePointRecoverySeconds"),
-                tutorialStatus = p.TutorialStatus, currentCastleCompletedRank = "NotRanked" };
+                tutorialStatus = p.TutorialStatus, currentCastleCompletedRank = CastleRank(p) };
         }
 
         static int MaxQuestPoint(Player p) { return Convert.ToInt32(Level(p, 0)["maxQuestPoint"]); }
@@ -203,7 +203,7 @@ namespace GameServer
         static object SimpleUser(Player p)
         {
             return new { id = p.Id, aliasId = p.AliasId, nickname = p.Nickname, level = Level(p, 0)["level"], lastAccessedTime = Time(p.LastAccess),
-                leaderUserMonster = UserMonster(p, p.Monsters.First(m => m.Id == p.LeaderUserMonsterId)), currentCastleCompletedRank = "NotRanked" };
+                leaderUserMonster = UserMonster(p, p.Monsters.First(m => m.Id == p.LeaderUserMonsterId)), currentCastleCompletedRank = CastleRank(p) };
         }
 
         static Dictionary<string, object> LoveLevel(int level) { return Master.Items("loveLevels").FirstOrDefault(l => Convert.ToInt64(l["level"]) == level); }
@@ -243,6 +243,20 @@ namespace GameServer
             return Json(r, new { latestVersion = all.Select(x => Convert.ToInt64(x["version"])).DefaultIfEmpty(0).Max(), hostUrl = (string)null,
                 entry = all.Where(x => pick(x, have)).Select(x => new { kind = x["kind"], file = x["file"], hash = Master.Md5(Master.Zips[x["kind"] + "/" + x["file"]]) }).ToList() });
         }
+
+        /// <summary>The quest with the player's missions: "クエストをN回クリア" is completed once the quest is cleared N times (the count
+        /// QuestPreparation and QuestTop show beside it from clearedQuests); any other as master.json sets it.</summary>
+        static Dictionary<string, object> QuestOf(Player p, Dictionary<string, object> quest)
+        {
+            return new Dictionary<string, object>(quest) { ["missions"] = Missions(quest).Select(m =>
+            {
+                var n = Regex.Match((string)m["name"], "クエストを(\\d+)回クリア");
+                var cleared = p.ClearedQuests.GetValueOrDefault(Convert.ToInt64(quest["id"]));
+                return (object)new Dictionary<string, object>(m) { ["isCompleted"] = n.Success ? cleared >= long.Parse(n.Groups[1].Value) : m["isCompleted"] };
+            }).ToList() };
+        }
+
+        static List<Dictionary<string, object>> Missions(Dictionary<string, object> quest) { return ((List<object>)quest["missions"]).Cast<Dictionary<string, object>>().ToList(); }
 
         static object Transaction(Player p)
         {

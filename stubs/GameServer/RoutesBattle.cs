@@ -1,6 +1,6 @@
 // Stand-in for the game server's battle routes (not rebuilt): quest finish (grants master.json's questRewards, the
-// helper's gacha points and a completed castle level's treasures) and continue (spends stones), and friend petition send
-// (the result screen's request to the helper, and the friend screen's).
+// helper's gacha points, a completed quest mission's reward and a completed castle level's treasures) and continue
+// (spends stones), and friend petition send (the result screen's request to the helper, and the friend screen's).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +48,8 @@ namespace GameServer
         }
 
         /// <summary>Ends the quest in play: the user and each party monster gain the quest's exp and gold, its treasure monsters join the box; the helper's owner is named
-        /// and the helper brings the configuration's gacha points (a friend's more); a castle floor that completes its level's floors grants the level's treasures.</summary>
+        /// and the helper brings the configuration's gacha points (a friend's more, as the helper list shows it); a mission the clear completes grants its reward;
+        /// a castle floor that completes its level's floors grants the level's treasures.</summary>
         static object Finish(Player p)
         {
             var t = p.QuestTransaction;
@@ -74,13 +75,22 @@ namespace GameServer
                 return new { isFirst, isInPresentBox = false, monster = UserMonster(p, p.AddMonster(Convert.ToInt64(id))) };
             }).ToList();
             var helper = GameServerState.Players.Values.FirstOrDefault(x => x.Id != p.Id && x.Monsters.Any(m => m.Id == t.HelperUserMonsterId));
+            var isFriend = helper != null && LentAsFriend(p, helper);
             if (helper != null)
-                p.GachaPoint += Convert.ToInt64(Config(FriendOf(p, helper.Id) != null ? "giveGachaPointForFriend" : "giveGachaPointForOther"));
+                p.GachaPoint += Convert.ToInt64(Config(isFriend ? "giveGachaPointForFriend" : "giveGachaPointForOther"));
             var castle = (string)Master.Find("areas", Convert.ToInt64(quest["areaId"]))["category"] == "Castle" ? Castle() : null;
             var level = Convert.ToInt32(quest["level"]);
             var completedBefore = Completion(p, level) != null;
+            var beforeQuest = QuestOf(p, quest);
             p.ClearedQuests[t.QuestId] = p.ClearedQuests.GetValueOrDefault(t.QuestId) + 1;
             p.QuestTransaction = null;
+            var afterQuest = QuestOf(p, quest);
+            // a mission this clear completes (QuestFinishResult.JustCompletedMissions) grants its reward
+            var before = Missions(beforeQuest);
+            var missionRewards = Missions(afterQuest).Where((m, i) => (bool)m["isCompleted"] && !(bool)before[i]["isCompleted"]).Select(m => (Dictionary<string, object>)m["reward"]).ToList();
+            var missionMonsters = new List<object>();
+            foreach (var x in missionRewards)
+                Grant(p, (string)x["itemKind"], Convert.ToInt64(x["itemId"]), Convert.ToInt64(x["itemCount"]), missionMonsters);
             var castleTreasures = castle == null || completedBefore || Completion(p, level) == null ? new List<Dictionary<string, object>>()
                 : ((List<object>)((Dictionary<string, object>)Master.Data["castleQuest"])["castleTreasures"]).Cast<Dictionary<string, object>>()
                     .Where(x => (string)x["conditionType"] == "Completed" && Convert.ToInt32(x["conditionValue"]) == level).ToList();
@@ -94,10 +104,16 @@ namespace GameServer
             p.TutorialStatus = p.TutorialStatus == 1 ? 2 : p.TutorialStatus == 5 ? 7 : p.TutorialStatus == 9 ? 10 : p.TutorialStatus;
             return new { gotUserExp = Get("userExp"), gotMonsterExp = Get("monsterExp"), gotGold = Get("gold"), gotDatePoint = 0,
                 beforeUser, afterUser, beforeUserMonsters = beforeMonsters, afterUserMonsters = party.Select(m => UserMonster(p, m)).ToList(),
-                treasureUserMonsters = treasures, treasureGotFoods = None, beforeQuest = quest, afterQuest = quest, openedQuests = None,
-                missionUserMonsters = None, afterUserAreaKeys = None, gotMissionCurrencyItems = None, gotCurrencyItems = None,
-                castle, gotCastleTreasures = castleTreasures, castleTreasureUserMonsters = castleMonsters, gotFoodsByFoodAbility = None, gotFoodsByMission = None,
-                helperUser = helper == null ? null : new { isFriend = FriendOf(p, helper.Id) != null, user = SimpleUser(helper) } };
+                treasureUserMonsters = treasures, treasureGotFoods = None, beforeQuest, afterQuest, openedQuests = None,
+                missionUserMonsters = missionMonsters, afterUserAreaKeys = None, gotCurrencyItems = None,
+                gotMissionCurrencyItems = missionRewards.Where(x => (string)x["itemKind"] == "CurrencyItem").Select(x =>
+                {
+                    var i = Master.Find("currencyItems", Convert.ToInt64(x["itemId"]));
+                    return new { id = i["id"], name = i["name"], description = i["description"], itemCount = x["itemCount"] };
+                }).ToList(),
+                castle, gotCastleTreasures = castleTreasures, castleTreasureUserMonsters = castleMonsters, gotFoodsByFoodAbility = None,
+                gotFoodsByMission = missionRewards.Where(x => (string)x["itemKind"] == "Food").Select(x => new { foodId = x["itemId"], itemCount = x["itemCount"] }).ToList(),
+                helperUser = helper == null ? null : new { isFriend, user = SimpleUser(helper) } };
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the game server's date route (not rebuilt): finishing a date spends a date point, draws Good or Great by
 // master.json's dateResults rates and grants its love exp and gold; a love level reached first by the race gives its bonus.
+// A date that passes love level n plays the date of scenario level n, the one the story album then replays.
 using System;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -34,7 +35,7 @@ namespace GameServer
                     p.FreeStone += long.Parse((string)b["value"]);
                 var spot = Master.Items("dateSpots").Where(s => Convert.ToInt32(s["level"]) <= level).OrderBy(s => Convert.ToInt32(s["level"])).Last();
                 return Json(r, new { entry = new { result = result["result"], gotMonsterLoveExp = result["loveExp"], gotMonsterExp = 0, gotGold = result["gold"],
-                    gotBonuses = bonuses.Select(b => new { kind = b["kind"], value = b["value"] }).ToList(), playScenarioLevel = m.LoveLevel > level ? m.LoveLevel : 0,
+                    gotBonuses = bonuses.Select(b => new { kind = b["kind"], value = b["value"] }).ToList(), playScenarioLevel = m.LoveLevel > level ? m.LoveLevel - 1 : 0,
                     beforeUser, afterUser = User(p), beforeUserMonster = before, afterUserMonster = UserMonster(p, m),
                     treasureUserMonsters = None, treasureQuestPoint = 0, dateSpot = spot, gotCurrencyItems = None, gotFoods = None } });
             });

@@ -1,6 +1,7 @@
 // Stand-in for the game server's quest and castle routes (not rebuilt): area unlock with a key, quest-point recovery
 // with stones, the helper list, the quest transaction start, and the castle ("castleQuest" in master.json: its floors
-// are the areas of category Castle) with its ranking and each ranked player's completing party.
+// are the areas of category Castle) with its ranking (a player's rank in it: User.currentCastleCompletedRank) and each
+// ranked player's completing party.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,7 +45,7 @@ namespace GameServer
             // friends first, then other recent players; before the tutorial's end the players to befriend (RoutesFriend.cs) lend
             // their leaders as friends, so the tutorial's helper step has a helper to pick
             Api(app, "GET", "v1.4.0/users/@me/quests/helpers/", true, (p, f, r) => Pack(r, new { entry = GameServerState.Players.Values
-                .Where(x => x.Id != p.Id && x.Monsters.Count > 0).Select(x => new { isFriend = FriendOf(p, x.Id) != null || p.TutorialStatus != 99 && FriendUsers.Contains(x), user = x })
+                .Where(x => x.Id != p.Id && x.Monsters.Count > 0).Select(x => new { isFriend = LentAsFriend(p, x), user = x })
                 .OrderByDescending(x => x.isFriend).ThenByDescending(x => x.user.LastAccess).Take(20)
                 .Select(x => new { x.isFriend, user = SimpleUser(x.user) }).ToList() }));
             Api(app, "POST", "v4.0.0/users/@me/quests/transaction/start", true, (p, f, r) => StartQuest(p, f, r));
@@ -53,10 +54,9 @@ namespace GameServer
             {
                 if (CastleId(r) == null)
                     return Bad("not_found");
-                return Pack(r, new { entry = FloorQuests().Select(q => Convert.ToInt32(q["level"])).Distinct().OrderBy(l => l).Select(level => new { level,
-                    users = GameServerState.Players.Values.Select(x => (x, done: Completion(x, level))).Where(x => x.done != null).OrderBy(x => x.done.Value.Time)
-                        .Select(x => new { id = x.x.Id, nickname = x.x.Nickname, level = Level(x.x, 0)["level"], firstCompletedTime = Time(x.done.Value.Time),
-                            leaderUserMonster = UserMonster(x.x, x.x.Monsters.First(m => m.Id == x.x.LeaderUserMonsterId)) }).ToList() }).ToList() });
+                return Pack(r, new { entry = CastleLevels().Select(level => new { level, users = CastleRanking(level)
+                    .Select(x => new { id = x.Player.Id, nickname = x.Player.Nickname, level = Level(x.Player, 0)["level"], firstCompletedTime = Time(x.Time),
+                        leaderUserMonster = UserMonster(x.Player, x.Player.Monsters.First(m => m.Id == x.Player.LeaderUserMonsterId)) }).ToList() }).ToList() });
             });
             Api(app, "GET", "users/{userId:long}/castle_quests/{castleId:long}/members/", true, (p, f, r) =>
             {
@@ -67,6 +67,9 @@ namespace GameServer
                 return Pack(r, new { entry = done == null ? new List<object>() : u.Monsters.Where(m => done.Value.Team.Contains(m.Id)).Select(m => UserMonster(u, m)).ToList() });
             });
         }
+
+        /// <summary>A helper lent as a friend: a friend, or before the tutorial's end one of the players to befriend.</summary>
+        static bool LentAsFriend(Player p, Player x) { return FriendOf(p, x.Id) != null || p.TutorialStatus != 99 && FriendUsers.Contains(x); }
 
         /// <summary>A new account's area keys: master.json's newUser.areaKeys (key id → count).</summary>
         internal static Dictionary<long, long> NewUserAreaKeys()
@@ -146,6 +149,22 @@ namespace GameServer
             if (ids.Count == 0 || !ids.All(q => p.ClearedQuests.ContainsKey(q) && p.CastleRuns.ContainsKey(q)))
                 return null;
             return ids.Select(q => p.CastleRuns[q]).OrderBy(x => x.Time).Last();
+        }
+
+        static IEnumerable<int> CastleLevels() { return FloorQuests().Select(q => Convert.ToInt32(q["level"])).Distinct().OrderBy(l => l); }
+
+        /// <summary>The players who finished every floor of the level, the first to finish first.</summary>
+        static List<(Player Player, DateTime Time)> CastleRanking(int level)
+        {
+            return GameServerState.Players.Values.Select(x => (x, done: Completion(x, level))).Where(x => x.done != null).OrderBy(x => x.done.Value.Time)
+                .Select(x => (x.x, x.done.Value.Time)).ToList();
+        }
+
+        /// <summary>A player's castle badge: its best place in the ranking of a level it finished (NotRanked before it finishes one).</summary>
+        static string CastleRank(Player p)
+        {
+            return CastleLevels().Select(l => CastleRanking(l).FindIndex(x => x.Player == p)).Where(i => i >= 0).OrderBy(i => i)
+                .Select(i => i < 3 ? new[] { "RankFirst", "RankSecond", "RankThird" }[i] : "RankOthers").DefaultIfEmpty("NotRanked").First();
         }
 
         static object CastleInfo(Player p)

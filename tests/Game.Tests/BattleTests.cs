@@ -158,6 +158,28 @@ namespace Game.Tests
 			Assert.Equal(5, UserDataManager.Instance.CurrentUser.gachaPoint);
 		}
 
+		// before the tutorial's end the helper is listed as a friend (its cell's +10, quest 2's helper step) and brings as much
+		[Fact]
+		public void TheTutorialsHelperBringsThePointsItsCellShowed()
+		{
+			WinQuest("ルゥ", 10011, p => p.TutorialStatus = (int)User.TutorialStatus.Battle3);
+			Assert.Equal(10, player.GachaPoint);
+		}
+
+		// the third clear of 村はずれの沼 completes its mission クエストを3回クリア: the result shows it, its reward (5 stones) arrives
+		[Fact]
+		public void TheClearThatCompletesAQuestMissionShowsItAndGrantsItsReward()
+		{
+			WinQuest(null, 10012, p => p.ClearedQuests[10012] = 2);
+			Assert.Equal(55, player.FreeStone);
+			Assert.True(new QuestDao().FindById(10012).Get().missions[0].isCompleted);
+			for (int i = 0; i < 10 && !Host.Show().Contains("headerTitle: ミッション達成"); i++) {
+				Host.Execute("tap BattleResultController.OnTap");
+				Host.Execute("tap nextStepButtons0");
+			}
+			Assert.Contains("nameText: クエストを3回クリア", Host.Show());
+		}
+
 		// the first floor's normal quest ends the normal level's floors (the second already cleared): its treasure, 10 stones
 		[Fact]
 		public void ACastleFloorThatCompletesItsLevelGrantsTheTreasureAndLeadsBackToTheCastle()

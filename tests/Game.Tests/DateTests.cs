@@ -76,6 +76,16 @@ namespace Game.Tests
 			PlayTalk();
 		}
 
+		// the date that passes love level 1 is the scenario level 1 date, the one ScenarioAlbum's 初めてのデート replays
+		[Fact]
+		public void ALevelUpDatePlaysTheDateTheAlbumReplays()
+		{
+			Top().OnDateExec();
+			RunUntilScene("DateTalk");
+			Assert.Equal(1, new DateFinishResultDao().Load().Get().playScenarioLevel);
+			PlayTalk();
+		}
+
 		[Fact]
 		public void ResultShowsTheNewLoveLevelAndATapReturnsToDateTop()
 		{

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using GameServer;
+using Selririx.Moefan.Controllers.CastleQuest;
 using Selririx.Moefan.Controllers.Friend.Panels;
 using UnityEngine;
 using Xunit;
@@ -39,6 +40,21 @@ namespace Game.Tests
 			Answer("YesButton");
 			Assert.Contains("解除しました", Host.Show());
 			Assert.DoesNotContain(GameServerState.Friendships, x => x.AId == Player.Id);
+		}
+
+		// a friend who finished the castle's floors is in its ranking: the friend's cell shows the castle badge
+		[Fact]
+		public void AFriendWhoCompletedTheCastleShowsItsBadge()
+		{
+			Open(p => {
+				GameServerState.Friendships.Add(new Friendship { Id = GameServerState.NextId(), AId = p.Id, BId = Mia.Id, Time = DateTime.Now });
+				foreach (var q in new long[] { 900011, 900021 }) {
+					Mia.ClearedQuests[q] = 1;
+					Mia.CastleRuns[q] = (DateTime.Now, Mia.Monsters.Select(m => m.Id).ToList());
+				}
+			});
+			Answer("friendListTabButton");
+			Assert.True(UnityEngine.Object.FindObjectsOfType<CastleQuestBadgeController>().Single().badgeImage.enabled);
 		}
 
 		[Fact]

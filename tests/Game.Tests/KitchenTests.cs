@@ -1,5 +1,6 @@
 using System.Linq;
 using GameServer;
+using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Controllers.Dining;
 using Selririx.Moefan.Controllers.Dining.MealDirection;
 using Selririx.Moefan.Controllers.Kitchen;
@@ -135,6 +136,23 @@ namespace Game.Tests
 			Assert.Equal(1, Player.Monsters[0].FoodAbilityIds[0]);
 			Assert.Equal(0, Player.Foods[2]);
 			Assert.Equal(1, new UserMonsterDao().FindById(Player.Monsters[0].Id).Get().foodAbilityIds[0]);
+		}
+
+		// each monster has its meal files, not monster 1 alone: ドライアド eats with her meal talk
+		[Fact]
+		public void ADryadEatsWithHerMealTalkAndDiningComesBack()
+		{
+			Open("Dining", p => p.AddMonster(3));
+			Object.FindObjectsOfType<UserMonsterCellController>().First(c => c.WrappedUserMonster.Monster.id == 3).OnTap();
+			Object.FindObjectsOfType<DiningFoodCellController>().First(c => c.Food.id == 1).SelectButton.onClick.Invoke();
+			Host.Settle();
+			Host.Execute("tap DiningEatConfirmWindowController.OnExecButton");
+			Assert.True(Engine.RunUntil(() => Host.Show().Contains("talk: おいしい！"), 10), "no meal talk");
+			Host.Execute("wait 10");
+			Host.Execute("tap MealDirectionController.OnNext");
+			Host.Settle();
+			Assert.Null(Object.FindObjectOfType<MealDirectionController>());
+			Assert.Equal(1, Player.Monsters[1].FoodAbilityIds[0]);
 		}
 
 		[Fact]
