@@ -105,7 +105,7 @@ namespace GameServer
             return new { gotUserExp = Get("userExp"), gotMonsterExp = Get("monsterExp"), gotGold = Get("gold"), gotDatePoint = 0,
                 beforeUser, afterUser, beforeUserMonsters = beforeMonsters, afterUserMonsters = party.Select(m => UserMonster(p, m)).ToList(),
                 treasureUserMonsters = treasures, treasureGotFoods = None, beforeQuest, afterQuest, openedQuests = None,
-                missionUserMonsters = missionMonsters, afterUserAreaKeys = None, gotCurrencyItems = None,
+                missionUserMonsters = missionMonsters, afterUserAreaKeys = AreaKeysOf(p), gotCurrencyItems = None,
                 gotMissionCurrencyItems = missionRewards.Where(x => (string)x["itemKind"] == "CurrencyItem").Select(x =>
                 {
                     var i = Master.Find("currencyItems", Convert.ToInt64(x["itemId"]));

@@ -63,6 +63,7 @@ namespace Game.Tests
 			Assert.Equal(2, player.Monsters.Count);
 			Assert.Equal(2, new UserMonsterDao().SelectMonsters().Count);
 			Assert.Equal(2, new BattleUserConfigDao().FindBattleUserConfigAreaByAreaId(1).Get().gameSpeed);
+			Assert.Equal(1, new UserAreaKeyDao().SelectByKeyId(1).Get().count);
 		}
 
 		[Fact]
