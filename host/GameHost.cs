@@ -79,6 +79,8 @@ public class GameHost
 			Engine.AddBusyCheck(() => Engine.RunningCoroutines.Any(r => r.GetType().DeclaringType?.Name.EndsWith("ThreadManager") == true || r.GetType().DeclaringType?.Name == "DownloadProcessor"));
 		}
 		var game = typeof(Selririx.Framework.SelririxMonoBehaviour).Assembly;
+		// The project's script order: the album's list starts before the album hands it the saved filter.
+		Engine.SetScriptOrder(game.GetType("Selririx.Moefan.Controllers.Album.FilterAlbumMonsterListController"), -1);
 		foreach (var scene in Scenes) {
 			var types = scene.Value.Select(n => game.GetType(n)).Where(t => t != null).ToArray();
 			if (types.Length > 0) {
@@ -137,6 +139,13 @@ public class GameHost
 				return "open: no registered scene " + (parts.Length > 1 ? parts[1] : "");
 			}
 			Engine.LoadScene(parts[1]);
+			return "";
+		case "back":
+			// the device's back key (Android's Escape): down for a frame, then up
+			Input.SetKey(KeyCode.Escape, true);
+			Engine.Frame();
+			Input.SetKey(KeyCode.Escape, false);
+			Engine.Frame();
 			return "";
 		case "press":
 			return Press(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray());

@@ -1,4 +1,4 @@
-// The start: runs the game from its Boot scene and reads typed commands (tap, type, wait, show, link, open, press) on standard input.
+// The start: runs the game from its Boot scene and reads typed commands (tap, type, wait, show, link, open, press, back) on standard input.
 using System;
 
 public static class Program

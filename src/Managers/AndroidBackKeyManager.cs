@@ -83,6 +83,14 @@ namespace Selririx.Moefan.Managers
         }
 
         /// <summary>
+        /// 積まれているバックキーアクションの数
+        /// </summary>
+        public int BackKeyActionCount
+        {
+            get { return backKeyActions.Count; }
+        }
+
+        /// <summary>
         /// バックキーアクションを実行
         /// </summary>
         private void ExecBackKeyAction()

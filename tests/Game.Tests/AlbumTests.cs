@@ -52,6 +52,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSavedFilterIsActiveOnTheNextVisit()
+		{
+			Open("Album");
+			Host.Execute("tap AlbumMonsterCatalogController.OnTapSortAndFilter");
+			Host.Execute("tap ElementWater");
+			Host.Execute("tap okButton");
+			Load("Album");
+			Assert.Equal(2, Active<AlbumMonsterCellController>().Length);
+			Assert.Contains("buttonLabelText: フィルター使用中", Host.Show());
+		}
+
+		[Fact]
 		public void OpensAMonsterDetailAndReturnsHome()
 		{
 			Open("Album");

@@ -82,6 +82,20 @@ namespace Game.Tests
 			}
 		}
 
+		// a window closed by leaving its scene takes its back-key action with it
+		[Fact]
+		public void ThePresentBoxLeftForGachaLeavesNoBackKeyActionAndBackReturnsHome()
+		{
+			SignIn();
+			var count = AndroidBackKeyManager.Instance.BackKeyActionCount;
+			Host.Execute("tap GlobalMenuController.ShowPresentBox");
+			Host.Execute("tap GlobalMenuController.OnGachaButtonDown");
+			Assert.Equal(count, AndroidBackKeyManager.Instance.BackKeyActionCount);
+			RunUntilScene("Gacha");
+			Host.Execute("back");
+			RunUntilScene("Home");
+		}
+
 		[Fact]
 		public void OptionsOpenTheCreditsAndSaveTheProtectSettingOnTheServer()
 		{

@@ -41,8 +41,7 @@ namespace Game.Tests
 			Assert.Equal(1, new UserKitchenDao().LoadOrException().spaces[0].cookingRecipeId);
 		}
 
-		[Fact]
-		public void CookingTutorialCooksAndReceivesTheTutorialRecipeOnAFirstVisit()
+		void PlayCookingTutorial()
 		{
 			Open("Kitchen", p => p.Kitchen.AlreadyCooked = false);
 			Assert.True(Object.FindObjectOfType<TutorialCookingController>().IsExplainTutorialStarted);
@@ -54,10 +53,31 @@ namespace Game.Tests
 				Host.Execute("tap " + handler);
 			}
 			Host.Execute("wait 5");
+		}
+
+		[Fact]
+		public void CookingTutorialCooksAndReceivesTheTutorialRecipeOnAFirstVisit()
+		{
+			PlayCookingTutorial();
 			Assert.Contains("厨房レベルが2になりました。", Host.Show());
 			Host.Execute("tap StoryPlayerController.PressedNext");
 			Host.Settle();
 			Assert.True(new SubTutorialStatusDao().LoadOrNew().finishedCooking);
+		}
+
+		// the tutorial's dish stays on the device; after its last talk the kitchen goes on with the server's
+		[Fact]
+		public void AfterTheCookingTutorialARecipeCooksOnTheServer()
+		{
+			PlayCookingTutorial();
+			Host.Execute("tap OKButton");
+			Host.Execute("tap StoryPlayerController.PressedNext");
+			Host.Execute("tap KitchenSpaceController.OnTapButton");
+			Host.Execute("tap KitchenCookingRecipeCellController.OnTap");
+			Host.Execute("tap KitchenCookingStartConfirmWindowController.OnExecButton");
+			Host.Settle();
+			Assert.Equal(1, Player.Kitchen.Spaces[0].RecipeId);
+			Assert.Equal(1, new UserKitchenDao().LoadOrException().level);
 		}
 
 		[Fact]

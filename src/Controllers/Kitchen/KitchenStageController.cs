@@ -61,7 +61,12 @@ namespace Selririx.Moefan.Controllers.Kitchen
 				tutorialCookingController.SetKitchenSpaceController(kitchenSpaceControllers[0]);
 				if (tutorialCookingController.IsTutorial())
 				{
-					tutorialCookingController.StartTutorial();
+					// 説明の終わりで厨房をサーバーから読み直して開き直す（チュートリアルの料理は端末内のみ）
+					tutorialCookingController.StartTutorial(() =>
+					{
+						KitchenService.ReserveUpdate();
+						SceneManager.Instance.Load(SceneNames.Kitchen);
+					});
 				}
 			});
 		}

@@ -24,6 +24,7 @@ namespace UnityEngine
 		static readonly List<Func<bool>> busyChecks = new List<Func<bool>>();
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 		static readonly Dictionary<Type, Type[]> required = new Dictionary<Type, Type[]>();
+		static readonly Dictionary<Type, int> scriptOrder = new Dictionary<Type, int>();
 		internal static Phase phase;
 		internal static volatile int generation;
 		static bool loadedInFrame;
@@ -47,6 +48,15 @@ namespace UnityEngine
 			}
 			scenes[name] = rootComponents;
 		}
+
+		// The project's script execution order (a Unity project setting): a behaviour of a type set lower starts before
+		// those of higher ones waiting with it; a type not set is 0.
+		public static void SetScriptOrder(Type type, int order)
+		{
+			scriptOrder[type] = order;
+		}
+
+		static int ScriptOrder(MonoBehaviour b) => scriptOrder.TryGetValue(b.GetType(), out var order) ? order : 0;
 
 		public static bool IsRegistered(string name)
 		{
@@ -374,7 +384,7 @@ namespace UnityEngine
 		{
 			if (b is MonoBehaviour mb && !mb.awoken) {
 				mb.awoken = true;
-				toStart.Add(mb);
+				toStart.Insert(toStart.FindLastIndex(s => ScriptOrder(s) <= ScriptOrder(mb)) + 1, mb);
 				Send(mb, "Awake");
 			}
 			if (b.enabledField && !b.enabledCalled && !b.destroyed && b.go.activeInHierarchy) {

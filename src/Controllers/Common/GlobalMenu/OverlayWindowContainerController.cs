@@ -53,7 +53,7 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu {
 			// OverlayWindowContentController.
 			foreach (Transform trans in body.transform) {
 				var controller = trans.GetComponent<OverlayWindowContentController>();
-				controller.Close();
+				controller.CloseWithBackKeyActions();
 			}
 		}
 	}

@@ -33,6 +33,11 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu {
 		private static int BackgroundImageRockCount = 0;
 
 		/// <summary>
+		/// 開いたときに積まれていたバックキーアクションの数
+		/// </summary>
+		private int backKeyActionCount;
+
+		/// <summary>
 		/// 入力制御を行っているキャンバス
 		/// </summary>
 		protected Canvas rootCanvas;
@@ -43,6 +48,7 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu {
 		/// </summary>
 		public void Initialize(Image backgroundImage, Canvas rootCanvas) {
 			isInitialized = true;
+			backKeyActionCount = AndroidBackKeyManager.Instance.BackKeyActionCount;
 			this.backgroundImage = backgroundImage;
 			this.rootCanvas = rootCanvas;
 			// Each initialized window adds one lock to both swipers, and Close(bool) removes
@@ -88,6 +94,16 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu {
 			// Listeners run before anything is torn down, so they can still touch this window.
 			onCloseListener();
 			Close(true);
+		}
+
+		/// <summary>
+		/// シーンを離れるときに閉じる。開いてから積まれ、残っているバックキーアクションも外す。
+		/// </summary>
+		public void CloseWithBackKeyActions() {
+			while (isInitialized && AndroidBackKeyManager.Instance.BackKeyActionCount > backKeyActionCount) {
+				AndroidBackKeyManager.Instance.DeleteFirstBackKeyAction();
+			}
+			Close();
 		}
 
 		/// <summary>
