@@ -44,13 +44,14 @@ namespace GameServer
                 }
                 // each monster dated or fed (category Normal) gets monsterFiles as its own, and mealWord
                 var resources = ((List<object>)data["resources"]).Cast<Dictionary<string, object>>().ToList();
+                var mealWords = (Dictionary<string, object>)resources.First(r => (string)r["kind"] == "MealWord")["files"];
                 foreach (var m in ((List<object>)data["monsters"]).Cast<Dictionary<string, object>>().Where(m => (string)m["category"] == "Normal"))
                 {
                     var file = Convert.ToInt64(m["id"]).ToString("D10");
                     var files = (Dictionary<string, object>)resources.First(r => (string)r["kind"] == "Monster" && (string)r["file"] == file)["files"];
                     foreach (var f in (Dictionary<string, object>)data["monsterFiles"])
                         files[f.Key] = f.Value as string ?? JsonSerializer.Serialize(f.Value).Replace("\"{id}\"", m["id"].ToString()).Replace("{name}", (string)m["name"]);
-                    ((Dictionary<string, object>)resources.First(r => (string)r["kind"] == "MealWord")["files"])[file + ".json"] = data["mealWord"];
+                    mealWords[file + ".json"] = data["mealWord"];
                 }
                 return data;
             }

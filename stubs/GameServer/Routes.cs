@@ -248,10 +248,10 @@ namespace GameServer
         /// QuestPreparation and QuestTop show beside it from clearedQuests); any other as master.json sets it.</summary>
         static Dictionary<string, object> QuestOf(Player p, Dictionary<string, object> quest)
         {
+            var cleared = p.ClearedQuests.GetValueOrDefault(Convert.ToInt64(quest["id"]));
             return new Dictionary<string, object>(quest) { ["missions"] = Missions(quest).Select(m =>
             {
                 var n = Regex.Match((string)m["name"], "クエストを(\\d+)回クリア");
-                var cleared = p.ClearedQuests.GetValueOrDefault(Convert.ToInt64(quest["id"]));
                 return (object)new Dictionary<string, object>(m) { ["isCompleted"] = n.Success ? cleared >= long.Parse(n.Groups[1].Value) : m["isCompleted"] };
             }).ToList() };
         }

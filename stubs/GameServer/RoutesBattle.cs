@@ -88,15 +88,11 @@ namespace GameServer
             // a mission this clear completes (QuestFinishResult.JustCompletedMissions) grants its reward
             var before = Missions(beforeQuest);
             var missionRewards = Missions(afterQuest).Where((m, i) => (bool)m["isCompleted"] && !(bool)before[i]["isCompleted"]).Select(m => (Dictionary<string, object>)m["reward"]).ToList();
-            var missionMonsters = new List<object>();
-            foreach (var x in missionRewards)
-                Grant(p, (string)x["itemKind"], Convert.ToInt64(x["itemId"]), Convert.ToInt64(x["itemCount"]), missionMonsters);
+            var missionMonsters = Grant(p, missionRewards);
             var castleTreasures = castle == null || completedBefore || Completion(p, level) == null ? new List<Dictionary<string, object>>()
                 : ((List<object>)((Dictionary<string, object>)Master.Data["castleQuest"])["castleTreasures"]).Cast<Dictionary<string, object>>()
                     .Where(x => (string)x["conditionType"] == "Completed" && Convert.ToInt32(x["conditionValue"]) == level).ToList();
-            var castleMonsters = new List<object>();
-            foreach (var x in castleTreasures)
-                Grant(p, (string)x["itemKind"], Convert.ToInt64(x["itemId"]), Convert.ToInt64(x["itemCount"]), castleMonsters);
+            var castleMonsters = Grant(p, castleTreasures);
             var afterUser = User(p);
             // The answer keeps a tutorial battle's step, from which the result screen leads on (TutorialBattleResultController:
             // Battle1 → Date1, Battle2 → Quest2, Battle3 → Home2); the account's step moves past the result, so a relaunch

@@ -66,7 +66,17 @@ namespace GameServer
             });
         }
 
-        /// <summary>Grants an item (a present, a castle treasure); each monster got is added to monsters as the client reads it.</summary>
+        /// <summary>Grants each item of master.json's shape (itemKind, itemId, itemCount: a quest mission's reward, a castle level's
+        /// treasures); the monsters got, as the client reads them.</summary>
+        static List<object> Grant(Player p, IEnumerable<Dictionary<string, object>> items)
+        {
+            var monsters = new List<object>();
+            foreach (var x in items)
+                Grant(p, (string)x["itemKind"], Convert.ToInt64(x["itemId"]), Convert.ToInt64(x["itemCount"]), monsters);
+            return monsters;
+        }
+
+        /// <summary>Grants an item (a present, a mission reward, a castle treasure); each monster got is added to monsters as the client reads it.</summary>
         static void Grant(Player p, string itemKind, long itemId, long itemCount, List<object> monsters)
         {
             switch (itemKind)
