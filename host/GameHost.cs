@@ -109,6 +109,10 @@ public class GameHost
 		if (parts[0] != "wait" && !(waited && parts[0] == "show")) {
 			Settle();
 		}
+		// The game has quit (Application.Quit): the app has ended there and no command runs.
+		if (Application.QuitRequested) {
+			return "";
+		}
 		waited = parts[0] == "wait";
 		try {
 			return Run(parts, line);
@@ -141,7 +145,13 @@ public class GameHost
 			Engine.LoadScene(parts[1]);
 			return "";
 		case "back":
-			// the device's back key (Android's Escape): down for a frame, then up
+			// the device's back key: a shown web view, a native view over the game, takes it (Android's key code 4)
+			var webView = Active().SelectMany(o => o.GetComponents<UniWebView>()).LastOrDefault();
+			if (webView != null) {
+				webView.SendKeyCode(4);
+				return "";
+			}
+			// else the game's Input sees it (Android's Escape): down for a frame, then up
 			Input.SetKey(KeyCode.Escape, true);
 			Engine.Frame();
 			Input.SetKey(KeyCode.Escape, false);

@@ -112,6 +112,47 @@ namespace Game.Tests
 			Assert.Equal(new[] { true, true, true }, Player.ProtectRarities);
 		}
 
+		// a shown web view takes the back key, as the device's native view does: the notice closes with its one action
+		[Fact]
+		public void BackClosesTheNoticeAndTheNextBackAsksToQuit()
+		{
+			SignIn();
+			Host.Execute("tap GlobalMenuController.OnNoticeButtonDown");
+			Host.Execute("back");
+			Host.Execute("back");
+			var screen = Host.Execute("show");
+			Assert.DoesNotContain("webview:", screen);
+			Assert.Contains("アプリを終了しますか？", screen);
+		}
+
+		// the help, the inquiry and then the option window close by the back key, each with its own action only
+		[Fact]
+		public void BackClosesTheHelpTheInquiryAndTheOptionsOneAtATime()
+		{
+			SignIn();
+			Host.Execute("tap OptionController.OnTap");
+			Host.Execute("tap GameConfigController.OnHelpButton");
+			Host.Execute("back");
+			Host.Execute("tap GameConfigController.OnInquiryButton");
+			Host.Execute("back");
+			Host.Execute("back");
+			Host.Execute("back");
+			Assert.Empty(Object.FindObjectsOfType<Selririx.Moefan.Controllers.GameConfig.GameConfigController>());
+			Assert.Contains("アプリを終了しますか？", Host.Execute("show"));
+		}
+
+		// Yes on the quit question ends the app: the host runs no later command
+		[Fact]
+		public void YesOnTheQuitQuestionEndsTheApp()
+		{
+			SignIn();
+			Host.Execute("back");
+			Host.Execute("tap YesButton");
+			Host.Execute("tap GlobalMenuController.OnGachaButtonDown");
+			Host.Settle();
+			Assert.Equal("Home", Engine.CurrentScene);
+		}
+
 		// one point each oneQuestPointRecoverySeconds (300) on the server's clock, which the test moves before the sign-in
 		[Fact]
 		public void SpentQuestPointsComeBackWithTime()

@@ -31,7 +31,7 @@ namespace Selririx.Moefan.Controllers.Common {
 		/// Use this for initialization
 		/// </summary>
 		private void Start() {
-			// Registers a back-key action for this window; DoCloseProcess removes it again.
+			// Registers a back-key action for this window; OnClose removes it again.
 			AndroidBackKeyManager.Instance.PushBackKeyAction(() =>
 			{
 				DoCloseProcess();
@@ -42,8 +42,9 @@ namespace Selririx.Moefan.Controllers.Common {
 		/// 閉じるボタン押下時の処理
 		/// </summary>
 		public void OnClose() {
-			// The close button and the back key share one path, so cleanup is the same.
+			// The close button and the back key share one path; the button also removes the back-key action.
 			DoCloseProcess();
+			AndroidBackKeyManager.Instance.DeleteFirstBackKeyAction();
 		}
 		
 		/// <summary>
@@ -55,9 +56,6 @@ namespace Selririx.Moefan.Controllers.Common {
 			// which is a separate delegate.
 			onCloseListener();
 			Close();
-
-			// Removes the first registered back-key action after the window is closed.
-			AndroidBackKeyManager.Instance.DeleteFirstBackKeyAction();
 		}
 
 		/// <summary>

@@ -44,16 +44,21 @@ namespace Selririx.Moefan.Controllers.GameConfig {
 			bgmSlider.onValueChanged.AddListener(AudioManager.SetVolumeBGM);
 			seSlider.onValueChanged.AddListener(AudioManager.SetVolumeSE);
 			voiceSlider.onValueChanged.AddListener(AudioManager.SetVolumeVoice);
-			ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(OnClose);
+			ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(SaveAndClose);
 			basicTweenPlayer.Play("FadeIn", null);
 		}
 
 		public void OnClose() {
+			SaveAndClose();
+			ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.DeleteFirstBackKeyAction();
+		}
+
+		// The back key's action: the manager has already popped it.
+		private void SaveAndClose() {
 			var manager = ApplicationSelririxMonoBehaviour<GameConfigManager>.Instance;
 			manager.SaveVolume(bgmSlider.value, seSlider.value, voiceSlider.value);
 			manager.SaveFrameRatePattern(frameRateLowToggle.isOn ? 1 : (frameRateHighToggle.isOn ? 3 : 2));
 			SceneSelririxMonoBehaviour<ApplicationConfigManager>.Instance.ApplyFrameRate();
-			ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.DeleteFirstBackKeyAction();
 			Close();
 		}
 

@@ -36,7 +36,7 @@ namespace Selririx.Moefan.Controllers.GameConfig {
 		public Text tipsText;
 
 		private void Start() {
-			AndroidBackKeyManager.Instance.PushBackKeyAction(OnClose);
+			AndroidBackKeyManager.Instance.PushBackKeyAction(() => { onCloseListener(); Close(); });
 			OnBack();
 			var category = MemoryStorageManager.Instance.PopLoad<string>(MemoryStorageManager.StorageKey.HelpCategory);
 			var request = new HelpApiRequest();
