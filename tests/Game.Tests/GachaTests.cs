@@ -67,6 +67,22 @@ namespace Game.Tests
 			Assert.Same(panels.currentGachaSprite, panels.countAreaObject.transform.GetChild(1).GetComponent<UnityEngine.UI.Image>().overrideSprite);
 		}
 
+		// the draw question, then the stone-shortage question, closed by the back key leave the groups swiping: after a swipe
+		// and a press (IMGUI lays the groups out, the centred one first) the left button asks for the next group
+		[Fact]
+		public void TheQuestionsClosedByTheBackKeyLeaveTheGroupsSwiping()
+		{
+			SignInToGacha(p => p.FreeStone = 5);
+			Host.Execute("tap execButtonLeft");
+			foreach (var next in new[] { "headerTitle: ステップアップ召喚", "headerTitle: ポイント召喚" }) {
+				Host.Execute("back");
+				Host.Execute("tap VerticalSwiper.OnExecDown");
+				Host.Execute("tap ownedFreeStone");
+				Host.Execute("tap execButtonLeft");
+				Assert.Contains(next, Host.Show());
+			}
+		}
+
 		[Fact]
 		public void SingleDrawSpendsStonesAndShowsTheMonsterThroughDirectorAndResult()
 		{

@@ -143,6 +143,29 @@ namespace Game.Tests
 			Assert.Equal("QuestTop", Engine.CurrentScene);
 		}
 
+		// after a defeat the continue question holds the back key (QuestPreparation's return lies below) until a button
+		// answers it: No, the game over, then back on QuestTop goes from the quest list to the areas
+		[Fact]
+		public void TheContinueQuestionHoldsTheBackKeyUntilAnswered()
+		{
+			Open();
+			Tap("QuestTopController.OnSpecialAreaButton");
+			OpenArea("常夏の島");
+			ChooseQuest("嵐の岬");
+			Tap("QuestPreparationConfirmController.OnOsusumeExec");
+			Tap("OKButton");
+			Tap("QuestPreparationConfirmController.OnBattleExec");
+			Assert.True(Engine.RunUntil(() => Host.Show().Contains("コンティニュー"), 300), "no continue offer");
+			Host.Execute("back");
+			Assert.Contains("コンティニュー", Host.Show());
+			Assert.Equal("Battle", Engine.CurrentScene);
+			Tap("NoButton");
+			Tap("BattleGameOverWindowController.OnMouseDown");
+			RunUntilScene("QuestTop", 60);
+			Host.Execute("back");
+			Assert.Contains("subTitle: 魔界の選択", Host.Show());
+		}
+
 		[Fact]
 		public void AFullMonsterBoxStopsTheQuest()
 		{
@@ -185,6 +208,23 @@ namespace Game.Tests
 			Tap("CastleQuestCompletedMemberWindowController.OnOk");
 			Tap("CastleQuestRankingDetailWindowController.OnClose");
 			Tap("CastleQuestTopController.OnTapReturnButton");
+			RunUntilScene("Home");
+		}
+
+		// the back key closes each castle window with its own back-key action only: the next back leaves the castle
+		[Fact]
+		public void TheBackKeyClosesTheCastleWindowsThenLeavesTheCastle()
+		{
+			Open(p => p.Exp = 300, "CastleQuest", "CastleQuestTop");
+			Tap("OKButton");
+			var count = AndroidBackKeyManager.Instance.BackKeyActionCount;
+			foreach (var window in new[] { "TreasureDetail", "RankingDetail", "DifficultySelect" }) {
+				Tap("CastleQuestTopController.OnTap" + window);
+				Assert.Equal(count + 1, AndroidBackKeyManager.Instance.BackKeyActionCount);
+				Host.Execute("back");
+				Assert.Equal(count, AndroidBackKeyManager.Instance.BackKeyActionCount);
+			}
+			Host.Execute("back");
 			RunUntilScene("Home");
 		}
 

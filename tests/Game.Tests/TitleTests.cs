@@ -103,6 +103,22 @@ namespace Game.Tests
 			Assert.Contains(new AccountDao().LoadOrException().username, Uri.UnescapeDataString(Application.LastOpenedURL));
 		}
 
+		// a relaunch with a stored account: nothing loads on its Title, so the back key asks before quitting
+		[Fact]
+		public void TheBackKeyOnARelaunchedTitleAsksToQuit()
+		{
+			Load("Boot");
+			RunUntilScene("Title");
+			new AccountService(new AccountDao(), new TutorialReportStatusDao(), new BackupAccountDao(), new UserMissionConfigDao()).CreateAccount("Alice", () => { }, e => { });
+			Engine.Settle(30f, 0f);
+			Engine.Reset();
+			GameHost.Register();
+			Load("Boot");
+			RunUntilScene("Title");
+			Host.Execute("back");
+			Assert.Contains("アプリを終了しますか？", Host.Execute("show"));
+		}
+
 		// A date whose result was not watched (the app closed in the date) is replayed after the login.
 		[Fact]
 		public void AnUnwatchedDateResultIsReplayedAfterTheLogin()

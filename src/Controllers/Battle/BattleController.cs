@@ -261,6 +261,7 @@ namespace Selririx.Moefan.Controllers.Battle
 
 		IEnumerator ConfirmContinue()
 		{
+			AndroidBackKeyManager.Instance.BlockBackKeyAction();
 			var popup = GlobalMenuManager.Instance.OpenPopupWindow();
 			popup.Initialize("コンティニュー", view => {
 				var go = Instantiate(continueConfirmPrefab);
@@ -270,8 +271,8 @@ namespace Selririx.Moefan.Controllers.Battle
 				confirm.SetTreasureFoods(battleTreasureContainer.GetNormalTreasureFoodCount(), battleTreasureContainer.GetRareTreasureFoodCount(), battleTreasureContainer.GetSuperRareTreasureFoodCount());
 				return go;
 			});
-			popup.AddAction(new PopupWindowAction(PopupWindowActionType.Yes, (view, content) => { view.Dismiss(); OnContinue(); }));
-			popup.AddAction(new PopupWindowAction(PopupWindowActionType.No, (view, content) => { view.Dismiss(); ShowGameOver(); }));
+			popup.AddAction(new PopupWindowAction(PopupWindowActionType.Yes, (view, content) => { AndroidBackKeyManager.Instance.UnblockBackKeyAction(); view.Dismiss(); OnContinue(); }));
+			popup.AddAction(new PopupWindowAction(PopupWindowActionType.No, (view, content) => { AndroidBackKeyManager.Instance.UnblockBackKeyAction(); view.Dismiss(); ShowGameOver(); }));
 			popup.Show();
 			yield break;
 		}

@@ -229,7 +229,8 @@ namespace Selririx.Moefan.Controllers.CastleQuest
             });
             ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(() =>
             {
-                controller.OnClose();
+                castleQuestPanelController.UnLockSwipe();
+                controller.Close();
             });
         }
 
@@ -245,7 +246,8 @@ namespace Selririx.Moefan.Controllers.CastleQuest
             });
             ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(() =>
             {
-                controller.OnClose();
+                castleQuestPanelController.UnLockSwipe();
+                controller.Close();
             });
         }
 
@@ -281,7 +283,8 @@ namespace Selririx.Moefan.Controllers.CastleQuest
             });
             ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(() =>
             {
-                controller.OnClose();
+                castleQuestPanelController.UnLockSwipe();
+                controller.Close();
             });
         }
 

@@ -335,7 +335,7 @@ namespace Selririx.Moefan.Controllers.Gacha
 					}));
 					// The back key is set to dismiss the popup, and each button removes that
 					// action again so the back-key stack stays balanced.
-					ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(p.Dismiss);
+					ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(delegate() { gachaDisplayGroupPanelsController.UnLockSwipe(); p.Dismiss(); });
 					gachaDisplayGroupPanelsController.LockSwipe();
 				};
 			} else if(gacha.tradePatternType.isUseStone()) {
@@ -352,7 +352,7 @@ namespace Selririx.Moefan.Controllers.Gacha
 						gachaDisplayGroupPanelsController.UnLockSwipe();
 						view.Dismiss();
 					}));
-					ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(p.Dismiss);
+					ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(delegate() { gachaDisplayGroupPanelsController.UnLockSwipe(); p.Dismiss(); });
 					gachaDisplayGroupPanelsController.LockSwipe();
 				};
 			} else {
