@@ -146,7 +146,7 @@ public class GameHost
 			return "";
 		case "back":
 			// the device's back key: a shown web view, a native view over the game, takes it (Android's key code 4)
-			var webView = Active().SelectMany(o => o.GetComponents<UniWebView>()).LastOrDefault();
+			var webView = NewestWebView();
 			if (webView != null) {
 				webView.SendKeyCode(4);
 				return "";
@@ -234,12 +234,18 @@ public class GameHost
 	// A tap on a link (e.g. uniwebview://close) of the newest open web page: the page's message reaches the game.
 	string Link(string address)
 	{
-		var view = Active().SelectMany(o => o.GetComponents<UniWebView>()).LastOrDefault();
+		var view = NewestWebView();
 		if (view == null) {
 			return "link: no open web view";
 		}
 		view.SendMessageFromPage(address);
 		return "";
+	}
+
+	// The newest open web view: a native view over the game, the one on top.
+	static UniWebView NewestWebView()
+	{
+		return Active().SelectMany(o => o.GetComponents<UniWebView>()).LastOrDefault();
 	}
 
 	// One continuous press through the points (screen pixels: x y ...), a frame at each, then the release.
