@@ -15,7 +15,8 @@ namespace Selririx.Moefan.Controllers.Battle
     public class BattleSystemSettingOverlayController : OverlayWindowContentController
     {
         /// <summary>
-        /// Counts the back-key actions this overlay has pushed so it can remove exactly that many.
+        /// Counts the back-key actions this overlay has pushed and that are still on the stack, so it
+        /// can remove exactly that many.
         /// </summary>
         private int backKeyActionCounter;
         public Text waveInfoText;
@@ -35,7 +36,8 @@ namespace Selririx.Moefan.Controllers.Battle
 
         private void AddBackKeyAction(Action action)
         {
-            ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(action);
+            // The back key pops the action before running it, so a run action is no longer counted.
+            ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(() => { this.backKeyActionCounter--; action(); });
             this.backKeyActionCounter++;
         }
 
@@ -72,6 +74,7 @@ namespace Selririx.Moefan.Controllers.Battle
 
         private void DoOnClose()
         {
+            this.ClearBackKeyAction();
             this.onCloseListener();
             base.Close();
         }
