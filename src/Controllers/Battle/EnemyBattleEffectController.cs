@@ -333,10 +333,11 @@ namespace Selririx.Moefan.Controllers.Battle
 
             if (!notAction)
             {
-                // The attack motion and its reset are added to the same Sync, so they start
-                // together with the ability effect.
-                sync.Add(EffectUtils.Exec(enemyMonsterImageController.DoAttackEffect(enemyAttackEffectSecond)));
-                sync.Add(EffectUtils.Exec(enemyMonsterImageController.ResetAttackEffect()));
+                // The attack motion and then its reset run in sequence, alongside the ability
+                // effect.
+                sync.Add(EffectUtils.Seq(
+                    EffectUtils.Exec(enemyMonsterImageController.DoAttackEffect(enemyAttackEffectSecond)),
+                    EffectUtils.Exec(enemyMonsterImageController.ResetAttackEffect())));
             }
 
             return sync;
