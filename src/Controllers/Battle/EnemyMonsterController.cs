@@ -31,6 +31,7 @@ namespace Selririx.Moefan.Controllers.Battle
 
         public GameObject warnAura;
         private GameObject warnAuraObject;
+        private bool warnAuraQueued;
         private ActionProgressObject tempProgressObject;
 
         private EnemyMonsterImageController enemyMonsterImageController;
@@ -167,7 +168,8 @@ namespace Selririx.Moefan.Controllers.Battle
                 if (enemyMonster.IsNextWarn() && progressRate > 0.25f) {
                     // The null check keeps the aura and cut-in from being started again on every
                     // tick.
-                    if (warnAuraObject == null) {
+                    if (warnAuraObject == null && !warnAuraQueued) {
+                        warnAuraQueued = true;
                         SceneSelririxMonoBehaviour<BattleEffectManager>.Instance.AddEffect(EffectUtils.Exec(ShowWarnAura()));
                         tempProgressObject = obj;
                         enemyMonsterActiveGaugeController.SetVisible();
@@ -199,11 +201,12 @@ namespace Selririx.Moefan.Controllers.Battle
         }
 
         /// <summary>
-        /// Runs through the effect manager, so warnAuraObject stays null until it starts and a tick
-        /// in between can queue a second aura.
+        /// Runs through the effect manager, so warnAuraObject stays null until it starts; the queued
+        /// flag keeps a tick in between from queuing a second aura.
         /// </summary>
         IEnumerator ShowWarnAura() {
             warnAuraObject = InstantiateAsChild(warnAura);
+            warnAuraQueued = false;
             GameObject preCutIn = Instantiate(monsterPreCutIn);
             // Placed three levels up so the cut-in draws above the monster's own layout rather
             // than inside it.
