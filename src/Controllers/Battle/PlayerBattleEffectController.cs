@@ -64,13 +64,14 @@ namespace Selririx.Moefan.Controllers.Battle
 					}
 				});
 				// Any index other than 2 or 3, including no match, falls back to Skill1. The
-				// chosen type is not passed on, and voice stays null.
+				// chosen type selects the voice passed to the cut-in.
 				VoiceType voiceType = VoiceType.Skill1;
 				if (index == 2) {
 					voiceType = VoiceType.Skill2;
 				} else if (index == 3) {
 					voiceType = VoiceType.Skill3;
 				}
+				voice = MonsterResourceManager.Instance.ReadVoice(monster.Param.Monster.GetImageId(), voiceType);
 			}
 			return EffectUtils.Exec(monsterSkillEffectController.DoCutIn(actionResult.Skill, voice, monster.Param.Element, sprite, monsterPosition.Large().MiddleCenter(), monsterPosition.Large().Size()));
 		}
