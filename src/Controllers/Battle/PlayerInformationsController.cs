@@ -14,7 +14,7 @@ namespace Selririx.Moefan.Controllers.Battle
 		public IEnumerator MoveOutDownward()
 		{
 			//座標とサイズを取得して表示しきる座標を計算
-			float cameraHalfHeight = Camera.current.orthographicSize;
+			float cameraHalfHeight = Camera.main.orthographicSize;
 			// Twice the scaled height puts the target far enough below the bottom edge that the
 			// panel is fully hidden, even with its pivot at centre.
 			float myDoubleHeight = rectTransform.sizeDelta.y * 2 * transform.lossyScale.y;
