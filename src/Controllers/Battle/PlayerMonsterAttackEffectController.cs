@@ -22,6 +22,9 @@ namespace Selririx.Moefan.Controllers.Battle
 		public void Initialize(string effectName)
 		{
 			this.effectName = effectName;
+			if (runtimeAnimatorController == null) {
+				runtimeAnimatorController = GetComponent<Animator>().runtimeAnimatorController;
+			}
 		}
 
 		/// <summary>
