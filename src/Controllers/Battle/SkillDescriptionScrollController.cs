@@ -43,7 +43,7 @@ namespace Selririx.Moefan.Controllers.Battle
 
 				// Once the text has moved fully past the left edge it restarts from the right edge
 				// of the view, giving a ticker loop.
-				if (currentPosition.x < rectTransform.position.x - contentTextComponent.preferredWidth) {
+				if (currentPosition.x < defaultPosition.x - contentTextComponent.preferredWidth) {
 					scrollRect.content.transform.localPosition = new Vector3(defaultPosition.x + rectTransform.rect.width, defaultPosition.y, defaultPosition.z);
 				}
 			}
