@@ -303,7 +303,7 @@ namespace Selririx.Moefan.Controllers.BattleResult
 
         private void RenderGoldGetAnimation()
         {
-            if (finishedMonsterExpAnimation && finishedUserExpAnimation)
+            if (!(finishedMonsterExpAnimation && finishedUserExpAnimation))
             {
                 return;
             }
