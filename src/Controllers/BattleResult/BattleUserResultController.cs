@@ -55,9 +55,11 @@ namespace Selririx.Moefan.Controllers.BattleResult
         public void RenderExpAnimation(System.Action callback)
         {
             // If forwarding was already requested, the step ends at once. The exp counter and
-            // level text are left as they are.
+            // level text are set to the final results.
             if(lootExpAmount.IsRequestedToForward)
             {
+                lootExpAmount.SetNum(finishResult.afterUser.exp - finishResult.beforeUser.exp);
+                SetLevel(finishResult.afterUser.currentLevel.level);
                 callback();
                 return;
             }
