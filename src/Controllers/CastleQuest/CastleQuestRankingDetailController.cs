@@ -118,8 +118,8 @@ namespace Selririx.Moefan.Controllers.CastleQuest
         }
 
         /// <summary>
-        /// Polls each frame until the completion callback clears the wait flag, then hands the
-        /// result to the caller.
+        /// Polls each frame until the completion callback clears the wait flag, then hands a
+        /// loaded result to the caller.
         /// </summary>
         private IEnumerator LoadMembersCoroutine(Action<List<UserMonster>> onLoaded)
         {
@@ -144,6 +144,10 @@ namespace Selririx.Moefan.Controllers.CastleQuest
             while (wait)
             {
                 yield return new WaitForEndOfFrame();
+            }
+            if (result == null)
+            {
+                yield break;
             }
             onLoaded(result);
         }
