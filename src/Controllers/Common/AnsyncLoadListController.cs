@@ -51,6 +51,7 @@ namespace Selririx.Moefan.Controllers.Common
         private int lastMonitorScrollIndex = -999;
         private Coroutine scrollMonitorCoroutine = null;
         private Coroutine scrollSpeedMonitorCoroutine = null;
+        private Coroutine renderCoroutine = null;
 
         public void Start()
         {
@@ -68,7 +69,11 @@ namespace Selririx.Moefan.Controllers.Common
 
         private void StartAnsyncRender()
         {
-            StartCoroutine(AnsyncRenderCoroutine());
+            if (renderCoroutine != null)
+            {
+                StopCoroutine(renderCoroutine);
+            }
+            renderCoroutine = StartCoroutine(AnsyncRenderCoroutine());
         }
 
         private IEnumerator AnsyncRenderCoroutine()
