@@ -227,6 +227,7 @@ namespace Selririx.Moefan.Controllers.Common
 
             long previous = startNum;
             long current = startNum;
+            isSkip = false;
             while (checker())
             {
                 // A forward request leaves the loop before drawing, and the final value is written
