@@ -198,6 +198,7 @@ namespace Selririx.Moefan.Controllers.Common {
 		public void Skip() {
 			if (this.co != null) {
 				this.StopCoroutine(this.co);
+				this.co = null;
 				
 				// Skip reports only the final level, once, and not each level in between.
 				if (this.onLevelUp != null && this.CurrentLevel != this.afterLevel) {
