@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems (UIBehaviour, EventSystem, event data, handler interfaces, BaseRaycaster, RaycastResult): not Unity; no input module runs, the host sends the pointer events.
+// Stand-in for Unity's UnityEngine.EventSystems (UIBehaviour, EventSystem, event data, handler interfaces, BaseRaycaster, RaycastResult): not Unity; no input module runs, the host sends the pointer events; EventSystem.current is made on demand when there is none.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -10,7 +10,17 @@ namespace UnityEngine.EventSystems
 
 	public class EventSystem : UIBehaviour
 	{
-		public static EventSystem current { get; set; }
+		static EventSystem currentSystem;
+
+		// A Unity scene with UI holds the event system that sends its pointer events; here one is made on demand when there is none.
+		public static EventSystem current {
+			get {
+				if (currentSystem == null) currentSystem = new GameObject("EventSystem").AddComponent<EventSystem>();
+				return currentSystem;
+			}
+			set { currentSystem = value; }
+		}
+		public int pixelDragThreshold { get; set; } = 10;
 	}
 
 	public class BaseEventData

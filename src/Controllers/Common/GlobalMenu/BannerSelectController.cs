@@ -20,9 +20,9 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu
 		public void OnPointerUp(PointerEventData eventData)
 		{
 			// Positions are screen coordinates, so the threshold is a distance in pixels. A press
-			// at (100,200) released at (100,200) has distance 0 and fires; any larger move counts
-			// as a drag and fires nothing.
-			if ((pointerDownPosition - eventData.position).magnitude < dragThreshold)
+			// at (100,200) released at (100,200) has distance 0 and fires; a move of at least the
+			// larger of this threshold and the event system's drag threshold counts as a drag and fires nothing.
+			if ((pointerDownPosition - eventData.position).magnitude < Mathf.Max(dragThreshold, EventSystem.current.pixelDragThreshold))
 			{
 				onSelect.Invoke();	
 			}
