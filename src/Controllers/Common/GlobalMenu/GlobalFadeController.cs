@@ -81,7 +81,11 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu
 			// A zero time sets full colour at once and returns before the tween plays.
 			if (Mathf.Approximately(time, 0f))
 			{
+				tweenPlayer.StopCurrent();
 				image.color = ChangeAlpha(color, 1f);
+				if (callback != null) {
+					callback();
+				}
 				return;
 			}
 			
