@@ -29,7 +29,7 @@ namespace Selririx.Moefan.Controllers.Common.GlobalMenu {
 		private void Awake() {
 			// Resolved once here so each click reuses it; the panel must hold a Text somewhere
 			// below it or the click handler fails.
-			text = panel.GetComponentInChildren<Text>();
+			text = panel.GetComponentInChildren<Text>(true);
 		}
 
 		/// <summary>
