@@ -38,6 +38,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell.Detail
         private Canvas rootCanvas;
         private GameObject emoteCharacterInstance;
         private Configuration configuration;
+        private int loadGeneration;
 
         /// <summary>
         /// The battle image loads asynchronously. The image stays clear until a render, and the
@@ -88,6 +89,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell.Detail
             battleImage.color = Color.clear;
             battleImage.overrideSprite = null;
             MonsterBattleSprite = null;
+            loadGeneration++;
             FinalizeEmote();
             Initialized = false;
         }
@@ -107,9 +109,11 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell.Detail
         /// </summary>
         private void AnsyncLoadBattleImage(Action callback) {
             MonsterResourceManager monsterResourceManager = ApplicationSelririxMonoBehaviour<MonsterResourceManager>.Instance;
+            int requestGeneration = loadGeneration;
             monsterResourceManager.AnSyncReadBattleImage(monster.GetBattleImageId(), (sprite) => {
                 // 非同期処理の解決が遅い場合のことも考え、ここで存在チェックをする
-                if (this != null && battleImage != null && battleImage.overrideSprite == null && Initialized)
+                if (this != null && battleImage != null && battleImage.overrideSprite == null && Initialized
+                    && requestGeneration == loadGeneration)
                 {
                     MonsterBattleSprite = sprite;
                     CachedMonsterBattleSprite = sprite;
