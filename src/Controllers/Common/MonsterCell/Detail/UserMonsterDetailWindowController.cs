@@ -304,12 +304,13 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell.Detail
         {
             // In showcase mode the back key leaves the showcase before it can close the window.
             // Leaving removes that action.
+            bool wasShowCaseMode = isShowCaseMode;
             this.OnChangeShowCaseModeBase();
             if (isShowCaseMode) {
                 ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(() => {
                     this.OnChangeShowCaseModeBase();
                 });
-            } else {
+            } else if (wasShowCaseMode) {
                 ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.DeleteFirstBackKeyAction();
             }
         }
