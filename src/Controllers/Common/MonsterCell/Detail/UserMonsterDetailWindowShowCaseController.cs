@@ -145,21 +145,26 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell.Detail
 
         private void RenderWithViewTypeEmote()
         {
+            battleImage.color = Color.clear;
+            this.pinchViewer.maxScaleX = 2.0f;
+            this.pinchViewer.maxScaleY = 2.0f;
+            this.pinchViewer.moveToLimitScale = 1.6f;
+            // For a 1920x1080 landscape screen, aspect is 1.778 and base_width is 1080. That
+            // gives UP=(1080-1498.5)/-837=0.5 and DOWN=(1080-3480)/-2400=1.0.
+            float aspect = this.GetAspect();
+            float base_width = 1920 / aspect;
+            this.pinchViewer.moveToLimitScaleUP = ((base_width- 1498.5f) / -837f);
+            this.pinchViewer.moveToLimitScaleDOWN = ((base_width - 3480f) / - 2400f);
+
+            this.pinchViewer.target = emoteContainer;
             // Built once per initialization. Pinch handling starts only after the character has
             // loaded.
-            if (emoteCharacterInstance == null)
+            if (emoteCharacterInstance != null)
             {
-                this.pinchViewer.maxScaleX = 2.0f;
-                this.pinchViewer.maxScaleY = 2.0f;
-                this.pinchViewer.moveToLimitScale = 1.6f;
-                // For a 1920x1080 landscape screen, aspect is 1.778 and base_width is 1080. That
-                // gives UP=(1080-1498.5)/-837=0.5 and DOWN=(1080-3480)/-2400=1.0.
-                float aspect = this.GetAspect();
-                float base_width = 1920 / aspect;
-                this.pinchViewer.moveToLimitScaleUP = ((base_width- 1498.5f) / -837f);
-                this.pinchViewer.moveToLimitScaleDOWN = ((base_width - 3480f) / - 2400f);
-
-                this.pinchViewer.target = emoteContainer;
+                this.pinchViewer.Initialize();
+            }
+            else
+            {
                 emoteCharacterInstance = Instantiate(emoteCharacterPrefab);
                 emoteContainer.AppendChild(emoteCharacterInstance, false);
                 emoteController = emoteCharacterInstance.GetComponent<CanvasEmoteCharacterController>();
