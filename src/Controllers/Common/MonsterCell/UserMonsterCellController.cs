@@ -709,9 +709,9 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell
                 case Info.CountAndRarity:
                     this.UnSetTotalPlusValueInfo();
                     this.UnSetLevelInfo();
-                    this.UnSetRarityInfo();
-                    // In CountAndRarity, only the count is shown here. The rarity overlay is
-                    // hidden by the line above.
+                    this.SetRarityInfo(false);
+                    // In CountAndRarity, the count is shown together with the rarity overlay
+                    // set by the line above.
                     this.SetCountInfo();
                     break;
                 case Info.None:
