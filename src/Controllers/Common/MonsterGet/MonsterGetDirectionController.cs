@@ -217,21 +217,25 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
                     newTextCanvasRelativePositioner.relativePosition = newTextPosition;
                     
                     var serifFile = ApplicationSelririxMonoBehaviour<Managers.MonsterResourceManager>.Instance.ReadFirstGetScenario(userMonster.UserMonster.monster.GetImageId());
-                    var scenario = JsonReader.Deserialize<FirstGetScenario>(serifFile);
+                    var scenario = string.IsNullOrEmpty(serifFile) ? null : JsonReader.Deserialize<FirstGetScenario>(serifFile);
                     
-                    // The status starts only when the dialogue ends, and the voice is stopped once
-                    // the balloon has closed.
-                    talkBalloonController.DisplayOn(userMonster.UserMonster.monster.name, scenario.talk, () => {
-                        talkBalloonController.DisplayOff(() => {
-                            AudioManager.StopVoice();
-                        });
-                        StartCoroutine(RenderStatus());
-                    });
-
                     if (scenario != null)
                     {
+                        // The status starts only when the dialogue ends, and the voice is stopped once
+                        // the balloon has closed.
+                        talkBalloonController.DisplayOn(userMonster.UserMonster.monster.name, scenario.talk, () => {
+                            talkBalloonController.DisplayOff(() => {
+                                AudioManager.StopVoice();
+                            });
+                            StartCoroutine(RenderStatus());
+                        });
+
                         var audioClip = ApplicationSelririxMonoBehaviour<Managers.MonsterResourceManager>.Instance.ReadVoice(userMonster.Monster.GetImageId(), scenario.voice);
                         AudioManager.PlayForVoice(audioClip);
+                    }
+                    else
+                    {
+                        StartCoroutine(RenderStatus());
                     }
                 }
                 else
