@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using UnityEngine.UI;
@@ -215,15 +216,16 @@ namespace Selririx.Moefan.Controllers.Common.Story
                     this.nextCommandCallback = nextCommandCallback;
                 }
 
-                // Any commands that call back at once, such as Emote or SE, run to completion
-                // inside this call, so the story BGM starts only after the first blocking command
-                // begins. An empty story ends here and clears the callback before BGM starts.
-                PlayNextCommand();
-
+                // The story BGM starts before the first command, so BGM commands in the story
+                // itself take over from it.
                 if (storyBGMKey != null && storyBGMKey.IsDefined())
                 {
                     AudioManager.PlayForBGMByBGMKey(storyBGMKey.Get());
                 }
+
+                // Any commands that call back at once, such as Emote or SE, run to completion
+                // inside this call. An empty story ends here and clears the callback.
+                PlayNextCommand();
             }
         }
 
@@ -277,13 +279,14 @@ namespace Selririx.Moefan.Controllers.Common.Story
                 // An unknown command type gives null and nothing calls back, so playback stalls at
                 // that command with no error.
                 commandPlayer = CommandPlayerFactory.GetInstance(container, configuration);
+                var playingContainer = container;
                 if (commandPlayer != null)
                 {
                     commandPlayer.Play(() =>
                     {
                         // If the run was skipped while this command was still playing, the late
                         // callback is dropped.
-                        if (container != null)
+                        if (container != null && container == playingContainer)
                         {
                             // The reported command is the one that just finished, because the
                             // index is advanced only after this call.
@@ -711,9 +714,9 @@ namespace Selririx.Moefan.Controllers.Common.Story
             public override void Play(Action callback)
             {
                 var command = container.CurrentCommand();
-                // The value is seconds parsed with the current culture's number format. "1.5"
+                // The value is seconds parsed with the invariant number format. "1.5"
                 // waits one and a half seconds.
-                float waitSecond = Single.Parse(command.value);
+                float waitSecond = Single.Parse(command.value, CultureInfo.InvariantCulture);
                 // The coroutine runs on the player controller, so disabling or destroying that
                 // object stops the wait and the story never continues.
                 container.playerController.StartCoroutine(Wait(callback, waitSecond));
