@@ -31,6 +31,7 @@ namespace Selririx.Moefan.Controllers.Common.Story
 		}
 		
 		private bool display;
+		private string latestTalk;
 
 	    void Awake()
 	    {
@@ -113,9 +114,10 @@ namespace Selririx.Moefan.Controllers.Common.Story
 			}
 			// The first line after a fade-out fades the panel in and sets the text only when the
 			// fade ends; later lines replace the text at once.
+			latestTalk = text;
 			if (!display) {
 				FadeIn (() => {
-					talk.text = text;;
+					talk.text = latestTalk;;
 				});
 			} else {
 				talk.text = text;
