@@ -685,7 +685,7 @@ namespace Selririx.Moefan.Controllers.Common
 		{
 			// Empty slots fill the gap between storage capacity and the listed count; with a
 			// negative gap no empty cells are created.
-			var monsterCellsCount = ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.CurrentUser.maxMonsterStockCount - UserMonsters.Count;
+			var monsterCellsCount = Math.Max (ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.CurrentUser.maxMonsterStockCount - UserMonsters.Count, 0);
 			var createCellCount = 5;
 			lock (lockObject) {
 				emptyCellInstances = new List<GameObject> (monsterCellsCount);
