@@ -38,6 +38,7 @@ namespace Selririx.Moefan.Controllers.Date
         void InitializeMonsterIcon()
         {
             // The icon comes from the bonus's own monster, not from the before or after state.
+            if (skillHeartBonus == null) return;
             var battleImageId = skillHeartBonus.userMonster.monster.monster.GetBattleImageId();
             monsterIcon.overrideSprite = MonsterResourceManager.Instance.ReadIconImage(battleImageId);
         }
