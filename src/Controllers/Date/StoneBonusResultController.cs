@@ -38,7 +38,7 @@ namespace Selririx.Moefan.Controllers.Date
         void InitializeValue()
         {
             // A value of "30" shows as "x30".
-            value.text = string.Format("x{0}", stoneBonus.value);
+            value.text = string.Format("x{0}", stoneBonus != null ? stoneBonus.value : string.Empty);
         }
 
         void InitializeDescription()
@@ -46,7 +46,7 @@ namespace Selririx.Moefan.Controllers.Date
             // The name is taken from the after state. The count is the bonus value string, used as
             // it is.
             string character = after.UserMonster.monster.race;
-            string point = stoneBonus.value;
+            string point = stoneBonus != null ? stoneBonus.value : string.Empty;
             description.text = ("あなたは初めてこの娘との絆を極限まで高めました！\n" +
                 "{0}は紛れもなくあなたの嫁です！\n" +
                 "お祝いとして魔鉱石{1}個をプレゼント！").Formats(character,point);
