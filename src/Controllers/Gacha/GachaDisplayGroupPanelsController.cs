@@ -61,7 +61,11 @@ namespace Selririx.Moefan.Controllers.Gacha
 
 					// Chooses the prefab by the number of draws in the group; a group of four or
 					// more gets null from the selector.
-					var panelObject = InstantiateAsChild(SelectDisplayGroupPanelPrefab(gachaTuple.Item2.Count));
+					var panelPrefab = SelectDisplayGroupPanelPrefab(gachaTuple.Item2.Count);
+					if (panelPrefab == null) {
+						return;
+					}
+					var panelObject = InstantiateAsChild(panelPrefab);
 					var panel = panelObject.GetComponent<GachaDisplayGroupPanelController>();
 					// The line-up callbacks freeze vertical swiping while that overlay is open and
 					// release it on close.
