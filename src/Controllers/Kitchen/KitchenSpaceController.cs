@@ -232,6 +232,7 @@ namespace Selririx.Moefan.Controllers.Kitchen
         this.spaceNotFoundTextGameObject.SetActive(false);
         this.spaceNotFoundPotGameObject.SetActive(false);
 
+        ClearFoodImages();
         ChangeButton(false, false, true, false);
       }
       if (kitchenSpaceStatus == KitchenSpaceStatus.CookingFinished)
@@ -257,17 +258,28 @@ namespace Selririx.Moefan.Controllers.Kitchen
     }
 
     /// <summary>
+    /// アイコン表示エリアのフードを削除する
+    /// </summary>
+    void ClearFoodImages()
+    {
+      foreach (Transform child in this.iconImageAreaGameObject.transform)
+      {
+        Destroy(child.gameObject);
+      }
+    }
+
+    /// <summary>
     /// フード情報を設定する
     /// </summary>
     void SetFoodImage(bool enable)
     {
       // This is only reached in the finished or cooking states, where userKitchenSpace is set,
       // except in forced mode, where it is assumed to be set.
+      ClearFoodImages();
       var food = kitchenService.GetCookingRecipeFood(userKitchenSpace.cookingRecipeId);
       if (food.IsDefined())
       {
-        // A new food cell is added under the icon area on every call and existing children are not
-        // removed, so each Render in a finished or cooking state adds one more.
+        // Existing children are removed first, and a new food cell is added under the icon area.
         var prefab = Instantiate<GameObject>(foodCellPrefab);
         var controller = prefab.GetComponent<FoodCellController>();
         prefab.transform.SetParent(this.iconImageAreaGameObject.transform, false);
