@@ -337,6 +337,7 @@ namespace Selririx.Moefan.Controllers.MonsterList.Enhancement
 
         private void Finalize()
         {
+            this.step = Step.Initialized;
             ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.FadeOut(0.5f, Color.black, () => {
                 this.callback();
             });
