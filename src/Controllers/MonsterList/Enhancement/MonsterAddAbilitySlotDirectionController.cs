@@ -119,12 +119,21 @@ namespace Selririx.Moefan.Controllers.MonsterList.Enhancement
                     GameObject effect = Instantiate(flashPrefab, abilityController.transform.position, abilityController.transform.rotation) as GameObject;
                     yield return new WaitForSeconds(0.2f);
 
-                    // Looked up by id with no 0 check, so an unlocked but still empty slot needs a
-                    // record for id 0 or this throws.
-                    FoodAbility afterFoodAbility = foodAbilityDao.FindById(this.afterUserMonster.UserMonster.foodAbilityIds[i]).GetOrException();
-                    abilityController.SetFoodAbility(afterFoodAbility);
-                    abilityController.ShowLevelText = true;
-                    abilityDescription.text = "{0}\n{1}".Formats(afterFoodAbility.name, afterFoodAbility.description);
+                    // Looked up by id only when the slot is filled; an unlocked but still empty
+                    // slot (id 0) is just shown as unlocked.
+                    long afterFoodAbilityId = this.afterUserMonster.UserMonster.foodAbilityIds[i];
+                    if (afterFoodAbilityId == 0)
+                    {
+                        abilityController.Locked = false;
+                        abilityDescription.text = string.Empty;
+                    }
+                    else
+                    {
+                        FoodAbility afterFoodAbility = foodAbilityDao.FindById(afterFoodAbilityId).GetOrException();
+                        abilityController.SetFoodAbility(afterFoodAbility);
+                        abilityController.ShowLevelText = true;
+                        abilityDescription.text = "{0}\n{1}".Formats(afterFoodAbility.name, afterFoodAbility.description);
+                    }
                     // The added material marks the description as newly unlocked.
                     abilityDescription.material = foodAbilityDescriptionAddedMaterial;
 
