@@ -658,7 +658,7 @@ namespace Selririx.Moefan.Controllers.MonsterList.Evolution
 			skillDetailObject.SetActive (true);
 			skillDetalNameText.text = StringExtensions.Formats ("{0}", skill.name);
 			// リーダースキル時はリキャストタイム消す
-			if (monster.leaderSkill.id == skill.id) {
+			if (monster.leaderSkill != null && monster.leaderSkill.id == skill.id) {
 				skillDetalRecastObject.SetActive(false);
 			} else {
 				skillDetalRecastObject.SetActive (true);
