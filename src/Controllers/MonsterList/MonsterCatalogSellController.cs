@@ -279,9 +279,8 @@ namespace Selririx.Moefan.Controllers.MonsterList
 
                     ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.Renew(result.user);
                     currencyItemService.SaveByGotCurrencyItem(result.gotCurrencyItem);
-                    // This calls the stored callback directly rather than OnFinish, so Hide is not
-                    // called here.
-                    onFinish();
+                    // This calls OnFinish, which hides the screen before calling the stored callback.
+                    OnFinish();
                 }, null, null);
             request.Send();
         }
