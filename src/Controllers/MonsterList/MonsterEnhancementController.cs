@@ -463,6 +463,7 @@ namespace Selririx.Moefan.Controllers.MonsterList
 					}
 				});
 				this.ReorderSacrificeList();
+				this.enhancementExecuteButton.interactable = this.enhancementCalculator.SacrificeCount() > 0;
 				this.enhancementMode = MonsterEnhancementController.EnhancementMode.PrepareEnhancement;
 				this.CalcMonsterExp();
 				break;
