@@ -46,7 +46,8 @@ namespace Selririx.Moefan.Controllers.MonsterList
 
             filterTabController.TabButton.OnClickAsObservable().Subscribe(_ =>
             {
-                isSortTabActive.Value = false;
+                // In album mode this tab stands in for the sort tab.
+                isSortTabActive.Value = IsForAlbum();
             });
 
             okButton.OnClickAsObservable().Subscribe(_ =>
