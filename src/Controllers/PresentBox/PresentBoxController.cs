@@ -101,9 +101,9 @@ namespace Selririx.Moefan.Controllers.PresentBox
 
         public void AllReceive()
         {
-            // Every loaded present is sent, including ones LoadPresents skipped as expired; the
-            // server's not-found answer then reaches the finish callback.
-            List<long> ids = userPresents.Map(v => StructUtil.Wrap(v.id));
+            // Only presents that have not expired are sent, matching the cells LoadPresents shows.
+            List<long> ids = userPresents.Filter(v => !IsExpiry(v.expiryTime)).Map(v => StructUtil.Wrap(v.id));
+            if (ids.IsEmpty()) return;
             Receive(ids, true);
         }
 
@@ -262,6 +262,7 @@ namespace Selririx.Moefan.Controllers.PresentBox
             {
                 HistoryToPresentBox();
                 isHistoryDisplay = false;
+                ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.DeleteFirstBackKeyAction();
             }
             else
             {
@@ -275,12 +276,12 @@ namespace Selririx.Moefan.Controllers.PresentBox
                         PresentBoxToHistory(histories, () =>
                             {
                                 isHistoryDisplay = true;
-                                // Back goes from history to the box by calling this toggle again.
-                                // No back action is popped on that path, so each history visit
-                                // adds one to the stack.
+                                // Back goes from history to the box; the toggle button removes
+                                // this action when it is used instead.
                                 ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(() =>
                                     {
-                                        OnHistoryButton();
+                                        HistoryToPresentBox();
+                                        isHistoryDisplay = false;
                                     }
                                 );
 
