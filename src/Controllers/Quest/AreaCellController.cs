@@ -212,8 +212,12 @@ namespace Selririx.Moefan.Controllers.Quest
                 return false;
             }
 
-            // A permanent unlock does not count here, only an unlock expiry time still in the
+            // A permanent unlock counts here, as does an unlock expiry time still in the
             // future.
+            if (IsUnlockedPermanently()) {
+                return false;
+            }
+
             return !UnlockExpiryTime().IsDefined();
         }
 
