@@ -59,9 +59,9 @@ namespace Selririx.Moefan.Controllers.ScenarioAlbum
             }
 
 			foreach (Transform child in chaptersContainer.transform) { Destroy(child.gameObject); }
-			// On the failure path chapters is still null here, so this loop throws and callback is
-			// not reached.
-			foreach (ScenarioAlbumChapter chapter in chapters) {
+			// On the failure path chapters is still null here, so no cells are built and callback
+			// is still reached.
+			foreach (ScenarioAlbumChapter chapter in chapters ?? new List<ScenarioAlbumChapter>()) {
 				GameObject chapterCell = GameObject.Instantiate(chapterCellPrefab);
 				chaptersContainer.AppendChild(chapterCell, false);
 				ScenarioAlbumChapterCellController chapterCellController = chapterCell.GetComponent<ScenarioAlbumChapterCellController>();
