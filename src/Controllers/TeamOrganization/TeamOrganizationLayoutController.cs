@@ -63,9 +63,9 @@ namespace Selririx.Moefan.Controllers.TeamOrganization
             if (teamOrgnaization.IsDefined())
             {
                 var _teamOrgnaization = teamOrgnaization.Get();
-                // A defined organization may still carry empty or null details; a null list would
-                // throw at FindOption below.
-                details = _teamOrgnaization.details; // 空かnullの時ある
+                // A defined organization may still carry empty or null details; a null list is
+                // treated as empty.
+                details = _teamOrgnaization.details ?? new List<TeamOrganizationDetail>(); // 空かnullの時ある
             }
 
             var configurationDao = new ConfigurationDao();
