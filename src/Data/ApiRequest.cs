@@ -348,7 +348,9 @@ namespace Selririx.Moefan.Data
       Debug.Log ("OnApiFailure:: Call :: " + response.StatusCode);
       if (response.StatusCode == 400)
       {
-        // The 400 body is parsed as JSON three times; a body that is not valid JSON throws here.
+        try
+        {
+        // The 400 body is parsed as JSON three times; a body that is not valid JSON leaves no error code.
         response.Error = JsonReader.Deserialize<ApiDataBadRequest>(response.ContentAsText).error;
         string error_title = JsonReader.Deserialize<ApiDataBadRequest>(response.ContentAsText).error_title;
         // A missing title or description becomes None, so callers can tell absent from empty.
@@ -364,6 +366,12 @@ namespace Selririx.Moefan.Data
           response.ErrorDescription = new Utils.None<string>();
         }
         Debug.Log ("OnApiFailure:: 400 Call :: " + response.Error + " :: "+response.ErrorTitle + " :: "+response.ErrorDescription);
+        }
+        catch (Exception)
+        {
+          response.ErrorTitle = new Utils.None<string>();
+          response.ErrorDescription = new Utils.None<string>();
+        }
       }
       else if (response.StatusCode == 401)
       {
