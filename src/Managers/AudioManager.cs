@@ -40,6 +40,8 @@ namespace Selririx.Moefan.Managers
         /// </summary>
         private static Coroutine beforeFadeOutcoroutine = null;
 
+        private static Coroutine loopedSeFadeOutCoroutine = null;
+
         private static readonly float BGMVolumeAdjust = 1.0f;
 
         private void Awake()
@@ -297,9 +299,14 @@ namespace Selririx.Moefan.Managers
         {
             if (AudioManager.Instance.loopedSeBuffer.isPlaying)
             {
+                if (loopedSeFadeOutCoroutine != null)
+                {
+                    AudioManager.Instance.StopCoroutine(loopedSeFadeOutCoroutine);
+                    loopedSeFadeOutCoroutine = null;
+                }
                 if (fade)
                 {
-                    AudioManager.Instance.StartCoroutine(AudioManager.Instance.FadeOut(AudioManager.Instance.loopedSeBuffer));
+                    loopedSeFadeOutCoroutine = AudioManager.Instance.StartCoroutine(AudioManager.Instance.FadeOut(AudioManager.Instance.loopedSeBuffer));
                 }
                 else
                 {
