@@ -16,11 +16,13 @@ namespace Selririx.Moefan.Managers {
 		/// Both roots sit under Application.persistentDataPath; every relative path below is joined
 		/// with "/" onto one of them.
 		/// </summary>
-		private string ResourcePath = Application.persistentDataPath + "/" + ResourceDirectory;
-		private string TempPath = Application.persistentDataPath + "/" + TempDirectory;
+		private string ResourcePath;
+		private string TempPath;
 
 		void Awake()
 		{
+			ResourcePath = Application.persistentDataPath + "/" + ResourceDirectory;
+			TempPath = Application.persistentDataPath + "/" + TempDirectory;
 			// Set before any MsgPack packing or unpacking happens, because ObjectPacker is used
 			// for saved objects.
 			Environment.SetEnvironmentVariable ("MONO_REFLECTION_SERIALIZER", "yes");
