@@ -347,6 +347,9 @@ namespace Selririx.Moefan.Models.Battle
 						return new Tuple<BattleObject, SkillParameter.Target> (fighters [rnd], target);
 					}
 					fighters			= other.GetMonsters ().Filter (l => l.IsAlive ());
+					if (fighters.Count == 0 && prev != null) {
+						return new Tuple<BattleObject, SkillParameter.Target> (prev, target);
+					}
 					var targetRnd		= UnityEngine.Random.Range (0, fighters.Count);
 					return new Tuple<BattleObject, SkillParameter.Target> (fighters [targetRnd], target);
 				}
