@@ -149,6 +149,7 @@ namespace Selririx.Moefan.Models.Battle
         {
             if (!BattleMonster.CanSkillAttack(this) || !BattleMonster.CanAction())
             {
+                ActionRemove();
                 return BattleMonsterAction.Create();
             }
             BattleMonsterAction battleMonsterAction = BattleMonster.SkillAttack(this, target, chain, false);
