@@ -91,11 +91,11 @@ namespace Selririx.Moefan.Models.Battle
             var filterd = this.userMonsterFoodAbilities.Filter(l => l.IsTargetSelfTeam()).Filter(l => l.abilityGroup == FoodAbilityGroup.AbilityGroup.ChainTimeUp);
             var mergedFoodAbilities = MergeSameFoodAbilityGroup(filterd, team, monster);
 
-            // Sums the unmerged, condition-checked entries with no lottery roll and no cap, so two
-            // entries of power 10 and 15 give a rate of 25.
-            filterd.ForEach(l =>
+            // Sums the merged, condition-checked groups that win their lottery roll, so two
+            // entries of power 10 and 15 give a rate of 25 when the roll wins.
+            mergedFoodAbilities.ForEach(l =>
             {
-                if (l.MeetsCondition(team, monster)) result += new Rate((int)l.power);
+                if (lotteryService.IsWin(l.possibilityRate)) result += new Rate((int)l.power);
             });
 
             return result;
