@@ -69,11 +69,11 @@ namespace Selririx.Moefan.Services
 				while (enumerator.MoveNext())
 				{
 					Banner banner = enumerator.Current;
-					// After a failure the coroutine ends here, so the indicator hide and
-					// onDowloadResourceAfter below are skipped.
+					// After a failure the loop ends here, and the indicator hide and
+					// onDowloadResourceAfter below still run.
 					if (isFailed)
 					{
-						yield break;
+						break;
 					}
 					// Reset before each request. Either callback clears it.
 					isDownloading = true;
