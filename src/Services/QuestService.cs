@@ -210,9 +210,10 @@ namespace Selririx.Moefan.Services
             if (foo.IsDefined())
             {
                 var pre = foo.Get();
-                // Only the hour fields are compared. For example, 10:59 and 11:00 count as stale,
-                // while 10:05 on one day and 10:50 on a later day count as fresh.
-                if (pre.Hour != DateTime.Now.Hour)
+                // The date and hour fields are compared. For example, 10:59 and 11:00 count as stale,
+                // as do 10:05 on one day and 10:50 on a later day.
+                var now = DateTime.Now;
+                if (pre.Date != now.Date || pre.Hour != now.Hour)
                 {
                     return false;
                 }
