@@ -46,6 +46,7 @@ namespace Selririx.Moefan.Services
     private Coroutine resourceDownloadCoroutine;
     private bool isResourceDownloadAborting;
     private Action onResourceDownloadAborted;
+    private bool isInstallFailed;
 
 
 
@@ -199,8 +200,8 @@ namespace Selririx.Moefan.Services
       while (downloadTasks.Count > 0 || downloadRequetPool.Exists(r => r != null)) {
         if (isResourceDownloadAborting) {
           // In-flight requests are not aborted here; the coroutine waits for each slot to be
-          // cleared before it reports the abort.
-          while (downloadRequetPool.Exists(t => t != null)){
+          // cleared, or for a download to fail, before it reports the abort.
+          while (!downloadFailed && downloadRequetPool.Exists(t => t != null)){
             yield return new WaitForEndOfFrame();
           }
 
@@ -235,6 +236,11 @@ namespace Selririx.Moefan.Services
                 digestFailed = true;
               }
             );
+          // An offline attempt leaves the slot empty; the task goes back to the queue.
+          if (downloadRequetPool[i] == null) {
+            downloadTasks.Insert(0, dlTask);
+            break;
+          }
         }
 
         // Any failed download aborts every unfinished request and ends the whole run; a digest
@@ -246,6 +252,7 @@ namespace Selririx.Moefan.Services
             }
           }
           
+          resourceDownloadCoroutine = null;
           if (digestFailed) {
             onDigestFailure();
           } else {
@@ -259,8 +266,9 @@ namespace Selririx.Moefan.Services
       }
 
       int installProgressCount = 0;
-      // installProgressCount is raised when a job is queued and lowered only by a successful
-      // install, so a failed install keeps this loop waiting.
+      isInstallFailed = false;
+      // installProgressCount is raised when a job is queued and lowered by a successful install,
+      // or by a failed one in the background; a failed foreground install keeps this loop waiting.
       while (installTasks.Count != 0 || installProgressCount != 0) {
         // A background install waits for a frame while more than 10 installs are in flight, which
         // caps the background install queue at 11 jobs.
@@ -304,6 +312,11 @@ namespace Selririx.Moefan.Services
       Debug.Log("------------------ total result ---------------------");
       Debug.Log(string.Format("  download   : {0}", afterTime - beforeTime));
 
+      resourceDownloadCoroutine = null;
+      if (isInstallFailed) {
+        onFailure();
+        yield break;
+      }
       onSuccess();
     }
 
@@ -337,8 +350,10 @@ namespace Selririx.Moefan.Services
           onProgress(plan, installTask);
           onSuccess();
         } else {
-          // A background install failure is dropped silently, and the counter is not decremented.
+          // A background install failure is recorded without a dialog, and the counter is decremented.
           if (forBackgroundDownload) {
+              isInstallFailed = true;
+              onSuccess();
               return;
           }
           
