@@ -101,7 +101,7 @@ namespace Selririx.Moefan.Utils
 			Ray ray = new Ray();
 			float dist;
 
-			if (canvas.renderMode != RenderMode.ScreenSpaceOverlay && blockingObjects != BlockingObjects.None)
+			if (canvas.renderMode != RenderMode.ScreenSpaceOverlay && blockingObjects != BlockingObjects.None && eventCamera != null)
 			{
 				// Blocking objects are only tested for camera and world space canvases; overlay
 				// canvases skip this block.
@@ -114,9 +114,10 @@ namespace Selririx.Moefan.Utils
 				if (blockingObjects == BlockingObjects.ThreeD || blockingObjects == BlockingObjects.All)
 				{
 					RaycastHit[] hits = Physics.RaycastAll(ray, dist, m_BlockingMask);
-					if (hits.Length > 0 && hits[0].distance < hitDistance)
+					for (int h = 0; h < hits.Length; h++)
 					{
-						hitDistance = hits[0].distance;
+						if (hits[h].distance < hitDistance)
+							hitDistance = hits[h].distance;
 					}
 				}
 
