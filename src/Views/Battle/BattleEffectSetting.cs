@@ -21,7 +21,7 @@ namespace Selririx.Moefan.Views.Battle {
             SceneSelririxMonoBehaviour<EffectAdditive3DCameraManager>.Instance.On();
         }
 
-        void onDestroy() {
+        void OnDestroy() {
             // 加算エフェクト用のカメラをOFFにする
             SceneSelririxMonoBehaviour<EffectAdditiveCameraManager>.Instance.Off();
             SceneSelririxMonoBehaviour<EffectAdditive3DCameraManager>.Instance.Off();
