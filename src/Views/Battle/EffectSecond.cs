@@ -20,7 +20,7 @@ namespace Selririx.Moefan.Views.Battle {
             Destroy(gameObject, effectSecond);
         }
 
-        void onDestroy() {
+        void OnDestroy() {
             // 加算エフェクト用のカメラをOFFにする
             SceneSelririxMonoBehaviour<EffectAdditiveCameraManager>.Instance.Off();
             SceneSelririxMonoBehaviour<EffectAdditive3DCameraManager>.Instance.Off();
