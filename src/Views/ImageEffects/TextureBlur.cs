@@ -40,7 +40,8 @@ namespace Selririx.Moefan.Views.ImageEffects
 		{
 			if(autoDraw) {
 				LoadTexture();
-				Draw();
+				var texture = Draw();
+				if(texture != null) GetComponent<Renderer>().material.SetTexture("_MainTex", texture);
 			}
 		}
 
