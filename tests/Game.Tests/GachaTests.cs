@@ -68,7 +68,7 @@ namespace Game.Tests
 		}
 
 		// the draw question, then the stone-shortage question, closed by the back key leave the groups swiping: after a swipe
-		// and a press (IMGUI lays the groups out, the centred one first) the left button asks for the next group
+		// and a press (IMGUI lays the groups out, the centred one last, on top) the left button asks for the next group
 		[Fact]
 		public void TheQuestionsClosedByTheBackKeyLeaveTheGroupsSwiping()
 		{
@@ -78,7 +78,7 @@ namespace Game.Tests
 				Host.Execute("back");
 				Host.Execute("tap VerticalSwiper.OnExecDown");
 				Host.Execute("tap ownedFreeStone");
-				Host.Execute("tap execButtonLeft");
+				Host.Execute("tap execButtonLeft 3");
 				Assert.Contains(next, Host.Show());
 			}
 		}

@@ -434,16 +434,16 @@ namespace Selririx.Moefan.Views.Swipe
 				// 並び順のソート処理
 				this.childrenSortingList.Sort((a,b) => 
 				                              {
-					// Sorts by distance at a 0.01 resolution, with farther cards ending up later
+					// Sorts by distance at a 0.01 resolution, with farther cards ending up earlier
 					// in the list.
-					return (int)(a.SmoothDiff * 100) - (int)(b.SmoothDiff * 100);
+					return (int)(b.SmoothDiff * 100) - (int)(a.SmoothDiff * 100);
 				});
 				
 				// 並び順反映と表示更新時の通知
 				for (int i = 0; i < childrenSortingList.Count; i++) 
 				{
 					var image = this.childrenSortingList[i];
-					// The last sorted card is the farthest from centre. It is drawn on top of the
+					// The last sorted card is the nearest to centre. It is drawn on top of the
 					// curtain and reported to onChange when it changes.
 					if (i == this.childrenSortingList.Count - 1) 
 					{
