@@ -97,6 +97,22 @@ namespace Game.Tests
 			Assert.False(new QuestTransactionDao().Exists());
 		}
 
+		// the pause overlay, closed by its button or by the back key, takes its back-key actions with it
+		[Fact]
+		public void ClosingThePauseOverlayLeavesTheBackKeyStackAsItWas()
+		{
+			ResumeQuest();
+			AndroidBackKeyManager.Instance.SetApplicationExitAction(); // as Home leaves it on the way to a quest
+			var count = AndroidBackKeyManager.Instance.BackKeyActionCount;
+			Host.Execute("tap BattleSystemController.OnGamePause");
+			Host.Execute("tap BattleSystemSettingOverlayController.OnClose");
+			Assert.Equal(count, AndroidBackKeyManager.Instance.BackKeyActionCount);
+			Host.Execute("tap BattleSystemController.OnGamePause");
+			Host.Execute("back");
+			Assert.Equal(count, AndroidBackKeyManager.Instance.BackKeyActionCount);
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<BattleSystemSettingOverlayController>());
+		}
+
 		[Fact]
 		public void DefeatOffersAContinueForStonesAndAShortfallOpensPayment()
 		{
