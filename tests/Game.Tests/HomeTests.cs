@@ -189,5 +189,16 @@ namespace Game.Tests
 			Host.Execute("tap BodyController.OnTapBanner");
 			RunUntilScene("QuestTop");
 		}
+
+		// a finger moves a pixel between press and release: still a tap on the banner
+		[Fact]
+		public void ABannerTapWithAOnePixelJitterGoesWhereItSays()
+		{
+			SignIn();
+			var banners = Object.FindObjectOfType<BannerSelectController>();
+			banners.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 200) });
+			banners.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(101, 200) });
+			RunUntilScene("QuestTop");
+		}
 	}
 }
