@@ -242,6 +242,22 @@ namespace Game.Tests
 			Assert.False(player.ClearedQuests.ContainsKey(10011));
 		}
 
+		// the result skipped before its experience step still shows the experience gained and the user's level
+		[Fact]
+		public void AResultSkippedBeforeTheExperienceStepShowsTheGainAndTheLevel()
+		{
+			ResumeQuest();
+			var exp = player.Exp;
+			Host.Execute("tap BattleSystemGameSpeedController.OnMouseDown");
+			Host.Execute("tap BattleSystemGameAutoController.OnMouseDown");
+			RunUntilScene("BattleResult", 600);
+			var result = UnityEngine.Object.FindObjectOfType<Selririx.Moefan.Controllers.BattleResult.BattleUserResultController>();
+			result.SkipAllAnimation();
+			Host.Settle();
+			Assert.Equal(player.Exp - exp, result.lootExpAmount.Num);
+			Assert.Equal(UserDataManager.Instance.CurrentUser.currentLevel.level.ToString(), result.levelText.text);
+		}
+
 		[Fact]
 		public void ResultStepsThroughThenTheUnreadEndStoryThenHome()
 		{
