@@ -127,6 +127,14 @@ namespace Game.Tests
 			RunUntilScene("Home");
 		}
 
+		// more monsters than the storage holds: the list still finishes loading
+		[Fact]
+		public void ListsMonstersBeyondTheStorageCapacity()
+		{
+			SignInTo("MonsterList", p => { p.AddMonster(2); p.MaxMonsterStockCount = 1; });
+			Assert.True(UnityEngine.Object.FindObjectOfType<UserMonsterListController>().AllCellsLoaded);
+		}
+
 		[Fact]
 		public void SortsAndFiltersAndKeepsTheChoice()
 		{
