@@ -762,7 +762,7 @@ namespace Selririx.Moefan.Controllers.Common.Story
             public override void Play(Action callback)
             {
                 var command = container.CurrentCommand();
-                var time = Single.Parse(command.value);
+                var time = Single.Parse(command.value, CultureInfo.InvariantCulture);
                 container.screenController.FadeIn(time, callback);
             }
         }
@@ -777,7 +777,7 @@ namespace Selririx.Moefan.Controllers.Common.Story
             public override void Play(Action callback)
             {
                 var command = container.CurrentCommand();
-                var time = Single.Parse(command.value);
+                var time = Single.Parse(command.value, CultureInfo.InvariantCulture);
                 container.screenController.FadeOut(time, callback);
             }
         }
