@@ -141,6 +141,19 @@ namespace Game.Tests
 			Assert.Contains("アプリを終了しますか？", Host.Execute("show"));
 		}
 
+		// a fade-out with no time covers the screen at once, calls back, and a fade-in still running does not uncover it
+		[Fact]
+		public void AnInstantFadeOutCallsBackAndKeepsTheScreenCovered()
+		{
+			SignIn();
+			var done = false;
+			GlobalMenuManager.Instance.FadeIn(1f);
+			GlobalMenuManager.Instance.FadeOut(0f, Color.black, () => done = true);
+			Engine.Run(2f);
+			Assert.True(done);
+			Assert.True(Object.FindObjectOfType<GlobalFadeController>().GetComponent<UnityEngine.UI.Image>().enabled);
+		}
+
 		// Yes on the quit question ends the app: the host runs no later command
 		[Fact]
 		public void YesOnTheQuitQuestionEndsTheApp()
