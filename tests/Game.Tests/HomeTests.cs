@@ -49,6 +49,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ClaimAllLeavesOutAStoredPresentThatHasExpired()
+		{
+			SignIn();
+			var presents = new UserPresentDao().SelectAll();
+			presents.Add(new Selririx.Moefan.Models.Entities.UserPresent { id = GameServerState.NextId(), itemKind = "Stone", itemCount = 1, name = "期限切れ",
+				expiryTime = System.DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss") });
+			new UserPresentDao().Save(presents);
+			Host.Execute("tap GlobalMenuController.ShowPresentBox");
+			Host.Execute("tap PresentBoxController.AllReceive");
+			Host.Execute("tap OKButton");
+			Assert.Empty(Player.Presents);
+			Assert.Equal("Home", Engine.CurrentScene);
+		}
+
+		[Fact]
 		public void MenuEntriesGoToTheirScenes()
 		{
 			SignIn();
