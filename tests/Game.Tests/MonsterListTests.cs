@@ -260,6 +260,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void CancellingTheMaterialChoiceKeepsTheEnhanceButtonUsable()
+		{
+			SignInTo("EnhancementMonster", p => p.AddMonster(1));
+			var enhancement = UnityEngine.Object.FindObjectOfType<MonsterEnhancementController>();
+			var cells = UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().Where(c => c.WrappedUserMonster != null).ToList();
+			enhancement.OnCellTap(cells.First(c => c.WrappedUserMonster.UserMonster.id == Player.LeaderUserMonsterId));
+			var material = cells.First(c => c.WrappedUserMonster.UserMonster.id != Player.LeaderUserMonsterId);
+			Host.Execute("tap MonsterEnhancementController.OnChangeSacrifice");
+			enhancement.OnCellTap(material);
+			Host.Execute("tap MonsterEnhancementController.OnCommitMaterial");
+			Host.Execute("tap MonsterEnhancementController.OnChangeSacrifice");
+			enhancement.OnCellTap(material);
+			Host.Execute("tap MonsterEnhancementController.OnReturn");
+			Assert.True(enhancement.enhancementExecuteButton.interactable);
+		}
+
+		[Fact]
 		public void ProtectedMonsterIsRefusedForSale()
 		{
 			SignInTo("MonsterList", p => p.Monsters[0].Protection = true);
