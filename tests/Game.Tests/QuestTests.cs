@@ -339,5 +339,17 @@ namespace Game.Tests
 			RunUntilScene("BattleStory", 60);
 			Assert.Contains(Player.Monsters[1].Id, Player.QuestTransaction.UserMonsterIds);
 		}
+
+		[Fact]
+		public void ASavedPartyWithoutDetailsStillBuildsThePreparation()
+		{
+			Open();
+			new TeamOrgnaizationDao().Save(1, 2, null);
+			OpenArea("水辺の村");
+			Tap("QuestTopController.OnHardQuestButton");
+			ChooseQuest("村はずれの沼");
+			RunUntilScene("QuestPreparation");
+			Assert.Contains("description: クエストを3回クリア(0/3)", Host.Show());
+		}
 	}
 }
