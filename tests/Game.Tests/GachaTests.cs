@@ -67,6 +67,19 @@ namespace Game.Tests
 			Assert.Same(panels.currentGachaSprite, panels.countAreaObject.transform.GetChild(1).GetComponent<UnityEngine.UI.Image>().overrideSprite);
 		}
 
+		[Fact]
+		public void AGroupOfFourDrawsIsLeftOutAndTheOtherGroupsShow()
+		{
+			var extra = new[] { 90L, 91L }.Select(id => (object)new Dictionary<string, object>(Master.Find("gachas", 1)) { ["id"] = id }).ToList();
+			Master.List("gachas").AddRange(extra);
+			try {
+				SignInToGacha();
+				Assert.Equal(2, Object.FindObjectsOfType<GachaDisplayGroupPanelController>().Length);
+			} finally {
+				Master.List("gachas").RemoveAll(extra.Contains);
+			}
+		}
+
 		// the draw question, then the stone-shortage question, closed by the back key leave the groups swiping: after a swipe
 		// and a press (IMGUI lays the groups out, the centred one last, on top) the left button asks for the next group
 		[Fact]
