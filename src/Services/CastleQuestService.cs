@@ -65,9 +65,10 @@ namespace Selririx.Moefan.Services {
 			var option = MemoryStorageManager.Instance.Load<DateTime>(MemoryStorageManager.StorageKey.CastleQuestUpdated);
 			if(option.IsDefined()) {
 				var updatedAt = option.Get();
-				// Only the hour is compared: saved at 10:59 and checked at 11:00 is stale, while a
-				// save at 10:00 on another day is still fresh.
-				if(updatedAt.Hour != DateTime.Now.Hour) {
+				// The date and hour are compared: saved at 10:59 and checked at 11:00 is stale, as is
+				// a save at 10:00 on another day.
+				var now = DateTime.Now;
+				if(updatedAt.Date != now.Date || updatedAt.Hour != now.Hour) {
 					return false;
 				}
 				return true;
