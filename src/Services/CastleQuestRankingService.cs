@@ -71,15 +71,13 @@ namespace Selririx.Moefan.Services {
 			if(option.IsDefined()) {
 				var updatedAt = option.Get();
 				var nowDateTime = DateTime.Now;
-				// Comparing only the day of month means a save on the same day of another month
-				// still passes this check.
-				if(updatedAt.Day != nowDateTime.Day) {
+				if(updatedAt.Date != nowDateTime.Date) {
 					return false;
 				}
 				if(updatedAt.Hour != nowDateTime.Hour) {
 					return false;
 				}
-				// Only reached when day and hour match, so both minutes lie in the same hour:
+				// Only reached when date and hour match, so both minutes lie in the same hour:
 				// saved at 10:02, checked at 10:17 gives 15 and counts as stale.
 				if(DateTime.Now.Minute - updatedAt.Minute >= 15) {
 					return false;
