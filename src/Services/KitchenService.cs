@@ -599,10 +599,11 @@ namespace Selririx.Moefan.Services
             if (updatedTime.IsDefined())
             {
                 var time = updatedTime.Get();
-                // Cached data counts as fresh only while the current hour matches the hour it was
-                // marked. For example, a mark at 10:05 is fresh at 10:59 and stale at 11:00, even
-                // though under an hour has passed.
-                if (time.Hour != DateTime.Now.Hour)
+                // Cached data counts as fresh only while the current date and hour match those it
+                // was marked at. For example, a mark at 10:05 is fresh at 10:59 and stale at 11:00,
+                // even though under an hour has passed, and stale at 10:30 on a later day.
+                var now = DateTime.Now;
+                if (time.Date != now.Date || time.Hour != now.Hour)
                 {
                     return false;
                 }
