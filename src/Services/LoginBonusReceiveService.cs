@@ -40,8 +40,8 @@ namespace Selririx.Moefan.Services
         }
 
         /// <summary>
-        /// True only while the saved claim time shares the current clock hour; no saved time gives
-        /// false.
+        /// True only while the saved claim time shares the current date and clock hour; no saved
+        /// time gives false.
         /// </summary>
         public bool IsReceived()
         {
@@ -50,7 +50,8 @@ namespace Selririx.Moefan.Services
             if (option.IsDefined())
             {
                 var date = option.Get();
-                return (date.Hour != DateTime.Now.Hour) ? false : true;
+                var now = DateTime.Now;
+                return (date.Date != now.Date || date.Hour != now.Hour) ? false : true;
             }
             return false;
         }
