@@ -62,6 +62,19 @@ namespace Game.Tests
 			Assert.Equal(10011, MemoryStorageManager.Instance.Load<Selririx.Moefan.Models.Entities.Quest>(MemoryStorageManager.StorageKey.SelectedQuest).Get().id);
 		}
 
+		// quest data synced on an earlier day, in the same clock hour, is fetched again
+		[Fact]
+		public void QuestDataSyncedADayAgoIsFetchedAgain()
+		{
+			Open();
+			MemoryStorageManager.Instance.Save(MemoryStorageManager.StorageKey.QuestUpdated, DateTime.Now.AddDays(-1));
+			Load("Home");
+			Tap("SubCommandController.OnMainQuestButtonDown");
+			RunUntilScene("QuestTop");
+			Host.Settle();
+			Assert.Equal(DateTime.Now.Date, MemoryStorageManager.Instance.Load<DateTime>(MemoryStorageManager.StorageKey.QuestUpdated).Get().Date);
+		}
+
 		[Fact]
 		public void PressingAQuestShowsItsMissions()
 		{
