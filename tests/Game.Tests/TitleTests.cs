@@ -28,6 +28,26 @@ namespace Game.Tests
 			Assert.True(File.Exists(Path.Combine(DataDir, "DAT/Db/Account.dat")));
 		}
 
+		// a banner that fails its check ends the banner step, and Title still goes on
+		[Fact]
+		public void ABannerFailingItsCheckStillLeavesTitle()
+		{
+			var banner = Master.Items("banners").First();
+			var hash = banner["hash"];
+			banner["hash"] = "0";
+			try {
+				Load("Boot");
+				RunUntilScene("Title");
+				Host.Execute("tap TitleController.OnMouseDown");
+				Host.Execute("tap agreementToggle");
+				Host.Execute("type nickname Alice");
+				Host.Execute("tap OKButton");
+				RunUntilScene("ResourceDownload");
+			} finally {
+				banner["hash"] = hash;
+			}
+		}
+
 		[Fact]
 		public void TheAccountCreationShowsTheTermsOfUse()
 		{
