@@ -1,6 +1,13 @@
 namespace Selririx.Moefan.Models.Entities
 {
-    partial class OwnedCurrencyItem
+    public partial class OwnedCurrencyItem
     {
+        /// <summary>
+        /// Currency item held by the user, with its count.
+        /// </summary>
+        public long id;
+        public string name;
+        public string description;
+        public long itemCount;
     }
 }
