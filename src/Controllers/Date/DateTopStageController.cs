@@ -20,7 +20,7 @@ using Selririx.Moefan.Services;
 namespace Selririx.Moefan.Controllers.Date {
 public class DateTopStageController : SelririxMonoBehaviour {
 
-	//JP-7791 iOS 7.1系バグ対策
+	//iOS 7.1系バグ対策
 	public Vector2 favoriteMarkLocalPosition = new Vector2(-1f, 5f);
 
 	public Vector2 favoriteMarkSizeDelta = new Vector2(60.44f, 62.81f);
@@ -196,7 +196,7 @@ public class DateTopStageController : SelririxMonoBehaviour {
 				// from the two public fields.
 				cell.MarkableProtect = false;
 				cell.UpdateMark();
-				//JP-7791 iOS 7.1系バグ対策
+				//iOS 7.1系バグ対策
 				cell.SetFavoriteMarkView(favoriteMarkLocalPosition, favoriteMarkSizeDelta);
 			}
 

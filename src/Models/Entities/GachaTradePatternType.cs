@@ -22,7 +22,7 @@ namespace Selririx.Moefan.Models.Entities
             GachaTicket,
             Stone,
             PaidStoneOnce,  // 後払いだけど支払いが一旦済んでいる状態
-            PaidStone // KKKMOB-2861 のためだけに必要となった.保留中を表す
+            PaidStone // 保留中を表す
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Selririx.Moefan.Models.Entities
                 case "GachaTicket": return Method.GachaTicket;
                 case "Stone": return Method.Stone;
                 case "PaidStoneOnce": return Method.PaidStoneOnce;
-                // KKKMOB-2861 においてサーバから新たに返却されるようになったガチャタイプ
+                // サーバから新たに返却されるようになったガチャタイプ
                 case "PaidStone": return Method.PaidStone;
                 default: throw new InvalidEnumArgumentException(method);
             }

@@ -44,7 +44,7 @@ namespace Selririx.Moefan.Models.Entities
             public long id;
             public string message;
             public string voiceId;
-            public UserPresent userPresent; //  KKKMOB-2825
+            public UserPresent userPresent;
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Selririx.Moefan.Models.Entities
         /// </summary>
         public long baseMonsterId; // nullable
         public long battleImageMonsterId; // nullable
-        public string targetRace; // null を許容するように変更　KKKMOB-2277
+        public string targetRace; // null を許容するように変更
         public long displayOrder;
         public string characterVoiceName;
         public long sellCurrencyItemQuantity;

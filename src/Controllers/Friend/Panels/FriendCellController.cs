@@ -120,7 +120,7 @@ namespace Selririx.Moefan.Controllers.Friend.Panels
 			// ウィジェットにデータをセットします。
 			userMonsterCellController.SetMonster(wrappedUserMonster);
 
-			// #24222 直接描画する
+			// 直接描画する
 			userMonsterCellController.AnSyncImageLoad = true;
 			userMonsterCellController.LoadImage();
 			userMonsterCellController.MarkableProtect = false;
