@@ -205,11 +205,11 @@ namespace Selririx.Moefan.Services
         /// </summary>
         public bool IsUpdated()
         {
-            var foo = MemoryStorageManager.Instance.Load<DateTime>(MemoryStorageManager.StorageKey.QuestUpdated);
+            var updatedTime = MemoryStorageManager.Instance.Load<DateTime>(MemoryStorageManager.StorageKey.QuestUpdated);
             // Without a stored timestamp, the data counts as not updated.
-            if (foo.IsDefined())
+            if (updatedTime.IsDefined())
             {
-                var pre = foo.Get();
+                var pre = updatedTime.Get();
                 // The date and hour fields are compared. For example, 10:59 and 11:00 count as stale,
                 // as do 10:05 on one day and 10:50 on a later day.
                 var now = DateTime.Now;
