@@ -50,7 +50,7 @@ public class DefaultBattleStateLogger : BattleStateLogger {
   /// </summary>
   private int percentLifePoint {
     get {
-      float tmp = (float)lifePointRemained / (float)maxLifePoint * (float)100;
+      float tmp = (float)lifePointRemained / maxLifePoint * 100;
       return UnityEngine.Mathf.FloorToInt(tmp);
     }
   }

@@ -51,8 +51,7 @@ namespace Selririx.Moefan.Models.Entities
 		{
 			Option<DateTime> expiryTime = GetExpiryTime();
 			// Expiry is checked against local time; an item with no expiry never expires.
-			Option<bool> temp = expiryTime.Map(d => { DateTime now = DateTime.Now; return (now >= d).Wrap(); });
-			return temp.GetOrElse(false);
+			return expiryTime.Map(d => { DateTime now = DateTime.Now; return (now >= d).Wrap(); }).GetOrElse(false);
 		}
 
 		/// <summary>
