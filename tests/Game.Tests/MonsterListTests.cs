@@ -190,6 +190,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OpeningTheDetailLeavesTheSkillPowerAsItWas()
+		{
+			SignInTo("MonsterList");
+			var power = UserSkill.CreateForSkill(new UserMonsterDao().SelectAll()[0], 1).Get().skillParameters[0].power;
+			CellOf(1).OnTap();
+			Host.Execute("tap UserMonsterDetailWindowController.OnCloseButton");
+			Host.Settle();
+			Assert.Equal(power, UserSkill.CreateForSkill(new UserMonsterDao().SelectAll()[0], 1).Get().skillParameters[0].power);
+		}
+
+		[Fact]
 		public void GoesToDiningFromAnEmptyAbilitySlotAndBackADetailOpensAgain()
 		{
 			SignInTo("MonsterList");

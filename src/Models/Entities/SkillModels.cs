@@ -90,29 +90,32 @@ namespace Selririx.Moefan.Models.Entities
 			this.unlockLevel = unlockLevel;
 			this.additionalSkills = new List<Skill>();
 			
-            // The level's power and duration values are added onto the Skill's own parameter
-            // objects, so the same Skill instance is changed. Only non-null slots are kept, in
+            // The level's power and duration values are added onto copies of the Skill's
+            // parameters, so the Skill itself is left as it is. Only non-null slots are kept, in
             // slot order 1 to 3.
             if (this.skill.skillParameter1 != null)
             {
                 // For example, a base power of 100 at a level with power1 20 leaves power at 120.
-                this.skill.skillParameter1.power += this.skillLevel.power1; // EncryptInt
-                this.skill.skillParameter1.duration += this.skillLevel.duration1; // EncryptInt
-                this.skillParameters.Add(this.skill.skillParameter1);
+                var parameter1 = this.skill.skillParameter1.Copy();
+                parameter1.power += this.skillLevel.power1; // EncryptInt
+                parameter1.duration += this.skillLevel.duration1; // EncryptInt
+                this.skillParameters.Add(parameter1);
             }
 
             if (this.skill.skillParameter2 != null)
             {
-                this.skill.skillParameter2.power += this.skillLevel.power2; // EncryptInt
-                this.skill.skillParameter2.duration += this.skillLevel.duration2; // EncryptInt
-                this.skillParameters.Add(this.skill.skillParameter2);
+                var parameter2 = this.skill.skillParameter2.Copy();
+                parameter2.power += this.skillLevel.power2; // EncryptInt
+                parameter2.duration += this.skillLevel.duration2; // EncryptInt
+                this.skillParameters.Add(parameter2);
             }
 
             if (this.skill.skillParameter3 != null)
             {
-                this.skill.skillParameter3.power += this.skillLevel.power3; // EncryptInt
-                this.skill.skillParameter3.duration += this.skillLevel.duration3; // EncryptInt
-                this.skillParameters.Add(this.skill.skillParameter3);
+                var parameter3 = this.skill.skillParameter3.Copy();
+                parameter3.power += this.skillLevel.power3; // EncryptInt
+                parameter3.duration += this.skillLevel.duration3; // EncryptInt
+                this.skillParameters.Add(parameter3);
             }
 			
 			// When the skill has no additional skills, this stays an empty list rather than null.

@@ -154,6 +154,18 @@ namespace Selririx.Moefan.Models.Entities
         public SkillWorkCondition skillWorkCondition;
 
         /// <summary>
+        /// A copy with its own power and duration, so a skill level's bonus added to it leaves
+        /// this parameter as it is.
+        /// </summary>
+        public SkillParameter Copy()
+        {
+            var copy = (SkillParameter)MemberwiseClone();
+            copy._power = new EncryptLong(power);
+            copy._duration = new EncryptInt(duration);
+            return copy;
+        }
+
+        /// <summary>
         /// A null element means the skill applies to all elements; any other unparsable text
         /// throws.
         /// </summary>
