@@ -90,10 +90,10 @@ namespace Selririx.Moefan.Models.Battle
 			// 3.
 			param.AttackCount = param.AttackCount + attackCount;
 			param.AddAttackCount = param.AddAttackCount + addAttackCount;
-			// When the parameter has no resist list, it takes this correction's own list, and
-			// later AddRange calls on either object then change both.
+			// When the parameter has no resist list, it takes a copy of this correction's list, so
+			// later AddRange calls on either object leave the other as it is.
 			if (param.Resist != null) param.Resist.AddRange(resist);
-			else param.Resist = resist;
+			else param.Resist = new List<MonsterElementResist>(resist);
 			// Critical and element-bonus rates are combined with the parameter's existing rates
 			// through Rate's + operator, not used to convert a value.
 			param.CriticalDamage += criticalDamage;
