@@ -35,8 +35,8 @@ namespace Selririx.Moefan.Controllers.Battle
         public void ChangeSpeed(GameSpeed current)
         {
             // Only one step is remembered, so changing speed twice in a row loses the speed from
-            // before the first change.
-            this.before = this.speed;
+            // before the first change. Setting the speed it already has leaves before as it was.
+            if (this.speed != current) this.before = this.speed;
             this.speed = current;
             // The enum value is passed as an int multiplier, so the numbering of GameSpeed decides
             // the real time scale.
@@ -94,8 +94,8 @@ namespace Selririx.Moefan.Controllers.Battle
                         this.ChangeSpeed(GameSpeed.Normal);
                         return;
 
-                    // While paused a tap keeps the speed at Pause, but it still overwrites before
-                    // with Pause.
+                    // While paused a tap keeps the speed at Pause, and before stays the speed to
+                    // resume.
                     case GameSpeed.Pause:
                         this.ChangeSpeed(GameSpeed.Pause);
                         return;
