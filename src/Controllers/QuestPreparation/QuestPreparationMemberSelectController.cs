@@ -78,8 +78,8 @@ namespace Selririx.Moefan.Controllers.QuestPreparation
 
 			if (teamOrganizationLayoutController.IsFullCapacity(tapedCell.WrappedUserMonster))
 			{
-				// A full party ignores taps on new monsters. This check runs before the duplicate
-				// check, so a member already in a full party cannot be removed by tapping it here.
+				// A full party ignores taps on new monsters. IsFullCapacity is false for a monster
+				// already placed, so tapping a member of a full party still removes it below.
 				return;
 			}
 
